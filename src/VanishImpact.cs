@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VanishImpact : VanishBase
+{
+	protected override void OnVanish( MeteorController iMeteor )
+	{
+		iMeteor.OnVanishImpact( GetCalculator() );
+	}
+}
