@@ -27,6 +27,10 @@ public enum ProductType{
 	STARTING_BLACK_HOLE,
 	VANISH_METEOR,
 	SUPPORT_UFO,
+	/// <summary>
+	/// Products names DISABLE_ADS this way.
+	/// </summary>
+	REMOVE_ADS = DISABLE_ADS,
 }
 
 public enum VanishType{

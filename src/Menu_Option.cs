@@ -159,7 +159,7 @@ public class Menu_Option : STEZ_Menu {
 	
 			string lURL = "http://www.game-maker.example/privacy-policies/";
 			// Japanese gets the Japanese page; every other language gets the English one.
-			lURL += (ST_Singleton<ST_Localize>.GetInstance().GetLanguage() == ST_Language.JAPANESE) ? "japanese.html" : "english.html";
+			lURL += (ST_Singleton<ST_Localize>.GetInstance().GetLanguage() == ST_Language.Japanese) ? "japanese.html" : "english.html";
 
 			aDialog.SetURL(lURL);
 		

@@ -367,7 +367,7 @@ public class Menu_Stage : Menu_Shared
 		ST_UIManager.Parameters rParam = ST_Singleton<ST_Core>.GetInstance().UIManagerParameters;
 		if(iDialog.name == rParam.Name_CommonDialog && mIsReviewQuestion)
 		{
-			if (iDialog.GetResult() == Dialog.Result.OK)
+			if (iDialog.GetResult() == STEZ_Dialog.Button.YES)
 			{
 				ST_Singleton<Native>.GetInstance().OpenReview();
 			}

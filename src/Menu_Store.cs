@@ -172,7 +172,7 @@ public class Menu_Store : Menu_Purchase
 		// Restore runs only for the common dialog that the Restore button opened, and only on OK.
 		if(iDialog.name == rParam.Name_CommonDialog && mRestoreRequest)
 		{
-			if (iDialog.GetResult() == Dialog.Result.OK)
+			if (iDialog.GetResult() == STEZ_Dialog.Button.YES)
 			{
 				ST_Singleton<ST_PurchaseManager>.GetInstance().RestoreTransactions();
 			}

@@ -287,7 +287,7 @@ public class MeteorController : PooledObject
 			}
 			else if (iIsStroke)
 			{
-				se = (IsBig ? SE.VANISH_BLUE_BIG : SE.VANISH_BLUE);
+				se = (IsBig ? SE.VANISH_BIG_METEOR : SE.VANISH_METEOR);
 			}
 			if (se != SE.NONE)
 			{

@@ -297,7 +297,7 @@ public class MissionController : MonoBehaviour
 
 					// 効果音を鳴らす
 					var aSoundManager = ST_Singleton<ST_SoundManager>.GetInstance();
-					aSoundManager.PlaySE( this.mIsRemaining? SE.CLOCK_HURRY_UP: SE.CLOCK_KEEP_UP );
+					aSoundManager.PlaySE( this.mIsRemaining? SE.TIME_ALERT_REMAINING: SE.TIME_ALERT );
 
 					// フィードバック
 					aPuzzleMenu.SetTimeAlert( true );

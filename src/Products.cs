@@ -1,17 +1,5 @@
 using UnityEngine;
 
-public enum ProductType {
-    REMOVE_ADS,
-    HEAL_ENERGY,
-    SUBTRUCT_COLOR,
-    STARTING_BOMB,
-    STARTING_BLACK_HOLE,
-    VANISH_METEOR,
-    SUPPORT_UFO,
-};
-
-//---
-
 public class Products : ST_XMLSingleton<Products>, ST_ISaveLoad {
     private const string NAME_FORMAT = "Product_Name_{0:000}";
 

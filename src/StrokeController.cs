@@ -61,7 +61,7 @@ public class StrokeController : MonoBehaviour
      */
     public static void SetRemoveAllMode(int iMode)
     {
-        // Only 0 or 1 are kept. 0 means ALL_METEOR_DOWN and 1 means ALL_METEOR_BASE in RemoveAll.
+        // Only 0 or 1 are kept. 0 means REMOVE_ALL and 1 means REMOVE_ALL_DB in RemoveAll.
         // Adding past the range saturates, it does not wrap.
         sRemoveAllMode = Mathf.Clamp(iMode, 0, 1);
     }
@@ -91,7 +91,7 @@ public class StrokeController : MonoBehaviour
         // release.
         CancelStroke();
 
-        VanishType aType                = (sRemoveAllMode == 0) ? VanishType.ALL_METEOR_DOWN : VanishType.ALL_METEOR_BASE;
+        VanishType aType                = (sRemoveAllMode == 0) ? VanishType.REMOVE_ALL : VanishType.REMOVE_ALL_DB;
         MeteorManager aMeteorManager    = ST_Singleton<PuzzleManager>.GetInstance().GetMeteorManager();
         
 

@@ -30,7 +30,7 @@ public class UFOState_Shot : UFOState_Core
             ufo.SetShotCount(ufo.GetShotCount() - 1);
             ufo.SetTargetMeteor(null);
 
-            SE se = (Random.Range(0, 2) == 1) ? SE.UFO_SHOT_1 : SE.UFO_SHOT_2;
+            SE se = (Random.Range(0, 2) == 1) ? SE.UFO_LASER_A : SE.UFO_LASER_B;
             ST_Singleton<ST_SoundManager>.GetInstance().PlaySE(se);
         }
 

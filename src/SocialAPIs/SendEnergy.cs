@@ -8,7 +8,7 @@ namespace SocialAPIs {
 public class SendEnergy : SocialAPI {
 private string[] mSendIDs;
 private string[] mSentIDs;
-public SendEnergy() : this(null) {
+public SendEnergy() : this(null, null) {
 }
 public SendEnergy(ST_Event<SocialAPI> iCallback) : this(null, iCallback) {
 }

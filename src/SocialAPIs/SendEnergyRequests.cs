@@ -8,7 +8,7 @@ namespace SocialAPIs {
 public class SendEnergyRequests : SocialAPI {
 private string[] mSendIDs;
 private string[] mSentIDs;
-public SendEnergyRequests() : this(null) {
+public SendEnergyRequests() : this(null, null) {
 }
 public SendEnergyRequests(ST_Event<SocialAPI> iCallback) : this(null, iCallback) {
 }

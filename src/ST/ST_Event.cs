@@ -1,0 +1,3 @@
+public delegate void ST_Event();
+
+public delegate void ST_Event<T>(T iValue);

@@ -1,0 +1,3 @@
+public interface ST_IIdentifiable<T> {
+    T GetID();
+}

@@ -1,0 +1,80 @@
+// Part of the stand-in for Unity's engine: WWW, a real HTTP request started at construction and polled through isDone.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public sealed class WWW : IDisposable
+    {
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        readonly Task request;
+        byte[] data;
+        string failure;
+        Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public WWW(string url) : this(url, null, null) { }
+        /// <summary>A body makes it a POST (form-encoded unless the headers say otherwise); no body, a GET.</summary>
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            request = Fetch(postData, headers);
+        }
+
+        async Task Fetch(byte[] postData, Dictionary<string, string> requestHeaders)
+        {
+            try
+            {
+                var message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+                if (postData != null)
+                {
+                    message.Content = new ByteArrayContent(postData);
+                    message.Content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                }
+                if (requestHeaders != null)
+                    foreach (var h in requestHeaders)
+                        if (!message.Headers.TryAddWithoutValidation(h.Key, h.Value) && message.Content != null)
+                        {
+                            message.Content.Headers.Remove(h.Key);
+                            message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                        }
+                using (var response = await client.SendAsync(message, cancel.Token).ConfigureAwait(false))
+                {
+                    data = await response.Content.ReadAsByteArrayAsync(cancel.Token).ConfigureAwait(false);
+                    var got = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    got["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                    foreach (var h in response.Headers) got[h.Key] = Last(h.Value);
+                    foreach (var h in response.Content.Headers) got[h.Key] = Last(h.Value);
+                    headers = got;
+                    if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
+                }
+            }
+            catch (Exception e)
+            {
+                failure = e is OperationCanceledException ? "aborted" : e.GetBaseException().Message;
+            }
+        }
+
+        static string Last(IEnumerable<string> values) { string last = null; foreach (var v in values) last = v; return last; }
+
+        public string url { get; }
+        public bool isDone { get { return request.IsCompleted; } }
+        /// <summary>Null on success; the transport error or "<code> <reason>" for an HTTP error status.</summary>
+        public string error { get { return isDone ? failure : null; } }
+        public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
+        public string text { get { return Encoding.UTF8.GetString(bytes); } }
+        public Dictionary<string, string> responseHeaders { get { return isDone ? headers : new Dictionary<string, string>(); } }
+        /// <summary>The downloaded bytes as a texture (kept, not decoded).</summary>
+        public Texture2D texture { get { return new Texture2D { name = url, data = bytes }; } }
+
+        public void Dispose() { if (!request.IsCompleted) cancel.Cancel(); }
+
+        public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+    }
+}
