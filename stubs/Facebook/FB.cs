@@ -36,7 +36,13 @@ public static class FB {
 
     /// <summary>Reads the world file again and reports completion at once.</summary>
     public static void Init(InitDelegate iOnInitComplete, HideUnityDelegate iOnHideUnity = null, string iAuthResponse = null) {
-        mWorld = FacebookWorld.Load();
+        try {
+            mWorld = FacebookWorld.Load();
+        } catch (System.Exception aException) {
+            // The game swallows what Init throws and then waits for ever, so the reason is logged here.
+            Debug.LogError("FB.Init: " + aException.Message);
+            throw;
+        }
         Debug.Log("FB.Init: local user " + mWorld.UserID);
         if (iOnInitComplete != null) {
             iOnInitComplete();

@@ -80,7 +80,7 @@ internal class FacebookWorld {
                 return "true";
             }
         }
-        oError = "Unsupported " + iMethod + " request: " + iQuery;
+        oError = "Unsupported " + iMethod + " request: " + iQuery + " (no such object, or not a call this stand-in answers)";
         return ToJson(new JsonObject { ["error"] = new JsonObject { ["message"] = oError, ["type"] = "GraphMethodException", ["code"] = 100 } });
     }
 
