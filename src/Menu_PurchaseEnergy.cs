@@ -311,7 +311,7 @@ public class Menu_PurchaseEnergy : Menu_Purchase
 			if(mIsPurchaseQuestion)
 			{
 				// 購入確認中
-				if(iDialog.GetResult() == Button.Yes)
+				if(iDialog.GetResult() == Button.YES)
 				{
 					//購入
 					RequestPurchase(ProductID, true);

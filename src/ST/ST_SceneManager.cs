@@ -8,8 +8,8 @@ using UnityEngine;
 /// leaves the current scene and builds the requested one on a fresh scene root, which owns what
 /// the scene creates (CreateGameObject, Instantiate) and is destroyed with it. The order is:
 /// old Interrupt(PAUSE_BEGIN), Interrupt(INTERRUPT_TERMINAL), SceneTerminate, root destroyed; new
-/// root and scene, SceneInitialize, Interrupt(BEGIN), Interrupt(6). The loading screen covers the
-/// change from the termination until the new scene begins.
+/// root and scene, SceneInitialize, Interrupt(BEGIN), Interrupt(6). The UI manager's loading
+/// screen comes in before SceneTerminate and goes away between BEGIN and 6.
 /// </summary>
 public class ST_SceneManager : ST_Singleton<ST_SceneManager> {
     private Dictionary<Enum, Type> mScenes;
@@ -124,7 +124,7 @@ public class ST_SceneManager : ST_Singleton<ST_SceneManager> {
             mScene.Interrupt(ST_Scene.PAUSE_BEGIN);
             mScene.Interrupt(ST_Scene.INTERRUPT_TERMINAL);
         }
-        yield return ShowLoading();
+        yield return ShowLoading(true);
         if (mScene != null) {
             yield return mScene.RunTerminate();
         }
@@ -144,22 +144,19 @@ public class ST_SceneManager : ST_Singleton<ST_SceneManager> {
         yield return mScene.RunInitialize();
 
         mScene.Interrupt(ST_Scene.BEGIN);
-        yield return HideLoading();
+        yield return ShowLoading(false);
         mIsChange = false;
         mScene.Interrupt(ST_Scene.BEGIN_FINISH);
     }
 
     /// <summary>
-    /// Brings in the UI manager's loading screen, when there is one, and waits until it covers.
+    /// Brings in the UI manager's loading screen, when there is a UI manager, and waits until it
+    /// covers the screen (iIsShow), or takes it away and waits until it has gone.
     /// </summary>
-    private IEnumerator ShowLoading() {
-        yield break;
-    }
-
-    /// <summary>
-    /// Takes the loading screen away and waits until it has gone.
-    /// </summary>
-    private IEnumerator HideLoading() {
-        yield break;
+    private IEnumerator ShowLoading(bool iIsShow) {
+        ST_UIManager aUIManager = ST_Singleton<ST_UIManager>.GetInstance();
+        if (aUIManager != null) {
+            yield return aUIManager.ShowLoading(iIsShow);
+        }
     }
 }

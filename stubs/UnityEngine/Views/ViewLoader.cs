@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -254,7 +253,9 @@ namespace UnityEngine
             if (File.Exists(Path.Combine(aDirectory, aName))) {
                 return Path.Combine(aDirectory, aName);
             }
-            foreach (string aFile in Directory.GetFiles(aDirectory, "*" + EXTENSION)) {
+            string[] aFiles = Directory.GetFiles(aDirectory, "*" + EXTENSION);
+            Array.Sort(aFiles, StringComparer.Ordinal);
+            foreach (string aFile in aFiles) {
                 if (string.Equals(Path.GetFileName(aFile), aName, StringComparison.OrdinalIgnoreCase)) {
                     return aFile;
                 }
