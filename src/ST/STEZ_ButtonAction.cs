@@ -11,6 +11,7 @@ public class STEZ_ButtonAction : MonoBehaviour {
     private STEZ_ButtonGroup mGroup;
     private Transform mBoundParent;
     private object mParameter;
+    private int mPressedFrame = -1;
 
     /// <summary>
     /// Binds the button to the controller and group above it now; for buttons placed after they
@@ -18,6 +19,13 @@ public class STEZ_ButtonAction : MonoBehaviour {
     /// </summary>
     public void SetUp() {
         Bind();
+    }
+
+    /// <summary>
+    /// Whether a press went through this button in the current frame.
+    /// </summary>
+    public bool IsSelected() {
+        return mPressedFrame == Time.frameCount;
     }
 
     public bool IsParameter<T>() {
@@ -71,6 +79,9 @@ public class STEZ_ButtonAction : MonoBehaviour {
             }
             aGroup.SetCaller(aButton);
             aButton = aGroup;
+        }
+        for (STEZ_ButtonAction aPressed = this; aPressed != null; aPressed = aPressed.mGroup) {
+            aPressed.mPressedFrame = Time.frameCount;
         }
         STEZ_IController aController = aButton.mController;
         Component aComponent = aController as Component;

@@ -14,6 +14,7 @@ public abstract class ST_GameInitializer : MonoBehaviour {
         CreateSingleton<ST_DebugManager>();
         CreateSingleton<ST_Resources>();
         CreateSingleton<ST_ResourcePoolManager>();
+        CreateSingleton<ST_UIManager>();
         CreateSingleton<ST_InputManager>();
         CreateSingleton<ST_SoundManager>();
         CreateSingleton<ST_PurchaseManager>();
