@@ -80,9 +80,6 @@ public class STEZ_ButtonAction : MonoBehaviour {
             aGroup.SetCaller(aButton);
             aButton = aGroup;
         }
-        for (STEZ_ButtonAction aPressed = this; aPressed != null; aPressed = aPressed.mGroup) {
-            aPressed.mPressedFrame = Time.frameCount;
-        }
         STEZ_IController aController = aButton.mController;
         Component aComponent = aController as Component;
         if (aController == null || aComponent == null) {
@@ -91,6 +88,9 @@ public class STEZ_ButtonAction : MonoBehaviour {
         STEZ_Menu aMenu = FindMenu(aComponent.transform);
         if (aMenu != null && !aMenu.IsInputReady()) {
             return false;
+        }
+        for (STEZ_ButtonAction aPressed = this; aPressed != null; aPressed = aPressed.mGroup) {
+            aPressed.mPressedFrame = Time.frameCount;
         }
         return aController.OnButtonPressed(aButton);
     }

@@ -23,13 +23,20 @@ namespace UnityEngine
         internal static readonly List<Object> pending = new List<Object>();
         static double fixedAccumulator;
 
-        /// <summary>One frame: fixed steps (FixedUpdate, physics), Start, Update, coroutines, animation clocks, LateUpdate, destroys.</summary>
+        /// <summary>The objects in the scene (no prefabs), for the host's look.</summary>
+        public static GameObject[] GetObjects()
+        {
+            return objects.FindAll(o => o != null).ToArray();
+        }
+
+        /// <summary>One frame: messages from the Java side, fixed steps (FixedUpdate, physics), Start, Update, coroutines, animation clocks, LateUpdate, destroys.</summary>
         public static void Step()
         {
             Time.frameCount++;
             double dt = FrameSeconds * Time.timeScale;
             Time.timeD += dt;
             Time.realD += FrameSeconds;
+            AndroidJNI.DeliverMessages();
             RunStarts();
             fixedAccumulator += dt;
             while (fixedAccumulator >= Time.fixedDeltaTime - 1e-7)
@@ -76,6 +83,7 @@ namespace UnityEngine
             components.Clear();
             pending.Clear();
             Scheduler.all.Clear();
+            AndroidJNI.Reset();
             fixedAccumulator = 0;
             LoadingAssets = false;
             IsQuit = false;

@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Plays Unity's part and no more: loads the boot objects as the first scene would, runs frames at
+/// the engine's fixed step and feeds the input that the commands give, one a line:
+/// wait SECONDS, tap PATH, touch X Y, drag X1 Y1 X2 Y2 SECONDS, back, look, quit.
+/// </summary>
+public static class Program {
+    private const float TAP_SECONDS = 0.1f;
+
+    public static int Main(string[] iArguments) {
+        Boot();
+        TextReader aInput = Console.In;
+        string aLine;
+        while (!Engine.IsQuit && (aLine = aInput.ReadLine()) != null) {
+            string[] aWords = aLine.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (aWords.Length == 0 || aWords[0].StartsWith("#")) {
+                continue;
+            }
+            try {
+                if (!Execute(aWords)) {
+                    break;
+                }
+            } catch (Exception aException) when (aException is FormatException || aException is IndexOutOfRangeException) {
+                Console.WriteLine("? " + aLine.Trim());
+            }
+        }
+        if (Engine.IsQuit) {
+            Console.WriteLine("quit by the game");
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// The boot objects: the object that carries GameInitializer, as the first scene holds it.
+    /// </summary>
+    public static void Boot() {
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot"));
+    }
+
+    private static bool Execute(string[] iWords) {
+        switch (iWords[0]) {
+        case "wait":
+            Wait(Number(iWords[1]));
+            break;
+        case "tap":
+            Tap(iWords[1]);
+            break;
+        case "touch":
+            Drag(Number(iWords[1]), Number(iWords[2]), Number(iWords[1]), Number(iWords[2]), TAP_SECONDS);
+            break;
+        case "drag":
+            Drag(Number(iWords[1]), Number(iWords[2]), Number(iWords[3]), Number(iWords[4]), Number(iWords[5]));
+            break;
+        case "back":
+            Back();
+            break;
+        case "look":
+            Console.Write(Look());
+            break;
+        case "quit":
+            return false;
+        default:
+            Console.WriteLine("? " + string.Join(" ", iWords));
+            break;
+        }
+        return true;
+    }
+
+    public static void Wait(float iSeconds) {
+        for (float aSeconds = 0.0f; aSeconds < iSeconds && !Engine.IsQuit; aSeconds += Engine.FrameSeconds) {
+            Engine.Step();
+        }
+    }
+
+    /// <summary>
+    /// Presses the button at the path under the UI root, as a finger on it would, then lets a frame
+    /// pass.
+    /// </summary>
+    public static bool Tap(string iPath) {
+        bool aIsPressed = ST_Singleton<ST_UIManager>.GetInstance().Press(iPath);
+        if (!aIsPressed) {
+            Console.WriteLine("tap " + iPath + ": nothing answered");
+        }
+        Engine.Step();
+        return aIsPressed;
+    }
+
+    /// <summary>
+    /// One finger from the first point to the second over the given time: it begins, moves each
+    /// frame and ends.
+    /// </summary>
+    public static void Drag(float iX1, float iY1, float iX2, float iY2, float iSeconds) {
+        int aFrames = Math.Max(1, (int)Math.Ceiling(iSeconds / Engine.FrameSeconds));
+        Vector2 aFrom = new Vector2(iX1, iY1);
+        Vector2 aTo = new Vector2(iX2, iY2);
+        Vector2 aLast = aFrom;
+        for (int i = 0; i <= aFrames + 1 && !Engine.IsQuit; ++i) {
+            Vector2 aPosition = Vector2.Lerp(aFrom, aTo, Mathf.Min((float)i / aFrames, 1.0f));
+            Touch aTouch = new Touch();
+            aTouch.fingerId = 0;
+            aTouch.position = aPosition;
+            aTouch.deltaPosition = aPosition - aLast;
+            aTouch.deltaTime = Engine.FrameSeconds;
+            aTouch.tapCount = 1;
+            aTouch.phase = (i == 0) ? TouchPhase.Began : (i > aFrames) ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.Touches.Clear();
+            Input.Touches.Add(aTouch);
+            Input.mousePosition = aPosition;
+            Input.MouseButtons[0] = (i <= aFrames);
+            Engine.Step();
+            aLast = aPosition;
+        }
+        Input.Touches.Clear();
+        Input.MouseButtons[0] = false;
+        Engine.Step();
+    }
+
+    public static void Back() {
+        Input.Keys.Add(KeyCode.Escape);
+        Engine.Step();
+        Input.Keys.Remove(KeyCode.Escape);
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// What the screen would show: the scene, each booted menu with its active texts and buttons,
+    /// and the colliders in view with their screen positions.
+    /// </summary>
+    public static string Look() {
+        StringBuilder aText = new StringBuilder();
+        ST_SceneManager aSceneManager = ST_Singleton<ST_SceneManager>.GetInstance();
+        Transform aSceneRoot = (aSceneManager != null) ? aSceneManager.GetSceneRoot() : null;
+        aText.AppendLine("scene " + ((aSceneRoot != null) ? aSceneRoot.name : "none")
+            + ((aSceneManager != null && aSceneManager.IsChangeScene()) ? " (changing)" : ""));
+        ST_UIManager aUIManager = ST_Singleton<ST_UIManager>.GetInstance();
+        if (aUIManager != null) {
+            foreach (Transform aChild in aUIManager.transform) {
+                STEZ_Menu aMenu = aChild.GetComponent<STEZ_Menu>();
+                if (aMenu == null || !aMenu.IsBoot() || !aChild.gameObject.activeInHierarchy) {
+                    continue;
+                }
+                aText.AppendLine("menu " + aMenu.name);
+                foreach (SpriteText aLabel in aChild.GetComponentsInChildren<SpriteText>()) {
+                    if (!string.IsNullOrEmpty(aLabel.Text)) {
+                        aText.AppendLine("  text " + PathOf(aLabel.transform, aUIManager.transform) + ": " + aLabel.Text.Replace("\n", " / "));
+                    }
+                }
+                foreach (STEZ_ButtonAction aButton in aChild.GetComponentsInChildren<STEZ_ButtonAction>()) {
+                    aText.AppendLine("  button " + PathOf(aButton.transform, aUIManager.transform));
+                }
+            }
+        }
+        Camera aCamera = Camera.main;
+        if (aCamera != null) {
+            foreach (GameObject aObject in Engine.GetObjects()) {
+                Collider aCollider = aObject.GetComponent<Collider>();
+                if (aCollider == null || !aCollider.enabled || !aObject.activeInHierarchy || aObject.layer == 0) {
+                    continue;
+                }
+                Vector3 aPoint = aCamera.WorldToScreenPoint(aObject.transform.position);
+                if (aPoint.z > 0.0f && aPoint.x >= 0.0f && aPoint.x <= Screen.width && aPoint.y >= 0.0f && aPoint.y <= Screen.height) {
+                    aText.AppendLine(string.Format(CultureInfo.InvariantCulture, "collider {0} at {1:0} {2:0}", aObject.name, aPoint.x, aPoint.y));
+                }
+            }
+        }
+        return aText.ToString();
+    }
+
+    private static string PathOf(Transform iObject, Transform iRoot) {
+        List<string> aNames = new List<string>();
+        for (Transform aPart = iObject; aPart != null && aPart != iRoot; aPart = aPart.parent) {
+            aNames.Insert(0, aPart.name);
+        }
+        return string.Join("/", aNames);
+    }
+
+    private static float Number(string iText) {
+        return float.Parse(iText, CultureInfo.InvariantCulture);
+    }
+}
