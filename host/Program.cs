@@ -37,9 +37,11 @@ public static class Program {
     }
 
     /// <summary>
-    /// The boot objects: the object that carries GameInitializer, as the first scene holds it.
+    /// The phone's side first (the activity that Native calls), then the boot objects: the object
+    /// that carries GameInitializer, as the first scene holds it.
     /// </summary>
     public static void Boot() {
+        Activity.Register();
         UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot"));
     }
 

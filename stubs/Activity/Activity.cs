@@ -12,7 +12,7 @@ public class Activity : IJavaObject {
     /// <summary>The object that gets the activity's messages (GameInitializer names each singleton after its type).</summary>
     public const string RECEIVER = "Native";
 
-    /// <summary>Every call of the registered activity, oldest first, as "Method(arg, ...)", e.g. "ScreenTracking(Title)".</summary>
+    /// <summary>Every call of the registered activity since Register, oldest first, as "Method(arg, ...)", e.g. "ScreenTracking(Title)".</summary>
     public static readonly List<string> Calls = new List<string>();
 
     private static Activity sInstance;
@@ -73,6 +73,11 @@ public class Activity : IJavaObject {
 
     public object Call(string iMethod, string iSignature, object[] iArgs) {
         string aCall = iMethod + "(" + string.Join(", ", iArgs) + ")";
+        if (sInstance != this) {
+            // Native keeps its reference to an activity that was destroyed; such a call does nothing.
+            Debug.Log("Activity: destroyed, dropped " + aCall);
+            return null;
+        }
         Calls.Add(aCall);
         Debug.Log("Activity: " + aCall);
         switch (iMethod) {

@@ -7,8 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts the game the way the host does: the boot view's GameInitializer on a fresh engine,
-/// saving into the run's own folder. A restart drops the engine's objects and the game's static
+/// Starts the game through the host on a fresh engine, saving into the run's own folder. A restart drops the engine's objects and the game's static
 /// state, as a new process would.
 /// </summary>
 public sealed class Run {
@@ -24,7 +23,7 @@ public sealed class Run {
         // Player keeps its instance in a static field that only a new process clears.
         typeof(Player).GetField("sMyself", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Folder);
-        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot"));
+        Program.Boot();
     }
 
     public void Frames(int iCount) {
