@@ -14,6 +14,7 @@ public static class Program {
     private const float TAP_SECONDS = 0.1f;
 
     public static int Main(string[] iArguments) {
+        StartServer();
         Boot();
         TextReader aInput = Console.In;
         string aLine;
@@ -33,7 +34,19 @@ public static class Program {
         if (Engine.IsQuit) {
             Console.WriteLine("quit by the game");
         }
+        GameServer.Stop();
         return 0;
+    }
+
+    /// <summary>
+    /// The game server stand-in on this machine; the fixed hosts the code names are pointed at it
+    /// unless WWW_HOST_MAP already says where they go.
+    /// </summary>
+    public static void StartServer() {
+        GameServer.Start(GameServer.GetPort(new string[0]));
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("WWW_HOST_MAP"))) {
+            Environment.SetEnvironmentVariable("WWW_HOST_MAP", GameServer.HostMap);
+        }
     }
 
     /// <summary>

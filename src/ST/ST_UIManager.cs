@@ -40,6 +40,11 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
     /// </summary>
     private const string NAME_LOADING = "UI_Loading";
     private const float CAMERA_DISTANCE = 1000.0f;
+    /// <summary>
+    /// Where the UI root sits in the world: far from the game's objects, so the buttons' colliders
+    /// (STEZ_Button) never touch the meteors and planets that fly around the world origin.
+    /// </summary>
+    private static readonly Vector3 ROOT_POSITION = new Vector3(0.0f, 10000.0f, 0.0f);
     private Dictionary<string, STEZ_Menu> mMenus;
     /// <summary>
     /// Booted menus in boot order; the last one is on top.
@@ -340,6 +345,7 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
         mMenus = new Dictionary<string, STEZ_Menu>();
         mBooted = new List<STEZ_Menu>();
         mIsUpdatingAll = false;
+        transform.position = ROOT_POSITION;
 
         GameObject aCamera = new GameObject("UICamera");
         aCamera.transform.parent = transform;

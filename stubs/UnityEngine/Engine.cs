@@ -12,7 +12,7 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit; the host stops when it sees it.</summary>
         public static bool IsQuit { get; internal set; }
 
-        /// <summary>Raised at every fixed step, after FixedUpdate and the rigidbody integration.</summary>
+        /// <summary>Raised at every fixed step, after FixedUpdate and the physics (integration, contacts and their Enter messages).</summary>
         public static event Action PhysicsStep;
 
         /// <summary>While true, new game objects are assets (prefabs): not in the scene, never awoken or updated.</summary>
@@ -71,7 +71,7 @@ namespace UnityEngine
             while ((Time.timeScale > 0 ? Time.timeD - start : Time.realD - realStart) < seconds - 1e-6) Step();
         }
 
-        /// <summary>Destroys every object at once (OnDestroy runs) and clears all state: clock, input, screen, loaded assets, quit flag.</summary>
+        /// <summary>Destroys every object at once (OnDestroy runs) and clears all state: clock, contacts, input, screen, loaded assets, quit flag.</summary>
         public static void Reset()
         {
             for (int pass = 0; pass < 10 && objects.Exists(g => !g.destroyed); pass++)
@@ -89,6 +89,7 @@ namespace UnityEngine
             IsQuit = false;
             Object.nextId = 0;
             Time.Reset();
+            Physics.Reset();
             Input.Reset();
             Screen.Reset();
             Resources.Reset();

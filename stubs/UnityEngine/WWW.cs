@@ -1,4 +1,7 @@
 // Part of the stand-in for Unity's engine: WWW, a real HTTP request started at construction and polled through isDone.
+// The setting WWW_HOST_MAP ("FROM=TO;FROM=TO", e.g. "https://game-server.example=http://127.0.0.1:8790") rewrites a
+// URL's scheme and host before it is sent, so the fixed hosts that the game names reach the stand-ins on this machine.
+// Only loopback hosts are ever contacted: any other URL fails as an unreachable host would, and nothing is sent.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -12,6 +15,7 @@ namespace UnityEngine
 {
     public sealed class WWW : IDisposable
     {
+        public const string HOST_MAP_SETTING = "WWW_HOST_MAP";
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly Task request;
@@ -24,14 +28,34 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            request = Fetch(postData, headers);
+            request = Fetch(Redirect(url), postData, headers);
         }
 
-        async Task Fetch(byte[] postData, Dictionary<string, string> requestHeaders)
+        /// <summary>The URL with the first WWW_HOST_MAP entry whose FROM is its scheme and host (case aside) put in its place.</summary>
+        public static string Redirect(string iUrl)
+        {
+            string aMap = Environment.GetEnvironmentVariable(HOST_MAP_SETTING) ?? "";
+            foreach (string aEntry in aMap.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            {
+                int aEqual = aEntry.IndexOf('=');
+                string aFrom = (aEqual > 0) ? aEntry.Substring(0, aEqual).TrimEnd('/') : null;
+                if (aFrom != null && iUrl.StartsWith(aFrom, StringComparison.OrdinalIgnoreCase)
+                    && (iUrl.Length == aFrom.Length || "/?#".IndexOf(iUrl[aFrom.Length]) >= 0))
+                    return aEntry.Substring(aEqual + 1).TrimEnd('/') + iUrl.Substring(aFrom.Length);
+            }
+            return iUrl;
+        }
+
+        async Task Fetch(string iUrl, byte[] postData, Dictionary<string, string> requestHeaders)
         {
             try
             {
-                var message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+                if (!Uri.TryCreate(iUrl, UriKind.Absolute, out Uri aUri) || !aUri.IsLoopback)
+                {
+                    failure = "Couldn't resolve host (only this machine is reachable; see " + HOST_MAP_SETTING + "): " + iUrl;
+                    return;
+                }
+                var message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, aUri);
                 if (postData != null)
                 {
                     message.Content = new ByteArrayContent(postData);
@@ -64,7 +88,12 @@ namespace UnityEngine
         static string Last(IEnumerable<string> values) { string last = null; foreach (var v in values) last = v; return last; }
 
         public string url { get; }
-        public bool isDone { get { return request.IsCompleted; } }
+        /// <summary>
+        /// Frames run without real time passing, so a poll waits up to WAIT_MS for the answer
+        /// (only this machine is reached, which answers in milliseconds); runs then repeat.
+        /// </summary>
+        public bool isDone { get { if (!request.IsCompleted) request.Wait(WAIT_MS); return request.IsCompleted; } }
+        const int WAIT_MS = 5000;
         /// <summary>Null on success; the transport error or "<code> <reason>" for an HTTP error status.</summary>
         public string error { get { return isDone ? failure : null; } }
         public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
