@@ -98,7 +98,13 @@ public static class Program {
     /// pass.
     /// </summary>
     public static bool Tap(string iPath) {
-        bool aIsPressed = ST_Singleton<ST_UIManager>.GetInstance().Press(iPath);
+        bool aIsPressed = false;
+        try {
+            aIsPressed = ST_Singleton<ST_UIManager>.GetInstance().Press(iPath);
+        } catch (Exception aException) {
+            // Unity logs an exception in an input handler and goes on with the frame.
+            Debug.LogException(aException);
+        }
         if (!aIsPressed) {
             Console.WriteLine("tap " + iPath + ": nothing answered");
         }
@@ -162,7 +168,8 @@ public static class Program {
                 }
                 aText.AppendLine("menu " + aMenu.name);
                 foreach (SpriteText aLabel in aChild.GetComponentsInChildren<SpriteText>()) {
-                    if (!string.IsNullOrEmpty(aLabel.Text)) {
+                    Renderer aRenderer = aLabel.renderer;
+                    if (!string.IsNullOrEmpty(aLabel.Text) && (aRenderer == null || aRenderer.enabled)) {
                         aText.AppendLine("  text " + PathOf(aLabel.transform, aUIManager.transform) + ": " + aLabel.Text.Replace("\n", " / "));
                     }
                 }

@@ -363,6 +363,15 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
         if (Input.GetKeyDown(KeyCode.Escape)) {
             Escape();
         }
+        // A touch that begins on a button's collider presses it, as EZ GUI's input does.
+        for (int i = 0; i < Input.touchCount; ++i) {
+            Touch aTouch = Input.GetTouch(i);
+            RaycastHit aHit;
+            if (aTouch.phase == TouchPhase.Began
+             && Physics.Raycast(mCamera.ScreenPointToRay(aTouch.position), out aHit, CAMERA_DISTANCE * 2.0f, ~0)) {
+                Press(aHit.collider.gameObject);
+            }
+        }
     }
 
     private void UpdateCamera() {
