@@ -205,6 +205,9 @@ public class Menu_Ready : Menu_Shared
 
 	protected override void OnTerminateSubMenu(STEZ_Menu iSubMenu)
 	{
+		// The choices made in the closed menu (items to use, UFO settings and colours) are kept
+		// over a restart: neither menu saves them itself.
+		ST_Singleton<ST_GameData>.GetInstance().Save();
 		// Items chosen in the closed menu show here.
 		if (IsBoot())
 		{

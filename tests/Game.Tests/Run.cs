@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -20,10 +21,26 @@ public sealed class Run {
 
     public void Start() {
         Engine.Reset();
-        // Player keeps its instance in a static field that only a new process clears.
+        // What only a new process clears: Player's instance and the handlers that the last run's
+        // objects left on static events.
         typeof(Player).GetField("sMyself", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        foreach (Type aType in typeof(Player).Assembly.GetTypes().Concat(typeof(Everyplay).Assembly.GetTypes())) {
+            foreach (FieldInfo aField in aType.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly)) {
+                if (!aType.ContainsGenericParameters && !aField.IsInitOnly && typeof(Delegate).IsAssignableFrom(aField.FieldType)) {
+                    aField.SetValue(null, null);
+                }
+            }
+        }
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Folder);
         Program.Boot();
+    }
+
+    /// <summary>
+    /// Starts and lets the title come up.
+    /// </summary>
+    public void StartTitle() {
+        Start();
+        Program.Wait(4.0f);
     }
 
     public void Frames(int iCount) {
