@@ -135,7 +135,7 @@ public class Products : ST_XMLSingleton<Products>, ST_ISaveLoad {
         mIsOpenableDialog = false;
         mIsOpenDialog = true;
 
-        ST_GameData.GetInstance().Load(KEY);
+        ST_GameData.GetInstance().Register(KEY, this);
 
         //---
 
