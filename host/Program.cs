@@ -173,6 +173,11 @@ public static class Program {
                         aText.AppendLine("  text " + PathOf(aLabel.transform, aUIManager.transform) + ": " + aLabel.Text.Replace("\n", " / "));
                     }
                 }
+                foreach (TextMesh aMesh in aChild.GetComponentsInChildren<TextMesh>()) {
+                    if (!string.IsNullOrEmpty(aMesh.text)) {
+                        aText.AppendLine("  text " + PathOf(aMesh.transform, aUIManager.transform) + ": " + aMesh.text.Replace("\n", " / "));
+                    }
+                }
                 foreach (STEZ_ButtonAction aButton in aChild.GetComponentsInChildren<STEZ_ButtonAction>()) {
                     aText.AppendLine("  button " + PathOf(aButton.transform, aUIManager.transform));
                 }

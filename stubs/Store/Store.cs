@@ -1,15 +1,22 @@
 // Stand-in for the phone's billing service (Google Play In-app Billing, reached through the Java side) that
 // ST_PurchaseManager talks to. Nothing can be charged here: every purchase is answered unpaid (the player did not
-// pay, as when the payment sheet is closed), and a restore finds nothing but what was paid. Only a test's own call
-// can pay or refund: Store.Pay(productID) before the purchase, Store.Refund(productID) after it.
+// pay, as when the payment sheet is closed), a second after it was asked, while the sheet is up; a restore finds
+// nothing but what was paid. Only a test's own call can pay or refund: Store.Pay(productID) before the purchase,
+// Store.Refund(productID) after it.
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The billing service. Answers are queued in order and taken by ST_PurchaseManager on a later
-/// frame, as the real service calls back after its own screen.
+/// The billing service. Answers are queued in order and taken by ST_PurchaseManager once due: a
+/// purchase or restore after the store's own screen has been up for SCREEN_SECONDS (the real
+/// service calls back only when the player closes its payment sheet), a refund at once.
 /// </summary>
 public static class Store {
+    /// <summary>
+    /// How long the store's screen stays up before a purchase or restore is answered, in game seconds.
+    /// </summary>
+    public const float SCREEN_SECONDS = 1.0f;
+
     public enum Result {
         /// <summary>The purchase was paid.</summary>
         PAID,
@@ -31,6 +38,10 @@ public static class Store {
         /// Empty for RESTORE_FINISHED.
         /// </summary>
         public string ProductID;
+        /// <summary>
+        /// The frame clock (Time.realtimeSinceStartup) from which the answer may be taken.
+        /// </summary>
+        internal float Due;
     }
 
     private static readonly Queue<Answer> sAnswers = new Queue<Answer>();
@@ -57,18 +68,18 @@ public static class Store {
     /// </summary>
     public static void Purchase(string iProductID, bool iIsConsumable) {
         if (!iIsConsumable && sOwned.Contains(iProductID)) {
-            AddAnswer(Result.FAILED, iProductID);
+            AddAnswer(Result.FAILED, iProductID, SCREEN_SECONDS);
             return;
         }
         if (!sPayments.Remove(iProductID)) {
-            AddAnswer(Result.UNPAID, iProductID);
+            AddAnswer(Result.UNPAID, iProductID, SCREEN_SECONDS);
             return;
         }
         sPaid.Add(iProductID);
         if (!iIsConsumable) {
             sOwned.Add(iProductID);
         }
-        AddAnswer(Result.PAID, iProductID);
+        AddAnswer(Result.PAID, iProductID, SCREEN_SECONDS);
     }
 
     /// <summary>
@@ -76,16 +87,18 @@ public static class Store {
     /// </summary>
     public static void Restore() {
         foreach (string aProductID in sOwned) {
-            AddAnswer(Result.RESTORED, aProductID);
+            AddAnswer(Result.RESTORED, aProductID, SCREEN_SECONDS);
         }
-        AddAnswer(Result.RESTORE_FINISHED, string.Empty);
+        AddAnswer(Result.RESTORE_FINISHED, string.Empty, SCREEN_SECONDS);
     }
 
     /// <summary>
-    /// Takes the oldest answer not yet taken.
+    /// Takes the oldest answer not yet taken, once it is due.
     /// </summary>
     public static bool TakeAnswer(out Answer oAnswer) {
-        if (sAnswers.Count == 0) {
+        float aNow = Time.realtimeSinceStartup;
+        // A clock that went back (the engine was started again) makes every waiting answer due.
+        if (sAnswers.Count == 0 || (sAnswers.Peek().Due > aNow && sAnswers.Peek().Due - aNow <= SCREEN_SECONDS)) {
             oAnswer = new Answer();
             return false;
         }
@@ -109,7 +122,7 @@ public static class Store {
             return false;
         }
         sOwned.Remove(iProductID);
-        AddAnswer(Result.REFUNDED, iProductID);
+        AddAnswer(Result.REFUNDED, iProductID, 0.0f);
         return true;
     }
 
@@ -123,10 +136,11 @@ public static class Store {
         sOwned.Clear();
     }
 
-    private static void AddAnswer(Result iResult, string iProductID) {
+    private static void AddAnswer(Result iResult, string iProductID, float iSeconds) {
         Answer aAnswer = new Answer();
         aAnswer.Result = iResult;
         aAnswer.ProductID = iProductID;
+        aAnswer.Due = Time.realtimeSinceStartup + iSeconds;
         sAnswers.Enqueue(aAnswer);
         Debug.Log("Store: " + iResult + " " + iProductID);
     }
