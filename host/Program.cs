@@ -163,6 +163,11 @@ public static class Program {
         if (aUIManager != null) {
             foreach (Transform aChild in aUIManager.transform) {
                 STEZ_Menu aMenu = aChild.GetComponent<STEZ_Menu>();
+                if (aMenu == null && aChild.gameObject.activeInHierarchy && aChild.GetComponent<Camera>() == null) {
+                    // Other UI on the screen (guides, productions, the debug button), where it is.
+                    Vector3 aUIPoint = aUIManager.GetCamera().WorldToScreenPoint(aChild.position);
+                    aText.AppendLine(string.Format(CultureInfo.InvariantCulture, "ui {0} at {1:0} {2:0}", aChild.name, aUIPoint.x, aUIPoint.y));
+                }
                 if (aMenu == null || !aMenu.IsBoot() || !aChild.gameObject.activeInHierarchy) {
                     continue;
                 }
@@ -179,7 +184,9 @@ public static class Program {
                     }
                 }
                 foreach (STEZ_ButtonAction aButton in aChild.GetComponentsInChildren<STEZ_ButtonAction>()) {
-                    aText.AppendLine("  button " + PathOf(aButton.transform, aUIManager.transform));
+                    // A button switched off (its STEZ_Button's collider disabled) takes no press.
+                    Collider aCollider = aButton.GetComponent<STEZ_Button>() != null ? aButton.GetComponent<Collider>() : null;
+                    aText.AppendLine("  button " + PathOf(aButton.transform, aUIManager.transform) + ((aCollider != null && !aCollider.enabled) ? " (off)" : ""));
                 }
             }
         }

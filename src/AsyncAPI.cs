@@ -32,8 +32,13 @@ public abstract class AsyncAPI<T_MANAGER> where T_MANAGER : APIManager<T_MANAGER
         return mIsError;
     }
 
+    /// <summary>
+    /// Cancelled without failing. The processes stop on a failure with SetError(true) and Cancel(),
+    /// and such an API counts as failed, not cancelled, so that a caller telling the two apart
+    /// (Dialog_Facebook: a cancel closes quietly, a failure is reported) sees the failure.
+    /// </summary>
     public bool IsCancel() {
-        return mIsCancel;
+        return mIsCancel && !mIsError;
     }
 
     /// <summary>

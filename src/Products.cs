@@ -294,7 +294,8 @@ public class Products : ST_XMLSingleton<Products>, ST_ISaveLoad {
                 return;
             }
 
-            if(purchase.State == PURCHASE_STATE_SUCCEEDED) {
+            // A restored purchase (an owned non-consumable) is given again, as a paid one is.
+            if(purchase.State == PURCHASE_STATE_SUCCEEDED || purchase.State == PURCHASE_STATE_RESTORED) {
                 PurchaseComplete(purchase.ProductID);
             } else if (purchase.State == PURCHASE_STATE_REFUNDED) {
                 if(product.Type == ProductType.REMOVE_ADS) {

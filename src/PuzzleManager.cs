@@ -1075,6 +1075,9 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
                 if (aBombCount > 0 && aMeteor.Type == MeteorType.NORMAL)
                 {
                     MeteorColor aColor = aMeteor.Color;
+                    // The replaced meteor leaves the manager's list too (a null calculator removes it
+                    // silently); left there, it would be listed twice once the pool hands it out again.
+                    mMeteorManager.VanishMeteor(null, aMeteor);
                     mMeteorPool.ReturnMeteor(aMeteor);
                     aMeteor = mMeteorManager.CreateMeteor(MeteorType.BOMB, aColor, false);
                     aBombCount -= 1;

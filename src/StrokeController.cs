@@ -263,8 +263,9 @@ public class StrokeController : MonoBehaviour
      */
     public bool StartStroke()
     {
-        // Only one stroke at a time. A second finger is ignored until the first one ends.
-        if (mFingerID >= 0)
+        // Only one stroke at a time. A second finger is ignored until the first one ends. None
+        // starts while strokes are switched off (SetEnabled; the puzzle tutorial does).
+        if (mFingerID >= 0 || !mIsEnabled)
         {
             return false;
         }

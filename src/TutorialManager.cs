@@ -560,6 +560,8 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		}
 
 		// エネルギーを操作できなくする.
+		// The energy UI is made in the stage menu's Start, which runs the frame after its boot.
+		yield return null;
 		aStageMenu.SetEnergy(false);
 
 		// ステージ解放待ち.
@@ -819,7 +821,10 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		// 素の足し算説明1.
 		//------------------------------------
 		// スワイプ箇所のガイドを表示.
-		Vector3 aGuidePosition = new Vector3(0f, 96f, -429f);
+		// These places are in UI units from the UI root, which ST_UIManager keeps away from the
+		// world's origin.
+		Vector3 aUIRoot = ST_Singleton<ST_UIManager>.GetInstance().transform.position;
+		Vector3 aGuidePosition = aUIRoot + new Vector3(0f, 96f, -429f);
 		CreateSwipeRightGuide(aGuidePosition, "01");
 
 		// メッセージを表示.
@@ -850,7 +855,7 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		// 説明終了.
 		//------------------------------------
 		// スワイプ箇所のガイドを表示.
-		aGuidePosition = new Vector3(0f, 56f, -429f);
+		aGuidePosition = aUIRoot + new Vector3(0f, 56f, -429f);
 		CreateSwipeRightGuide(aGuidePosition, "01");
 
 		// メッセージを表示.
@@ -858,7 +863,7 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		RemoveGuide();
 
 		// スワイプ箇所のガイドを表示.
-		aGuidePosition = new Vector3(0f, 96f, -429f);
+		aGuidePosition = aUIRoot + new Vector3(0f, 96f, -429f);
 		CreateSwipeRightGuide(aGuidePosition, "02");
 
 		// メッセージを表示.
@@ -868,7 +873,7 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		RemoveGuide();
 
 		// スワイプ箇所のガイドを表示.
-		aGuidePosition = new Vector3(0f, 96f, -429f);
+		aGuidePosition = aUIRoot + new Vector3(0f, 96f, -429f);
 		CreateSwipeRightGuide(aGuidePosition, "02");
 
 		// メッセージを表示.
@@ -1068,6 +1073,8 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		aStageMenu.SetScroll(false);
 		aStageMenu.SetStage(false);
 		aStageMenu.SetLevel(false);
+		// The energy UI is made in the stage menu's Start, which runs the frame after its boot.
+		yield return null;
 		aStageMenu.SetEnergy(false);
 
 		// 演出待つ.

@@ -21,6 +21,8 @@ public sealed class Run {
 
     public void Start() {
         Engine.Reset();
+        // The Facebook session ends with the process.
+        FB.Reset();
         // What only a new process clears: Player's instance and the handlers that the last run's
         // objects left on static events.
         typeof(Player).GetField("sMyself", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -50,9 +52,14 @@ public sealed class Run {
     }
 
     /// <summary>
-    /// Writes one section of the save file before the run starts, as an earlier run would have.
+    /// Writes sections of the save file before the run starts, as an earlier run would have: a
+    /// section's name, then its JSON, for each.
     /// </summary>
-    public void Saved(string iSection, string iJSON) {
-        File.WriteAllText(Path.Combine(Folder, "GameData.json"), "{\"" + iSection + "\":" + iJSON + "}");
+    public void Saved(params string[] iSectionsAndJSON) {
+        string[] aSections = new string[iSectionsAndJSON.Length / 2];
+        for (int i = 0; i < aSections.Length; ++i) {
+            aSections[i] = "\"" + iSectionsAndJSON[2 * i] + "\":" + iSectionsAndJSON[2 * i + 1];
+        }
+        File.WriteAllText(Path.Combine(Folder, "GameData.json"), "{" + string.Join(",", aSections) + "}");
     }
 }
