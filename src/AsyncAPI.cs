@@ -42,8 +42,9 @@ public abstract class AsyncAPI<T_MANAGER> where T_MANAGER : APIManager<T_MANAGER
     }
 
     /// <summary>
-    /// A queued API is skipped and a running one stops at its next step. Either way it still
-    /// becomes done and its callback is called, so callers check IsCancel there.
+    /// A queued API is skipped; a running one is only marked, and its process goes on as it
+    /// decides (SocialAPIs.Update still saves after a failed friend sync). Either way it becomes
+    /// done and its callback is called, so callers check IsCancel there.
     /// </summary>
     public void Cancel() {
         mIsCancel = true;
@@ -96,14 +97,14 @@ public abstract class AsyncAPI<T_MANAGER> where T_MANAGER : APIManager<T_MANAGER
 
     /// <summary>
     /// Called by the manager as one coroutine per API. The process is stepped here rather than
-    /// yielded whole, so a cancel stops it and an exception ends it as an error instead of
-    /// leaving the API undone and the manager's queue stuck.
+    /// yielded whole, so an exception ends it as an error instead of leaving the API undone and
+    /// the manager's queue stuck.
     /// </summary>
     internal IEnumerator Run(T_MANAGER iManager) {
         mManager = iManager;
         if (!mIsCancel) {
             IEnumerator aProcess = Process();
-            while (!mIsCancel) {
+            while (true) {
                 bool aIsNext = false;
                 try {
                     aIsNext = aProcess.MoveNext();

@@ -74,8 +74,8 @@ public class UI_Request : STEZ_ButtonGroup {
 		}
 
 		//----------------------------------------------------------------------.
-		Background_Normal.SetActive(!mIsSelected);
-		Background_Selected.SetActive(mIsSelected);
+		Background_Normal.SetActive(!aParameter.IsSelected);
+		Background_Selected.SetActive(aParameter.IsSelected);
 		FaceIcon.SetUser(aParameter.User.GetID());
 		Name.text = aParameter.User.GetName();
 		Check.SetActive(aParameter.IsSelected);

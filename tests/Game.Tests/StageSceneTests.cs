@@ -1,228 +1,394 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class StageSceneTests {
+    private const string REVIEWED = "{\"LanguageQuestion\":\"True\",\"ReviewQuestion\":\"True\"}";
+    private const string STAGE_2 = "{\"Stage_002.Unlocked\":\"True\",\"Stage_002_Level_001.Unlocked\":\"True\"}";
+    // Levels 1-1 and 1-2 cleared with three stars each.
+    private const string SIX_STARS = "{\"Stage_001_Level_001.Clear\":\"True\",\"Stage_001_Level_001.Score\":\"2000\","
+        + "\"Stage_001_Level_002.Unlocked\":\"True\",\"Stage_001_Level_002.Clear\":\"True\",\"Stage_001_Level_002.Score\":\"4000\"}";
+
+    private static string Bonus(int iDaysAgo, int iIndex) {
+        return "{\"LastDate\":\"" + DateTime.Now.Date.AddDays(-iDaysAgo) + "\",\"Count\":\"0\",\"Index\":\"" + iIndex + "\"}";
+    }
+
+    /// <summary>
+    /// Enters the stage scene from the title with the given save sections (name, JSON, ...) over a
+    /// player who has answered the language and tutorial questions, seen the first-visit message
+    /// and had today's bonus.
+    /// </summary>
     private static Run Enter(params string[] iSections) {
         Run aRun = new Run();
-        string[] aDone = { "GAME", "{\"LanguageQuestion\":\"True\"}", "TTR", "{\"Enabled\":\"False\",\"Flag_013\":\"True\"}",
-            "DB", "{\"LastDate\":\"" + DateTime.Now.Date + "\",\"Count\":\"0\",\"Index\":\"0\"}" };
-        aRun.Saved(iSections.Concat(aDone.Where((iPart, i) => i % 2 == 0 && Array.IndexOf(iSections, iPart) < 0).SelectMany(iName => new[] { iName, aDone[Array.IndexOf(aDone, iName) + 1] })).ToArray());
-        aRun.StartTitle();
-        Program.Tap("Menu_Title/Start");
-        Program.Wait(5.0f);
+        string[] aDone = { "GAME", "{\"LanguageQuestion\":\"True\"}", "TTR", "{\"Enabled\":\"False\",\"Flag_013\":\"True\"}", "DB", Bonus(0, 0) };
+        List<string> aSaved = new List<string>(iSections);
+        for (int i = 0; i < aDone.Length; i += 2) {
+            if (!aSaved.Contains(aDone[i])) {
+                aSaved.AddRange(new[] { aDone[i], aDone[i + 1] });
+            }
+        }
+        aRun.Saved(aSaved.ToArray());
+        Restart(aRun);
         return aRun;
     }
 
-    static void Log(string s) { File.AppendAllText("/tmp/explore/log.txt", s + "\n"); }
-
-    [Fact]
-    public void Scratch1() {
-        Run aRun = Enter();
-        Log("==== enter\n" + Program.Look());
-        Log("cam " + Camera.main.transform.position + " " + Camera.main.transform.rotation.eulerAngles);
-        Program.Tap("Menu_Stage/StageList/Contents/UI_Stage[1]");
-        Program.Wait(1);
-        Log("after tap stage2 page=" + ST_Singleton<ST_UIManager>.GetInstance().GetMenu<Menu_Stage>("Menu_Stage").StageList.GetCurrentPage());
-        Program.Drag(400, 400, 100, 400, 0.3f);
-        Program.Wait(1);
-        Log("after drag page=" + ST_Singleton<ST_UIManager>.GetInstance().GetMenu<Menu_Stage>("Menu_Stage").StageList.GetCurrentPage());
-        Log("cam " + Camera.main.transform.position + " " + Camera.main.transform.rotation.eulerAngles);
-        Program.Tap("Menu_Stage/Levels/Level1");
-        Program.Wait(1);
-        Log("==== tap level1 on stage2\n" + Program.Look());
-        Program.Drag(100, 400, 400, 400, 0.3f);
-        Program.Wait(1);
-        Program.Tap("Menu_Stage/Levels/Level2");
-        Program.Wait(1);
-        Log("==== tap level2 on stage1\n" + Program.Look());
-        Program.Tap("Menu_Stage/Levels/Level1");
-        Program.Wait(1);
-        Program.Tap("Menu_Ready/Center/Item");
-        Program.Wait(1);
-        Log("==== item\n" + Program.Look());
-        Program.Back();
-        Program.Wait(1);
-        Program.Tap("Menu_Ready/Center/UFO");
-        Program.Wait(1);
-        Log("==== ufo settings\n" + Program.Look());
-        Program.Back();
-        Program.Wait(1);
-        Program.Back();
-        Program.Wait(1);
-        Program.Tap("Menu_Universe/Top/UFO");
-        Program.Wait(1);
-        Log("==== ufo\n" + Program.Look());
+    private static void Restart(Run iRun) {
+        iRun.StartTitle();
+        Assert.True(Program.Tap("Menu_Title/Start"));
+        Program.Wait(1.5f);
     }
 
-    static string Yesterday => DateTime.Now.Date.AddDays(-1).ToString();
-    [Fact]
-    public void Scratch2() {
-        Run aRun = Enter("ENG", "{\"Value\":\"3\",\"IsHealing\":\"True\",\"Time\":\"" + (DateTime.Now - TimeSpan.FromMinutes(5)) + "\"}",
-            "DB", "{\"LastDate\":\"" + Yesterday + "\",\"Count\":\"0\",\"Index\":\"0\"}");
-        Log("==== energy+db\n" + Program.Look());
-        Program.Tap("Menu_DailyBonus/Center/OK");
-        Program.Wait(3);
-        Log("==== after ok\n" + Program.Look());
-        Log(File.ReadAllText(Path.Combine(aRun.Folder, "GameData.json")));
-    }
-    [Fact]
-    public void Scratch3() {
-        Run aRun = Enter("STG", "{\"Stage_001_Level_003.Unlocked\":\"True\",\"Stage_001_Level_003.Clear\":\"True\",\"Stage_001_Level_003.Score\":\"5000\",\"Stage_002.UnlockRequest\":\"True\"}");
-        Log("==== reward\n" + Program.Look());
-        Program.Tap("Menu_ClearReward/Center/OK");
-        Program.Wait(1);
-        Log("==== after ok\n" + Program.Look());
-        Program.Wait(0.3f);
-        Log("==== unlock 0.3\n" + Program.Look());
-        Program.Wait(5);
-        Log("==== unlock 5\n" + Program.Look());
-        Log("page=" + ST_Singleton<ST_UIManager>.GetInstance().GetMenu<Menu_Stage>("Menu_Stage").StageList.GetCurrentPage());
-        Program.Tap("Dialog_Common/Yes");
-        Program.Wait(1);
-        Log(string.Join("|", Activity.Calls));
-        Log(File.ReadAllText(Path.Combine(aRun.Folder, "GameData.json")));
+    /// <summary>
+    /// Opens Ready for level 1 of the current stage, then the Ready button named, if any.
+    /// </summary>
+    private static void Ready(string iButton = null) {
+        Assert.True(Program.Tap("Menu_Stage/Levels/Level1"));
+        Program.Wait(1.0f);
+        if (iButton != null) {
+            Assert.True(Program.Tap("Menu_Ready/Center/" + iButton));
+            Program.Wait(1.0f);
+        }
     }
 
-    static Animation CamAnim() { return ST_Singleton<StageSelectController>.GetInstance().CameraTransform.GetComponent<Animation>(); }
-    [Fact]
-    public void Scratch4() {
-        Run aRun = Enter("STG", "{\"Stage_001_Level_001.Clear\":\"True\",\"Stage_001_Level_001.Score\":\"1500\",\"Stage_001_Level_002.UnlockRequest\":\"True\"}",
-           "PR", "{\"BuyUFO_000.Unlocked\":\"True\"}", "ITEM", "{\"Item_002.PossessCount\":\"2\"}");
-        Menu_Stage aMenu = ST_Singleton<ST_UIManager>.GetInstance().GetMenu<Menu_Stage>("Menu_Stage");
-        Log("unlocking=" + aMenu.IsUnlocking() + " objs=" + string.Join(",", Engine.GetObjects().Where(o => o.name.StartsWith("UI_Production") || o.name.StartsWith("UnlockLevel")).Select(o=>o.name)));
-        Program.Wait(1);
-        Log("unlocking=" + aMenu.IsUnlocking() + " objs=" + string.Join(",", Engine.GetObjects().Where(o => o.name.StartsWith("UI_Production") || o.name.StartsWith("UnlockLevel")).Select(o=>o.name)));
-        Program.Wait(3);
-        Log("unlocking=" + aMenu.IsUnlocking() + " L2=" + ST_Singleton<Stages>.GetInstance().GetStage(1).GetLevel(2).IsUnlocked());
-        Log("stars " + string.Join(",", aMenu.LevelUIs.Select(l => l.Stars.Count(x => x.activeSelf))));
-        Log("anim " + CamAnim()["Select_CameraAnimation"].time);
-        Program.Drag(400, 400, 100, 400, 0.3f);
-        Program.Wait(1);
-        Log("anim after swipe " + CamAnim()["Select_CameraAnimation"].time + " page " + aMenu.StageList.GetCurrentPage());
-        Log("cam " + Camera.main.transform.position + " " + Camera.main.transform.rotation.eulerAngles);
-        // pinch
+    private static string[] Menus() {
+        return Program.Look().Split('\n').Where(iLine => iLine.StartsWith("menu ")).Select(iLine => iLine.Substring(5).Trim()).ToArray();
+    }
+
+    private static bool Shown(string iPath) {
+        Transform aObject = ST_Singleton<ST_UIManager>.GetInstance().transform.Find(iPath);
+        return aObject != null && aObject.gameObject.activeInHierarchy;
+    }
+
+    private static string SaveFile(Run iRun) {
+        return File.ReadAllText(Path.Combine(iRun.Folder, "GameData.json"));
+    }
+
+    private static Menu_Stage StageMenu() {
+        return ST_Singleton<ST_UIManager>.GetInstance().GetMenu<Menu_Stage>("Menu_Stage");
+    }
+
+    /// <summary>
+    /// Two fingers at height iY close from 280 to 80 pixels apart.
+    /// </summary>
+    private static void Pinch(float iY) {
         for (int i = 0; i <= 20; ++i) {
+            TouchPhase aPhase = (i == 0) ? TouchPhase.Began : (i == 20) ? TouchPhase.Ended : TouchPhase.Moved;
             Input.Touches.Clear();
-            TouchPhase ph = i == 0 ? TouchPhase.Began : i == 20 ? TouchPhase.Ended : TouchPhase.Moved;
-            Input.Touches.Add(new Touch { fingerId = 0, position = new Vector2(100 + 5 * i, 120), phase = ph });
-            Input.Touches.Add(new Touch { fingerId = 1, position = new Vector2(380 - 5 * i, 120), phase = ph });
+            Input.Touches.Add(new Touch { fingerId = 0, position = new Vector2(100 + 5 * i, iY), phase = aPhase });
+            Input.Touches.Add(new Touch { fingerId = 1, position = new Vector2(380 - 5 * i, iY), phase = aPhase });
             Engine.Step();
         }
         Input.Touches.Clear();
-        Program.Wait(0.5f);
-        Log("cam after pinch " + Camera.main.transform.position + " " + Camera.main.transform.rotation.eulerAngles + " page " + aMenu.StageList.GetCurrentPage());
-        Program.Tap("Menu_Stage/Levels/Level2");
-        Program.Wait(1);
-        Program.Tap("Menu_Ready/Center/Item");
-        Program.Wait(1);
-        Program.Tap("Menu_ItemSelect/Center/Item2");
-        Program.Wait(0.2f);
-        Log("==== item\n" + Program.Look());
-        Log("check=" + Engine.GetObjects().Count(o => o.name == "Check" && o.activeInHierarchy));
-        Program.Back();
-        Program.Wait(1);
-        Log("==== ready after item\n" + Program.Look());
-        Program.Tap("Menu_Ready/Center/UFO");
-        Program.Wait(1);
-        Log("==== ufo settings\n" + Program.Look());
-        Program.Tap("Menu_UFOSettings/Center/UFO1/Settings/Active");
-        Program.Tap("Menu_UFOSettings/Center/FriendUFO");
-        Program.Tap("Menu_UFOSettings/Center/UFO1/Settings/Color");
-        Program.Wait(0.5f);
-        Program.Tap("Menu_UFOSettings/Center/ColorSelect/BLUE");
-        Program.Wait(0.5f);
-        Log("==== ufo settings after\n" + Program.Look());
-        Program.Back();
-        Program.Wait(1);
-        Log(File.ReadAllText(Path.Combine(aRun.Folder, "GameData.json")));
-        Program.Tap("Menu_Ready/Center/Play");
-        Program.Wait(0.1f);
-        Log("play requested=" + ST_Singleton<ST_SceneManager>.GetInstance().IsRequestScene(Scene.PUZZLE));
-        Program.Wait(5);
-        Log("==== play\n" + Program.Look());
+        Engine.Step();
     }
 
+    // ----- The jobs
+
     [Fact]
-    public void Scratch5() {
+    public void FirstEntryShowsTheMapTheMenusEnergyAndStars() {
         Run aRun = new Run();
-        aRun.Saved("GAME", "{\"LanguageQuestion\":\"True\"}", "TTR", "{\"Enabled\":\"False\",\"Flag_013\":\"True\"}",
-            "DB", "{\"LastDate\":\"" + DateTime.Now.Date + "\",\"Count\":\"0\",\"Index\":\"0\"}", "STG", "{\"Stage_001_Level_002.UnlockRequest\":\"True\"}");
+        aRun.Saved("STG", "{\"Stage_001_Level_001.Clear\":\"True\",\"Stage_001_Level_001.Score\":\"1500\"}");
         aRun.StartTitle();
+        Program.Tap("Menu_Language/OK");
+        Program.Wait(1.0f);
         Program.Tap("Menu_Title/Start");
-        for (int i = 0; i < 400; i++) {
-            Engine.Step();
-            Menu_Stage m = ST_Singleton<ST_UIManager>.GetInstance().GetMenu<Menu_Stage>("Menu_Stage");
-            if (i % 10 == 0) Log(i + " boot=" + (m != null && m.IsBoot()) + " unlocking=" + (m != null && m.IsUnlocking()) + " objs=" + string.Join(",", Engine.GetObjects().Where(o => o.name.StartsWith("UI_Production") || o.name.StartsWith("UnlockLevel")).Select(o=>o.name + (o.activeInHierarchy ? "" : "-"))) + " L2=" + ST_Singleton<Stages>.GetInstance().GetStage(1).GetLevel(2).IsUnlocked());
-        }
+        Program.Wait(0.5f);
+        Program.Tap("Dialog_Common/No");
+        Program.Wait(0.5f);
+        Program.Tap("Menu_Title/Start");
+        Program.Wait(2.0f);
+        Assert.Contains("Dialog_Common/Message: Meteors are closing in on the planets!", Program.Look());
+        Assert.True(Program.Tap("Dialog_Common/OK"));
+        Program.Wait(1.0f);
+        string aScreen = Program.Look();
+        Assert.Contains("scene Scene_Stage", aScreen);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+        Assert.Contains("UI_Energy/Energy/5: 5", aScreen);
+        Assert.Contains("UI_Energy/Center: MAX", aScreen);
+        Assert.Contains("Menu_Stage/StageList/Contents/UI_Stage/Number: 4", aScreen);
+        Assert.NotNull(ST_Singleton<StageSelectController>.GetInstance());
+        // 1500 points earn level 1 two of its three stars.
+        Assert.True(Shown("Menu_Stage/Levels/Level1/Star2"));
+        Assert.False(Shown("Menu_Stage/Levels/Level1/Star3") || Shown("Menu_Stage/Levels/Level2/Star1"));
     }
 
-    static string Menus() { return string.Join(" ", Program.Look().Split('\n').Where(l => l.StartsWith("menu ") || l.StartsWith("scene ")).Select(l => l.Trim())); }
     [Fact]
-    public void Scratch6() {
-        Run aRun = Enter("STG", "{\"Stage_001_Level_001.Clear\":\"True\",\"Stage_001_Level_001.Score\":\"2000\",\"Stage_001_Level_002.Unlocked\":\"True\",\"Stage_001_Level_002.Clear\":\"True\",\"Stage_001_Level_002.Score\":\"4000\"}",
-           "PR", "{\"BuyUFO_000.Unlocked\":\"True\",\"BuyUFO_001.Unlocked\":\"True\",\"UFO_001.ID\":\"2\"}", "ENG", "{\"Value\":\"0\",\"IsHealing\":\"True\",\"Time\":\"" + DateTime.Now + "\"}");
-        Log("A " + Menus());
-        Program.Tap("Menu_Universe/Top/UFO");
-        Program.Wait(1);
-        Log("==== ufo\n" + Program.Look());
-        Program.Tap("Menu_UFO/LevelList/Contents/UI_UFO[1]");
-        Program.Wait(1);
-        Log("==== ufo lv2\n" + Program.Look());
-        Log("tap set " + Program.Tap("Menu_UFO/Info/Set"));
-        Log("ufo0 level " + Player.GetMyself().GetUFO(0).Level.GetLevel());
-        Program.Tap("Menu_UFO/LevelList/Contents/UI_UFO[2]");
-        Program.Wait(1);
-        Log("==== ufo lv3\n" + Program.Look());
-        Log("tap set " + Program.Tap("Menu_UFO/Info/Set"));
-        Program.Tap("Menu_UFO/UFO2");
-        Program.Wait(1);
-        Log("==== ufo2\n" + Program.Look());
-        Program.Back();
-        Program.Wait(1);
-        Log("B " + Menus());
-        Program.Tap("Menu_Stage/Levels/Level1");
-        Program.Wait(1);
-        Program.Tap("Menu_Ready/Center/Play");
-        Program.Wait(1);
-        Log("C " + Menus());
-        Program.Back();
-        Program.Wait(1);
-        Log("D " + Menus());
-        Program.Tap("Menu_Ready/Center/Item");
-        Program.Wait(1);
-        Program.Tap("Menu_ItemSelect/Center/Item1");
-        Program.Wait(1);
-        Log("E " + Menus());
-        Program.Back();
-        Program.Wait(1);
-        Log("F " + Menus());
-        Program.Back();
-        Program.Wait(1);
-        Log("G " + Menus());
-        Program.Back();
-        Program.Wait(1);
-        Log("H " + Menus());
+    public void SwipeMovesTheCameraToTheNextStageAndPinchZoomsIt() {
+        Enter();
+        AnimationState aPath = ST_Singleton<StageSelectController>.GetInstance().CameraTransform.GetComponent<Animation>()["Select_CameraAnimation"];
+        // The camera's path holds a sixth of a second per stage.
+        Assert.Equal(1.0f / 6.0f, aPath.time, 3);
+        Program.Drag(400.0f, 400.0f, 100.0f, 400.0f, 0.3f);
+        Program.Wait(1.0f);
+        Assert.Equal(1, StageMenu().StageList.GetCurrentPage());
+        Assert.Equal(2.0f / 6.0f, aPath.time, 3);
+        Transform aCamera = Camera.main.transform;
+        Vector3 aFrom = aCamera.position;
+        // Below the stage list: 200 pixels closer tilt the camera and pull it back.
+        Pinch(120.0f);
+        Assert.InRange(aCamera.position.z - aFrom.z, 50.0f, 150.0f);
+        Assert.InRange(aCamera.eulerAngles.x, 3.0f, 9.0f);
     }
+
     [Fact]
-    public void Scratch7() {
-        Run aRun = Enter("PR", "{\"BuyUFO_000.Unlocked\":\"True\"}", "DB", "{\"LastDate\":\"" + Yesterday + "\",\"Count\":\"0\",\"Index\":\"4\"}");
-        Log("A " + Menus() + "\n" + Program.Look());
+    public void AnUnlockedStageThenLevelOpensReadyWithItsMissions() {
+        Enter("GAME", REVIEWED, "STG", STAGE_2);
+        Assert.True(Program.Tap("Menu_Stage/StageList/Contents/UI_Stage[1]"));
+        Program.Wait(1.0f);
+        Assert.Equal(1, StageMenu().StageList.GetCurrentPage());
+        Ready();
+        string aScreen = Program.Look();
+        Assert.Contains("Menu_Ready/Center/StageName: Red Desert", aScreen);
+        Assert.Contains("Menu_Ready/Center/Level: 1", aScreen);
+        Assert.Contains("Menu_Ready/Center/Missions/Mission1/Text: Survive for 1:30", aScreen);
+        Assert.Same(ST_Singleton<Stages>.GetInstance().GetStage(2), ST_Singleton<Stages>.GetInstance().GetCurrent());
+    }
+
+    [Fact]
+    public void ItemListsCountsAndTogglesAnOwnedOneForTheNextPlay() {
+        Run aRun = Enter("ITEM", "{\"Item_002.PossessCount\":\"2\"}");
+        Ready("Item");
+        string aScreen = Program.Look();
+        Assert.Contains("Menu_ItemSelect/Center/Item1/Label: Color Cut", aScreen);
+        Assert.Contains("Menu_ItemSelect/Center/Item2/Count/Value: 2", aScreen);
+        Assert.DoesNotContain("Menu_ItemSelect/Center/Item1/Count", aScreen);
+        Assert.True(Program.Tap("Menu_ItemSelect/Center/Item2"));
+        Assert.True(Shown("Menu_ItemSelect/Center/Item2/Check"));
         Program.Back();
-        Program.Wait(3);
-        Log("B " + Menus());
-        Log(File.ReadAllText(Path.Combine(aRun.Folder, "GameData.json")));
+        Program.Wait(1.0f);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage", "Menu_Ready" }, Menus());
+        Assert.True(Shown("Menu_Ready/Center/Items/Item2/Check"));
+        Assert.Contains("\"Item_002.Use\":\"True\"", SaveFile(aRun));
+    }
+
+    [Fact]
+    public void UFOSettingsSwitchPickColourAndFriendAndKeepThemAfterARestart() {
+        const string UFO1 = "Menu_UFOSettings/Center/UFO1/Settings/";
+        Run aRun = Enter("PR", "{\"BuyUFO_000.Unlocked\":\"True\"}");
+        Ready("UFO");
+        Assert.True(Shown(UFO1 + "Active/On") && Shown(UFO1 + "Color/RED") && Shown("Menu_UFOSettings/Center/FriendUFO/On"));
+        Assert.True(Program.Tap(UFO1 + "Active"));
+        Assert.True(Program.Tap(UFO1 + "Color"));
+        Program.Wait(0.5f);
+        Assert.True(Program.Tap("Menu_UFOSettings/Center/ColorSelect/BLUE"));
+        Program.Wait(0.5f);
+        Assert.True(Program.Tap("Menu_UFOSettings/Center/FriendUFO"));
+        Program.Back();
+        Program.Wait(1.0f);
+
+        Restart(aRun);
+        Ready("UFO");
+        Assert.True(Shown(UFO1 + "Active/Off") && Shown(UFO1 + "Color/BLUE") && Shown("Menu_UFOSettings/Center/FriendUFO/Off"));
+        Assert.False(Shown(UFO1 + "Color/RED"));
+    }
+
+    [Fact]
+    public void UFOMenuPicksAUFOAndSetsItsLevelWithinTheStars() {
+        Enter("STG", SIX_STARS, "PR", "{\"BuyUFO_000.Unlocked\":\"True\",\"BuyUFO_001.Unlocked\":\"True\"}");
+        Assert.True(Program.Tap("Menu_Universe/Top/UFO"));
+        Program.Wait(1.0f);
+        Assert.Contains("Menu_UFO/Top/Stars/Current: 6", Program.Look());
+        Assert.Contains("Menu_UFO/Top/Stars/Total: 6", Program.Look());
+        Assert.True(Program.Tap("Menu_UFO/LevelList/Contents/UI_UFO[1]"));
+        Program.Wait(1.0f);
+        Assert.Contains("Menu_UFO/Info/Need/Value: 3", Program.Look());
+        Assert.True(Program.Tap("Menu_UFO/Info/Set"));
+        Assert.Contains("Menu_UFO/Info/Speed/Now: 9", Program.Look());
+        // The other UFO has the stars that level 2 of the first leaves.
+        Assert.True(Program.Tap("Menu_UFO/UFO2"));
+        Program.Wait(0.5f);
+        Assert.Contains("Menu_UFO/Top/Stars/Current: 3", Program.Look());
+        Assert.Contains("Menu_UFO/Info/Speed/Now: 10", Program.Look());
+    }
+
+    [Fact]
+    public void NewDayShowsTheDaysBonusAndPaysIt() {
+        Run aRun = Enter("DB", Bonus(1, 4));
+        Assert.Equal(new[] { "Menu_DailyBonus" }, Menus());
+        Assert.Contains("Menu_DailyBonus/Center/Message: Day 5 bonus: 1 Meteor Sweeper and 3 energy!", Program.Look());
+        Assert.True(Program.Tap("Menu_DailyBonus/Center/OK"));
+        Program.Wait(3.0f);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+        Assert.Contains("UI_Energy/Energy/8: 8", Program.Look());
+        string aSave = SaveFile(aRun);
+        Assert.Contains("\"Item_004.PossessCount\":\"1\"", aSave);
+        Assert.Contains("\"Value\":\"8\"", aSave);
+    }
+
+    [Fact]
+    public void FirstClearPaysItsRewardThroughClearReward() {
+        Run aRun = Enter("STG", "{\"Stage_001_Level_003.Unlocked\":\"True\",\"Stage_001_Level_003.Clear\":\"True\",\"Stage_001_Level_003.Score\":\"5000\"}");
+        string aScreen = Program.Look();
+        Assert.Contains("Menu_ClearReward/Center/Name: Color Cut", aScreen);
+        Assert.Contains("Menu_ClearReward/Center/Count: 3", aScreen);
+        Assert.True(Program.Tap("Menu_ClearReward/Center/OK"));
+        Program.Wait(1.0f);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+        string aSave = SaveFile(aRun);
+        Assert.Contains("\"Stage_001_Level_003.Reward\":\"True\"", aSave);
+        Assert.Contains("\"Item_001.PossessCount\":\"3\"", aSave);
+        // Paid once: the next visit shows no reward.
+        Restart(aRun);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+    }
+
+    [Fact]
+    public void NewlyUnlockedLevelThenStagePlayTheirProductionsAndAreSaved() {
+        Run aRun = Enter("GAME", REVIEWED, "STG", "{\"Stage_001_Level_002.UnlockRequest\":\"True\",\"Stage_002.UnlockRequest\":\"True\"}");
+        Func<string, bool> aPlaying = iName => Engine.GetObjects().Any(iObject => iObject.name == iName && iObject.activeInHierarchy);
+        Assert.True(StageMenu().IsUnlocking());
+        Assert.True(aPlaying("UI_Production_LevelUnlock") && aPlaying("UI_Production_LevelUnLockPlanet") && aPlaying("UnlockLevel(Clone)"));
+        // Nothing answers while it plays.
         Program.Tap("Menu_Stage/Levels/Level1");
-        Program.Wait(1);
-        Program.Tap("Menu_Ready/Center/UFO");
-        Program.Wait(1);
-        Program.Tap("Menu_UFOSettings/Center/UFO2/Unlock");
-        Program.Wait(1);
-        Log("C " + Menus());
+        Program.Wait(2.0f);
+        Assert.DoesNotContain("Menu_Ready", Menus());
+        Assert.True(aPlaying("UI_Production_StageClear"));
+        Program.Wait(3.0f);
+        Assert.False(StageMenu().IsUnlocking());
+        Assert.Equal(1, StageMenu().StageList.GetCurrentPage());
+        string aSave = SaveFile(aRun);
+        Assert.Contains("\"Stage_001_Level_002.UnlockRequest\":\"False\",\"Stage_001_Level_002.Unlocked\":\"True\"", aSave);
+        Assert.Contains("\"Stage_002.UnlockRequest\":\"False\",\"Stage_002.Unlocked\":\"True\",\"Stage_002_Level_001.UnlockRequest\":\"False\",\"Stage_002_Level_001.Unlocked\":\"True\"", aSave);
+    }
+
+    [Fact]
+    public void AfterStageTwoTheReviewIsAskedOnceAndYesOpensIt() {
+        Run aRun = Enter("STG", STAGE_2);
+        Assert.Contains("Dialog_Common/Message: Enjoying the game? Would you rate it in the store?", Program.Look());
+        Assert.True(Program.Tap("Dialog_Common/Yes"));
+        Program.Wait(1.0f);
+        Assert.Contains("OpenReview()", Activity.Calls);
+        Assert.Contains("\"ReviewQuestion\":\"True\"", SaveFile(aRun));
+        Restart(aRun);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+    }
+
+    [Fact]
+    public void EnergyCounterShowsTheTimeToTheNextPoint() {
+        // 25 minutes of healing: one point came 5 minutes ago, the next is 15 minutes away.
+        Enter("ENG", "{\"Value\":\"3\",\"IsHealing\":\"True\",\"Time\":\"" + (DateTime.Now - TimeSpan.FromMinutes(25)) + "\"}");
+        string aScreen = Program.Look();
+        Assert.Contains("UI_Energy/Energy/4: 4", aScreen);
+        Assert.Contains("UI_Energy/Minutes: 14", aScreen);
+        Assert.Contains("UI_Energy/Center: :", aScreen);
+        Assert.Contains("UI_Energy/Seconds: 5", aScreen);
+    }
+
+    [Fact]
+    public void PlayOnReadyLeavesForThePuzzle() {
+        Enter();
+        Ready("Play");
+        Program.Wait(3.0f);
+        Assert.Contains("scene Scene_Puzzle", Program.Look());
+        Assert.Contains("Menu_Puzzle", Menus());
+    }
+
+    [Fact]
+    public void BackClosesReadyThenTheUFOMenuThenReturnsToTheTitle() {
+        Enter();
+        Ready("Back");
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+        Program.Tap("Menu_Universe/Top/UFO");
+        Program.Wait(1.0f);
         Program.Back();
-        Program.Wait(1);
-        Log("D " + Menus());
+        Program.Wait(1.0f);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+        Program.Back();
+        Program.Wait(3.0f);
+        Assert.Contains("scene Scene_Title", Program.Look());
+        Assert.Equal(new[] { "Menu_Title" }, Menus());
+    }
+
+    // ----- The rules the jobs rest on
+
+    [Fact]
+    public void LockedStagesAndLevelsDoNothing() {
+        Enter();
+        Program.Tap("Menu_Stage/StageList/Contents/UI_Stage[1]");
+        Program.Wait(1.0f);
+        Assert.Equal(0, StageMenu().StageList.GetCurrentPage());
+        Program.Tap("Menu_Stage/Levels/Level2");
+        Program.Drag(400.0f, 400.0f, 100.0f, 400.0f, 0.3f);
+        Program.Wait(1.0f);
+        Program.Tap("Menu_Stage/Levels/Level1");
+        Program.Wait(1.0f);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+        Assert.Equal(1, ST_Singleton<Stages>.GetInstance().GetCurrent().ID);
+    }
+
+    [Fact]
+    public void TwoFingersOnTheStageListDoNotZoom() {
+        Enter();
+        Vector3 aFrom = Camera.main.transform.position;
+        Pinch(400.0f);
+        Assert.Equal(aFrom, Camera.main.transform.position);
+    }
+
+    [Fact]
+    public void AnItemWithNoneOwnedOffersItsPurchaseInstead() {
+        Enter();
+        Ready("Item");
+        Assert.True(Program.Tap("Menu_ItemSelect/Center/Item1"));
+        Program.Wait(1.0f);
+        Assert.Contains("Menu_PurchaseItem", Menus());
+        Assert.False(Shown("Menu_ItemSelect/Center/Item1/Check"));
+        Assert.False(ST_Singleton<Items>.GetInstance().GetItem(ItemID.SUBTRUCT_COLOR).IsUse());
+    }
+
+    [Fact]
+    public void ALockedUFOLeadsToTheUFOMenuAndBackToReady() {
+        Enter();
+        Ready("UFO");
+        Assert.False(Shown("Menu_UFOSettings/Center/UFO1/Settings"));
+        Assert.True(Program.Tap("Menu_UFOSettings/Center/UFO1/Unlock"));
+        Program.Wait(1.0f);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_UFO" }, Menus());
+        Assert.Contains("Menu_UFO/Locked/PurchaseMessage: Invite 5 friends or buy it to get this UFO.", Program.Look());
+        Program.Back();
+        Program.Wait(1.0f);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage", "Menu_Ready" }, Menus());
+    }
+
+    [Fact]
+    public void AUFOLevelBeyondTheStarsCannotBeSet() {
+        Enter("STG", SIX_STARS, "PR", "{\"BuyUFO_000.Unlocked\":\"True\"}");
+        Program.Tap("Menu_Universe/Top/UFO");
+        Program.Wait(1.0f);
+        Assert.True(Program.Tap("Menu_UFO/LevelList/Contents/UI_UFO[2]"));
+        Program.Wait(1.0f);
+        Assert.Contains("Menu_UFO/Info/Need/Message: Not enough stars.", Program.Look());
+        Assert.False(Program.Tap("Menu_UFO/Info/Set"));
+        Assert.Equal(1, Player.GetMyself().GetUFO(0).Level.GetLevel());
+    }
+
+    [Fact]
+    public void DailyBonusIsPaidOnBackTooAndOnlyOnceADay() {
+        Run aRun = Enter("DB", Bonus(1, 0));
+        Program.Back();
+        Program.Wait(3.0f);
+        Assert.Contains("UI_Energy/Energy/6: 6", Program.Look());
+        Restart(aRun);
+        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
+        Assert.Contains("UI_Energy/Energy/6: 6", Program.Look());
+    }
+
+    [Fact]
+    public void NoToTheReviewOpensNothingAndIsNotAskedAgain() {
+        Run aRun = Enter("STG", STAGE_2);
+        Assert.True(Program.Tap("Dialog_Common/No"));
+        Program.Wait(1.0f);
+        Assert.DoesNotContain("OpenReview()", Activity.Calls);
+        Assert.Contains("\"ReviewQuestion\":\"True\"", SaveFile(aRun));
+    }
+
+    [Fact]
+    public void PlayWithoutEnergyOffersEnergyInstead() {
+        Enter("ENG", "{\"Value\":\"0\",\"IsHealing\":\"True\",\"Time\":\"" + DateTime.Now + "\"}");
+        Ready("Play");
+        Assert.Contains("scene Scene_Stage", Program.Look());
+        Assert.Contains("Menu_PurchaseEnergy", Menus());
     }
 }

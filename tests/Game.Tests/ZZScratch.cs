@@ -20,6 +20,21 @@ public class ZZScratch {
                 case "drag": Program.Drag(float.Parse(w[1]), float.Parse(w[2]), float.Parse(w[3]), float.Parse(w[4]), float.Parse(w[5])); break;
                 case "look": Console.WriteLine(Program.Look()); break;
                 case "state": State(); break;
+                case "find": {
+                    Camera c = CameraController.GetInstance().GetCamera();
+                    var gm = typeof(StrokeController).GetMethod("GetMeteor", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance);
+                    var ms = PuzzleManager.GetInstance().GetMeteorManager().GetMeteors().ToList();
+                    var vis = ms.Where(m => gm.Invoke(PuzzleManager.GetInstance().GetStroke(), new object[]{ (Vector2)c.WorldToScreenPoint(m.transform.position) }) == (object)m).ToList();
+                    foreach (var a in vis) Console.WriteLine("vis " + a.Color + " " + (Vector2)c.WorldToScreenPoint(a.transform.position) + " " + a.transform.position);
+                    foreach (var a in vis) foreach (var b in vis) foreach (var d in vis) {
+                        if (a == b || b == d || a == d || a.Color != b.Color || b.Color != d.Color) continue;
+                        if ((a.transform.position - b.transform.position).magnitude > 1.6f || (b.transform.position - d.transform.position).magnitude > 1.6f) continue;
+                        Vector2 sa = c.WorldToScreenPoint(a.transform.position), sb = c.WorldToScreenPoint(b.transform.position), sd = c.WorldToScreenPoint(d.transform.position);
+                        Vector2 dir = (sd - sa) / (sd - sa).magnitude; Vector2 off = sb - sa; float cross = Mathf.Abs(off.x * dir.y - off.y * dir.x);
+                        float t = off.x * dir.x + off.y * dir.y;
+                        if (cross < 20 && t > 0 && t < (sd - sa).magnitude) Console.WriteLine("line " + a.Color + " " + sa + " " + sb + " " + sd);
+                    }
+                    break; }
                 case "drag2": {
                     Vector2 a = new Vector2(float.Parse(w[1]), float.Parse(w[2])), b = new Vector2(float.Parse(w[3]), float.Parse(w[4]));
                     int n = 30;
