@@ -150,8 +150,10 @@ public static class Program {
     }
 
     /// <summary>
-    /// What the screen would show: the scene, each booted menu with its active texts and buttons,
-    /// and the colliders in view with their screen positions.
+    /// What the screen would show: the scene, each booted menu with its active texts and buttons
+    /// (a switched-off button marked "(off)"), the other UI under the UI root (guides, productions,
+    /// the debug button) with its screen position and texts, and the colliders in view with their
+    /// screen positions.
     /// </summary>
     public static string Look() {
         StringBuilder aText = new StringBuilder();
@@ -166,7 +168,14 @@ public static class Program {
                 if (aMenu == null && aChild.gameObject.activeInHierarchy && aChild.GetComponent<Camera>() == null) {
                     // Other UI on the screen (guides, productions, the debug button), where it is.
                     Vector3 aUIPoint = aUIManager.GetCamera().WorldToScreenPoint(aChild.position);
-                    aText.AppendLine(string.Format(CultureInfo.InvariantCulture, "ui {0} at {1:0} {2:0}", aChild.name, aUIPoint.x, aUIPoint.y));
+                    List<string> aLabels = new List<string>();
+                    foreach (SpriteText aLabel in aChild.GetComponentsInChildren<SpriteText>()) {
+                        if (!string.IsNullOrEmpty(aLabel.Text)) {
+                            aLabels.Add(aLabel.Text.Replace("\n", " / "));
+                        }
+                    }
+                    aText.AppendLine(string.Format(CultureInfo.InvariantCulture, "ui {0} at {1:0} {2:0}", aChild.name, aUIPoint.x, aUIPoint.y)
+                        + ((aLabels.Count > 0) ? ": " + string.Join(" / ", aLabels) : ""));
                 }
                 if (aMenu == null || !aMenu.IsBoot() || !aChild.gameObject.activeInHierarchy) {
                     continue;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// A line of characters built from one sprite view per character, "&lt;FontPath&gt;/&lt;character&gt;"
-/// ("Dot" for '.'), taken from ST_ResourcePoolManager when that path is pooled. The characters
+/// ("Dot" for '.', "Colon" for ':', names a file can hold), taken from ST_ResourcePoolManager when that path is pooled. The characters
 /// are placed Spacing apart along x, Pivot deciding the anchor (0 left, 0.5 centre, 1 right);
 /// each is named after its character.
 /// </summary>
@@ -39,7 +39,7 @@ public class STEZ_String : MonoBehaviour {
         if (char.IsWhiteSpace(iCharacter)) {
             return null;
         }
-        string aName = (iCharacter == '.') ? "Dot" : iCharacter.ToString();
+        string aName = (iCharacter == '.') ? "Dot" : (iCharacter == ':') ? "Colon" : iCharacter.ToString();
         string aPath = FontPath + "/" + aName;
         Transform aCharacter = null;
         ST_ResourcePoolManager aPools = ST_Singleton<ST_ResourcePoolManager>.GetInstance();

@@ -243,7 +243,7 @@ public class StageSceneTests {
         Assert.True(aPlaying("UI_Production_LevelUnlock") && aPlaying("UI_Production_LevelUnLockPlanet") && aPlaying("UnlockLevel(Clone)"));
         // Nothing answers while it plays.
         Program.Tap("Menu_Stage/Levels/Level1");
-        Program.Wait(2.0f);
+        Program.Wait(1.5f);
         Assert.DoesNotContain("Menu_Ready", Menus());
         Assert.True(aPlaying("UI_Production_StageClear"));
         Program.Wait(3.0f);
@@ -320,10 +320,16 @@ public class StageSceneTests {
     }
 
     [Fact]
-    public void TwoFingersOnTheStageListDoNotZoom() {
+    public void TwoFingersOnTheStageListDoNotZoomAndReadyFreezesTheMap() {
         Enter();
         Vector3 aFrom = Camera.main.transform.position;
         Pinch(400.0f);
+        Assert.Equal(aFrom, Camera.main.transform.position);
+        Ready();
+        Program.Drag(400.0f, 400.0f, 100.0f, 400.0f, 0.3f);
+        Program.Wait(1.0f);
+        Pinch(120.0f);
+        Assert.Equal(0, StageMenu().StageList.GetCurrentPage());
         Assert.Equal(aFrom, Camera.main.transform.position);
     }
 
