@@ -203,7 +203,7 @@ public static class Program {
         if (aCamera != null) {
             foreach (GameObject aObject in Engine.GetObjects()) {
                 Collider aCollider = aObject.GetComponent<Collider>();
-                if (aCollider == null || !aCollider.enabled || !aObject.activeInHierarchy || aObject.layer == 0) {
+                if (aCollider == null || !aCollider.enabled || !aObject.activeInHierarchy || aObject.layer == 0 || aObject.layer == ST_UIManager.LAYER) {
                     continue;
                 }
                 Vector3 aPoint = aCamera.WorldToScreenPoint(aObject.transform.position);

@@ -821,10 +821,7 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		// 素の足し算説明1.
 		//------------------------------------
 		// スワイプ箇所のガイドを表示.
-		// These places are in UI units from the UI root, which ST_UIManager keeps away from the
-		// world's origin.
-		Vector3 aUIRoot = ST_Singleton<ST_UIManager>.GetInstance().transform.position;
-		Vector3 aGuidePosition = aUIRoot + new Vector3(0f, 96f, -429f);
+		Vector3 aGuidePosition = new Vector3(0f, 96f, -429f);
 		CreateSwipeRightGuide(aGuidePosition, "01");
 
 		// メッセージを表示.
@@ -855,7 +852,7 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		// 説明終了.
 		//------------------------------------
 		// スワイプ箇所のガイドを表示.
-		aGuidePosition = aUIRoot + new Vector3(0f, 56f, -429f);
+		aGuidePosition = new Vector3(0f, 56f, -429f);
 		CreateSwipeRightGuide(aGuidePosition, "01");
 
 		// メッセージを表示.
@@ -863,7 +860,7 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		RemoveGuide();
 
 		// スワイプ箇所のガイドを表示.
-		aGuidePosition = aUIRoot + new Vector3(0f, 96f, -429f);
+		aGuidePosition = new Vector3(0f, 96f, -429f);
 		CreateSwipeRightGuide(aGuidePosition, "02");
 
 		// メッセージを表示.
@@ -873,7 +870,7 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 		RemoveGuide();
 
 		// スワイプ箇所のガイドを表示.
-		aGuidePosition = aUIRoot + new Vector3(0f, 96f, -429f);
+		aGuidePosition = new Vector3(0f, 96f, -429f);
 		CreateSwipeRightGuide(aGuidePosition, "02");
 
 		// メッセージを表示.

@@ -41,10 +41,10 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
     private const string NAME_LOADING = "UI_Loading";
     private const float CAMERA_DISTANCE = 1000.0f;
     /// <summary>
-    /// Where the UI root sits in the world: far from the game's objects, so the buttons' colliders
-    /// (STEZ_Button) never touch the meteors and planets that fly around the world origin.
+    /// Unity's UI layer: everything under the UI root is on it, and it collides with no other
+    /// layer, so the buttons' colliders (STEZ_Button) never touch the meteors and planets.
     /// </summary>
-    private static readonly Vector3 ROOT_POSITION = new Vector3(0.0f, 10000.0f, 0.0f);
+    public const int LAYER = 5;
     private Dictionary<string, STEZ_Menu> mMenus;
     /// <summary>
     /// Booted menus in boot order; the last one is on top.
@@ -206,6 +206,7 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
             aObject = ST_Unity.Instantiate(aResource.transform, aParent);
             aObject.name = aResource.name;
         }
+        SetLayer(aObject);
         if (typeof(T) == typeof(Transform)) {
             return aObject as T;
         }
@@ -345,12 +346,15 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
         mMenus = new Dictionary<string, STEZ_Menu>();
         mBooted = new List<STEZ_Menu>();
         mIsUpdatingAll = false;
-        transform.position = ROOT_POSITION;
+        for (int i = 0; i < 32; ++i) {
+            Physics.IgnoreLayerCollision(LAYER, i);
+        }
 
         GameObject aCamera = new GameObject("UICamera");
         aCamera.transform.parent = transform;
         aCamera.transform.localPosition = new Vector3(0.0f, 0.0f, -CAMERA_DISTANCE);
         aCamera.transform.localRotation = Quaternion.identity;
+        SetLayer(transform);
         mCamera = aCamera.AddComponent<Camera>();
         mCamera.orthographic = true;
         mCamera.nearClipPlane = 0.3f;
@@ -368,9 +372,16 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
             Touch aTouch = Input.GetTouch(i);
             RaycastHit aHit;
             if (aTouch.phase == TouchPhase.Began
-             && Physics.Raycast(mCamera.ScreenPointToRay(aTouch.position), out aHit, CAMERA_DISTANCE * 2.0f, ~0)) {
+             && Physics.Raycast(mCamera.ScreenPointToRay(aTouch.position), out aHit, CAMERA_DISTANCE * 2.0f, 1 << LAYER)) {
                 Press(aHit.collider.gameObject);
             }
+        }
+    }
+
+    private static void SetLayer(Transform iObject) {
+        iObject.gameObject.layer = LAYER;
+        foreach (Transform aChild in iObject) {
+            SetLayer(aChild);
         }
     }
 
@@ -464,6 +475,7 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
         }
         Transform aObject = ST_Unity.Instantiate(aResource.transform, transform);
         aObject.name = iName;
+        SetLayer(aObject);
         // Awake runs on every part before the menu is hidden until its boot.
         aObject.gameObject.SetActive(true);
         aObject.gameObject.SetActive(false);

@@ -95,6 +95,15 @@ namespace UnityEngine
 
     public static class Physics
     {
+        /// <summary>The project's layer collision matrix: pairs of layers whose colliders never touch (rays still see both).</summary>
+        static readonly bool[,] ignoredLayers = new bool[32, 32];
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            ignoredLayers[layer1, layer2] = ignore;
+            ignoredLayers[layer2, layer1] = ignore;
+        }
+
         /// <summary>The project's gravity for bodies with useGravity. The game's is none: its title meteors fly straight and the planet's pull is its scripts' own force.</summary>
         public static Vector3 gravity { get; set; }
 
@@ -280,6 +289,7 @@ namespace UnityEngine
                     bool trigger = a.trigger || b.trigger;
                     if (trigger ? a.body < 0 && b.body < 0 : !a.dynamic && !b.dynamic) continue;
                     if (a.body == b.body && a.body >= 0) continue;     // two parts of one body
+                    if (ignoredLayers[a.collider.go.layer, b.collider.go.layer]) continue;
                     if (a.max.x < b.min.x || b.max.x < a.min.x || a.max.y < b.min.y || b.max.y < a.min.y || a.max.z < b.min.z || b.max.z < a.min.z) continue;
                     if (Separation(ref a, a.center, ref b, b.center, out _) >= ContactOffset) continue;
                     Fit(ref contacts, contactCount);

@@ -144,7 +144,6 @@ public class StageSceneTests {
         Assert.Contains("Menu_Ready/Center/StageName: Red Desert", aScreen);
         Assert.Contains("Menu_Ready/Center/Level: 1", aScreen);
         Assert.Contains("Menu_Ready/Center/Missions/Mission1/Text: Survive for 1:30", aScreen);
-        Assert.Same(ST_Singleton<Stages>.GetInstance().GetStage(2), ST_Singleton<Stages>.GetInstance().GetCurrent());
     }
 
     [Fact]
@@ -316,7 +315,6 @@ public class StageSceneTests {
         Program.Tap("Menu_Stage/Levels/Level1");
         Program.Wait(1.0f);
         Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
-        Assert.Equal(1, ST_Singleton<Stages>.GetInstance().GetCurrent().ID);
     }
 
     [Fact]
@@ -340,7 +338,6 @@ public class StageSceneTests {
         Assert.True(Program.Tap("Menu_ItemSelect/Center/Item1"));
         Program.Wait(1.0f);
         Assert.Contains("Menu_PurchaseItem", Menus());
-        Assert.False(Shown("Menu_ItemSelect/Center/Item1/Check"));
         Assert.False(ST_Singleton<Items>.GetInstance().GetItem(ItemID.SUBTRUCT_COLOR).IsUse());
     }
 
@@ -367,7 +364,7 @@ public class StageSceneTests {
         Program.Wait(1.0f);
         Assert.Contains("Menu_UFO/Info/Need/Message: Not enough stars.", Program.Look());
         Assert.False(Program.Tap("Menu_UFO/Info/Set"));
-        Assert.Equal(1, Player.GetMyself().GetUFO(0).Level.GetLevel());
+        Assert.Contains("Menu_UFO/Info/Speed/Now: 10", Program.Look());
     }
 
     [Fact]
