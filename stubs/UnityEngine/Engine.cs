@@ -71,7 +71,7 @@ namespace UnityEngine
             while ((Time.timeScale > 0 ? Time.timeD - start : Time.realD - realStart) < seconds - 1e-6) Step();
         }
 
-        /// <summary>Destroys every object at once (OnDestroy runs) and clears all state: clock, contacts, input, screen, loaded assets, quit flag.</summary>
+        /// <summary>Destroys every object at once (OnDestroy runs) and clears all state: clock, contacts, input, screen, loaded assets, quit flag, and restarts Random from its fixed seed.</summary>
         public static void Reset()
         {
             for (int pass = 0; pass < 10 && objects.Exists(g => !g.destroyed); pass++)
@@ -93,6 +93,7 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Resources.Reset();
+            Random.Reset();
         }
 
         /// <summary>Raises OnApplicationPause(paused) on every live script that has it.</summary>

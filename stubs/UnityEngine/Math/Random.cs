@@ -15,6 +15,9 @@ namespace UnityEngine
             set { sSeed = value; sGenerator = new System.Random(value); }
         }
 
+        // Back to the fixed seed, as a new process starts (Engine.Reset).
+        internal static void Reset() => seed = DefaultSeed;
+
         // Unity: min inclusive, max exclusive; min when they are equal; (max, min] when max < min.
         public static int Range(int min, int max)
         {
