@@ -12,7 +12,6 @@ public class ST_Localize : ST_Singleton<ST_Localize>, ST_ISaveLoad {
     /// </summary>
     private const ST_Language DEFAULT_LANGUAGE = ST_Language.English;
     private ST_Language mLanguage;
-    private bool mIsRegistered;
 
     void ST_ISaveLoad.Load(ST_GameData iGameData) {
         // Set directly, not through SetLanguage, so loading does not save again.
@@ -42,36 +41,13 @@ public class ST_Localize : ST_Singleton<ST_Localize>, ST_ISaveLoad {
             return;
         }
         mLanguage = aLanguage;
-        ST_GameData aGameData = ST_Singleton<ST_GameData>.GetInstance();
-        if (mIsRegistered && aGameData != null) {
-            aGameData.Save(KEY);
-        }
+        ST_Singleton<ST_GameData>.GetInstance().Save(KEY);
     }
 
     protected override void Initialize() {
         mLanguage = DEFAULT_LANGUAGE;
-        mIsRegistered = false;
-        Register();
-    }
-
-    /// <summary>
-    /// Registers late if the save data did not exist yet when Initialize ran.
-    /// </summary>
-    private void Start() {
-        Register();
-    }
-
-    private void Register() {
-        if (mIsRegistered) {
-            return;
-        }
-        ST_GameData aGameData = ST_Singleton<ST_GameData>.GetInstance();
-        if (aGameData == null) {
-            return;
-        }
         // Register loads the saved language at once.
-        mIsRegistered = true;
-        aGameData.Register(KEY, this);
+        ST_Singleton<ST_GameData>.GetInstance().Register(KEY, this);
     }
 
     private static ST_Language ToLanguage(int iValue) {

@@ -22,7 +22,6 @@ public class ST_SoundManager : ST_Singleton<ST_SoundManager>, ST_ISaveLoad {
     /// </summary>
     private float mFadeSeconds;
     private int mLastSE;
-    private bool mIsRegistered;
     private bool mIsDirty;
 
     void ST_ISaveLoad.Load(ST_GameData iGameData) {
@@ -124,16 +123,9 @@ public class ST_SoundManager : ST_Singleton<ST_SoundManager>, ST_ISaveLoad {
         mIsPlayingBGM = false;
         mFadeSeconds = 0.0f;
         mLastSE = NONE;
-        mIsRegistered = false;
         mIsDirty = false;
-        Register();
-    }
-
-    /// <summary>
-    /// Registers late if the save data did not exist yet when Initialize ran.
-    /// </summary>
-    private void Start() {
-        Register();
+        // Register loads the saved volumes at once.
+        ST_Singleton<ST_GameData>.GetInstance().Register(KEY, this);
     }
 
     private void Update() {
@@ -154,10 +146,7 @@ public class ST_SoundManager : ST_Singleton<ST_SoundManager>, ST_ISaveLoad {
             return;
         }
         mIsDirty = false;
-        ST_GameData aGameData = ST_Singleton<ST_GameData>.GetInstance();
-        if (mIsRegistered && aGameData != null) {
-            aGameData.Save(KEY);
-        }
+        ST_Singleton<ST_GameData>.GetInstance().Save(KEY);
     }
 
     private void SetVolume(ref float oVolume, float iVolume) {
@@ -167,19 +156,6 @@ public class ST_SoundManager : ST_Singleton<ST_SoundManager>, ST_ISaveLoad {
         }
         oVolume = aVolume;
         mIsDirty = true;
-    }
-
-    private void Register() {
-        if (mIsRegistered) {
-            return;
-        }
-        ST_GameData aGameData = ST_Singleton<ST_GameData>.GetInstance();
-        if (aGameData == null) {
-            return;
-        }
-        // Register loads the saved volumes at once.
-        mIsRegistered = true;
-        aGameData.Register(KEY, this);
     }
 
     private static float ParseVolume(string iText) {
