@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Debug switches read across the game, and what shows them: the debug button under the UI root
-/// (unless hidden), whose press opens Menu_Debug, and Menu_DebugRender while debug render is on.
-/// The button's presses come here through ST_DebugButton.
+/// (in a development build only, unless hidden), whose press opens Menu_Debug, and Menu_DebugRender
+/// while debug render is on. The button's presses come here through ST_DebugButton.
 /// </summary>
 public class ST_DebugManager : ST_Singleton<ST_DebugManager>, STEZ_IController {
     private const string NAME_BUTTON = "UI_DebugButton";
@@ -67,8 +67,8 @@ public class ST_DebugManager : ST_Singleton<ST_DebugManager>, STEZ_IController {
     }
 
     /// <summary>
-    /// Makes the screen follow the switches: the button is made or taken away, and the render
-    /// menu booted or closed.
+    /// Makes the screen follow the switches: the button is made (in a development build) or taken
+    /// away, and the render menu booted or closed.
     /// </summary>
     private void Update() {
         ST_UIManager aUIManager = ST_Singleton<ST_UIManager>.GetInstance();
@@ -78,7 +78,7 @@ public class ST_DebugManager : ST_Singleton<ST_DebugManager>, STEZ_IController {
         if (mIsHideDebugButton && mButton != null) {
             Destroy(mButton.gameObject);
             mButton = null;
-        } else if (!mIsHideDebugButton && mButton == null) {
+        } else if (!mIsHideDebugButton && mButton == null && Debug.isDebugBuild) {
             mButton = aUIManager.Create(NAME_BUTTON);
         }
         STEZ_Menu aRender = aUIManager.GetMenu<STEZ_Menu>(NAME_RENDER);

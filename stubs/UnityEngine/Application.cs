@@ -37,6 +37,8 @@ namespace UnityEngine
     /// <summary>Writes to standard error, so standard output stays the host's.</summary>
     public static class Debug
     {
+        /// <summary>A development build when the environment variable DEVELOPMENT_BUILD is "1", else a release.</summary>
+        public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("DEVELOPMENT_BUILD") == "1"; } }
         public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }

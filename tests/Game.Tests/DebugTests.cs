@@ -3,8 +3,19 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class DebugTests {
+/// <summary>
+/// The debug menu, run as a development build (DEVELOPMENT_BUILD=1) unless a test says otherwise.
+/// </summary>
+public class DebugTests : IDisposable {
     private const string ROWS = "Menu_Debug/PageList/Contents/";
+
+    public DebugTests() {
+        Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", "1");
+    }
+
+    public void Dispose() {
+        Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", null);
+    }
 
     private static ST_DebugManager Manager() {
         return ST_Singleton<ST_DebugManager>.GetInstance();
@@ -60,6 +71,14 @@ public class DebugTests {
         Program.Wait(10.0f);
         Assert.True(ST_Singleton<PuzzleManager>.GetInstance().IsPlaying());
         Touch(25.0f, 25.0f);
+    }
+
+    [Fact]
+    public void AReleaseHasNoDebugButton() {
+        Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", null);
+        Open();
+        Assert.DoesNotContain("UI_DebugButton", Program.Look());
+        Assert.False(Manager().IsDebugMenu());
     }
 
     [Fact]

@@ -3,11 +3,15 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class TutorialTests {
+public class TutorialTests : System.IDisposable {
     /// <summary>
     /// What the screen showed with the last message.
     /// </summary>
     private static string sScreen;
+
+    public void Dispose() {
+        System.Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", null);
+    }
 
     private static string Text(string iKey) {
         return ST_Singleton<ST_GameStrings>.GetInstance().GetString(iKey);
@@ -213,6 +217,8 @@ public class TutorialTests {
 
     [Fact]
     public void FeaturePagesShowOnceBeforeTheLevelThatBringsThem() {
+        // The debug menu is there in a development build only.
+        System.Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", "1");
         Answer("No");
         EnterStages();
         // Level 2-2, opened with the debug menu's unlock-all, brings hard meteors.
