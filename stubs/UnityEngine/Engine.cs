@@ -29,13 +29,14 @@ namespace UnityEngine
             return objects.FindAll(o => o != null).ToArray();
         }
 
-        /// <summary>One frame: messages from the Java side, fixed steps (FixedUpdate, physics), Start, Update, coroutines, animation clocks, LateUpdate, destroys.</summary>
+        /// <summary>One frame: a short wait for open WWW requests, messages from the Java side, fixed steps (FixedUpdate, physics), Start, Update, coroutines, animation clocks, LateUpdate, destroys.</summary>
         public static void Step()
         {
             Time.frameCount++;
             double dt = FrameSeconds * Time.timeScale;
             Time.timeD += dt;
             Time.realD += FrameSeconds;
+            WWW.AwaitOpen();
             AndroidJNI.DeliverMessages();
             RunStarts();
             fixedAccumulator += dt;

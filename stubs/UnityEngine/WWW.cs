@@ -2,6 +2,7 @@
 // The setting WWW_HOST_MAP ("FROM=TO;FROM=TO", e.g. "https://game-server.example=http://127.0.0.1:8790") rewrites a
 // URL's scheme and host before it is sent, so the fixed hosts that the game names reach the stand-ins on this machine.
 // Only loopback hosts are ever contacted: any other URL fails as an unreachable host would, and nothing is sent.
+// isDone answers at once; Engine.Step waits a little real time for open requests (AwaitOpen).
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -19,6 +20,8 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly Task request;
+        readonly long startedAt = Environment.TickCount64;
+        static readonly List<WWW> open = new List<WWW>();
         byte[] data;
         string failure;
         Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -29,7 +32,21 @@ namespace UnityEngine
         {
             this.url = url;
             request = Fetch(Redirect(url), postData, headers);
+            open.Add(this);
         }
+
+        /// <summary>
+        /// Called by Engine.Step before the frame's scripts. Frames run without real time passing, so a frame waits up to
+        /// WAIT_MS for the open requests, each only in its first OPEN_WAIT_MS: a local server's answer comes within the
+        /// frames the game expects, even on a busy machine, and one that never answers is left to the game's own time-out.
+        /// </summary>
+        internal static void AwaitOpen()
+        {
+            open.RemoveAll(w => w.request.IsCompleted);
+            var waiting = open.FindAll(w => Environment.TickCount64 - w.startedAt < OPEN_WAIT_MS).ConvertAll(w => w.request);
+            if (waiting.Count > 0) Task.WaitAll(waiting.ToArray(), WAIT_MS);
+        }
+        const int WAIT_MS = 250, OPEN_WAIT_MS = 5000;
 
         /// <summary>The URL with the first WWW_HOST_MAP entry whose FROM is its scheme and host (case aside) put in its place.</summary>
         public static string Redirect(string iUrl)
@@ -88,12 +105,8 @@ namespace UnityEngine
         static string Last(IEnumerable<string> values) { string last = null; foreach (var v in values) last = v; return last; }
 
         public string url { get; }
-        /// <summary>
-        /// Frames run without real time passing, so a poll waits up to WAIT_MS for the answer
-        /// (only this machine is reached, which answers in milliseconds); runs then repeat.
-        /// </summary>
-        public bool isDone { get { if (!request.IsCompleted) request.Wait(WAIT_MS); return request.IsCompleted; } }
-        const int WAIT_MS = 5000;
+        /// <summary>Answers at once, as Unity's does; the waiting for an answer is Engine.Step's (AwaitOpen).</summary>
+        public bool isDone { get { return request.IsCompleted; } }
         /// <summary>Null on success; the transport error or "<code> <reason>" for an HTTP error status.</summary>
         public string error { get { return isDone ? failure : null; } }
         public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }

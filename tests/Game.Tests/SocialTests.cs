@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -247,6 +249,25 @@ public class SocialTests : IDisposable {
         Assert.Contains("Dialog_Common/Message: Could not log in to Facebook. Please try again later.", Program.Look());
         Tap("Dialog_Common/OK");
         Assert.Contains("button Menu_Title/Facebook/LogIn", Program.Look());
+    }
+
+    [Fact]
+    public void WithTheServerSilentTheLoginFailsAfterTheGamesTimeOut() {
+        // Accepts connections and never answers.
+        TcpListener aSilent = new TcpListener(IPAddress.Loopback, 0);
+        aSilent.Start();
+        try {
+            Environment.SetEnvironmentVariable("WWW_HOST_MAP", "https://game-server.example=http://" + aSilent.LocalEndpoint);
+            StartTitle();
+            Tap("Menu_Title/Facebook/LogIn", 9.0f);
+            string aScreen = Program.Look();
+            Assert.Contains("Dialog_Facebook/Message: Logging in to Facebook...", aScreen);
+            Assert.DoesNotContain("Dialog_Common", aScreen);
+            Program.Wait(2.0f);
+            Assert.Contains("Dialog_Common/Message: Could not log in to Facebook. Please try again later.", Program.Look());
+        } finally {
+            aSilent.Stop();
+        }
     }
 
     [Fact]
