@@ -136,6 +136,14 @@ public class STEZ_PagingList : STEZ_ScrollList {
         return Mathf.Clamp(iPage, 0, Mathf.Max(GetItemCount() - 1, 0));
     }
 
+    /// <summary>
+    /// Every page can rest at the origin, the last one too, however many cells the visible area
+    /// holds.
+    /// </summary>
+    protected override Vector2 CalculateScrollMax(int iCount) {
+        return GetPitch() * (iCount - 1);
+    }
+
     private Vector2 GetPageScroll(int iPage) {
         Vector2 aScroll = GetScroll();
         if (IsHorizontal()) {

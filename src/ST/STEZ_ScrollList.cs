@@ -237,10 +237,17 @@ public class STEZ_ScrollList : MonoBehaviour {
         int aCount = mItems.Count;
         Vector2 aMax = Vector2.zero;
         if (aCount > 0) {
-            // N cells have N-1 gaps; what fits in the visible area needs no scrolling.
-            aMax = GetPitch() * aCount - SpanSeconds - RenderSeconds;
+            aMax = CalculateScrollMax(aCount);
         }
         SetScrollMax(aMax);
+    }
+
+    /// <summary>
+    /// The scroll that shows the last of iCount (at least one) items.
+    /// </summary>
+    protected virtual Vector2 CalculateScrollMax(int iCount) {
+        // N cells have N-1 gaps; what fits in the visible area needs no scrolling.
+        return GetPitch() * iCount - SpanSeconds - RenderSeconds;
     }
 
     private Vector2 ToLocal(Vector2 iScreenPosition) {
