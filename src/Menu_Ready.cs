@@ -34,7 +34,9 @@ public class Menu_Ready : Menu_Shared
 
 	public void SetItem(bool iIs)
 	{
+		// The item icons open the item select too.
 		TutorialManager.SetButtons(Item, iIs);
+		TutorialManager.SetButtons(ItemUIs, iIs);
 	}
 
 	public void SetUFO(bool iIs)
