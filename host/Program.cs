@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// Plays Unity's part and no more: loads the boot objects as the first scene would, runs frames at
 /// the engine's fixed step and feeds the input that the commands give, one a line:
-/// wait SECONDS, tap PATH, touch X Y, drag X1 Y1 X2 Y2 SECONDS, back, look, quit.
+/// wait SECONDS, tap PATH, touch X Y, drag X1 Y1 X2 Y2 SECONDS, pinch X Y FROM TO SECONDS, back, look, quit.
 /// </summary>
 public static class Program {
     private const float TAP_SECONDS = 0.1f;
@@ -71,6 +71,9 @@ public static class Program {
             break;
         case "drag":
             Drag(Number(iWords[1]), Number(iWords[2]), Number(iWords[3]), Number(iWords[4]), Number(iWords[5]));
+            break;
+        case "pinch":
+            Pinch(Number(iWords[1]), Number(iWords[2]), Number(iWords[3]), Number(iWords[4]), Number(iWords[5]));
             break;
         case "back":
             Back();
@@ -142,6 +145,24 @@ public static class Program {
         Engine.Step();
     }
 
+    /// <summary>
+    /// Two fingers side by side about the point, their distance going from the first to the
+    /// second over the given time: they begin, move each frame and end together.
+    /// </summary>
+    public static void Pinch(float iX, float iY, float iFrom, float iTo, float iSeconds) {
+        int aFrames = Math.Max(1, (int)Math.Ceiling(iSeconds / Engine.FrameSeconds));
+        for (int i = 0; i <= aFrames + 1 && !Engine.IsQuit; ++i) {
+            float aHalf = (iFrom + (iTo - iFrom) * Mathf.Min((float)i / aFrames, 1.0f)) * 0.5f;
+            TouchPhase aPhase = (i == 0) ? TouchPhase.Began : (i > aFrames) ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.Touches.Clear();
+            Input.Touches.Add(new Touch { fingerId = 0, position = new Vector2(iX - aHalf, iY), phase = aPhase });
+            Input.Touches.Add(new Touch { fingerId = 1, position = new Vector2(iX + aHalf, iY), phase = aPhase });
+            Engine.Step();
+        }
+        Input.Touches.Clear();
+        Engine.Step();
+    }
+
     public static void Back() {
         Input.Keys.Add(KeyCode.Escape);
         Engine.Step();
@@ -151,9 +172,9 @@ public static class Program {
 
     /// <summary>
     /// What the screen would show: the scene, each booted menu with its active texts and buttons
-    /// (a switched-off button marked "(off)"), the other UI under the UI root (guides, productions,
-    /// the debug button) with its screen position and texts, and the colliders in view with their
-    /// screen positions.
+    /// (a switched-off button marked "(off)") and the current page of its paging lists, the other
+    /// UI under the UI root (guides, productions, the debug button) with its screen position and
+    /// texts, and the colliders in view with their screen positions.
     /// </summary>
     public static string Look() {
         StringBuilder aText = new StringBuilder();
@@ -196,6 +217,9 @@ public static class Program {
                     // A button switched off (its STEZ_Button's collider disabled) takes no press.
                     Collider aCollider = aButton.GetComponent<STEZ_Button>() != null ? aButton.GetComponent<Collider>() : null;
                     aText.AppendLine("  button " + PathOf(aButton.transform, aUIManager.transform) + ((aCollider != null && !aCollider.enabled) ? " (off)" : ""));
+                }
+                foreach (STEZ_PagingList aList in aChild.GetComponentsInChildren<STEZ_PagingList>()) {
+                    aText.AppendLine("  list " + PathOf(aList.transform, aUIManager.transform) + ": page " + (aList.GetCurrentPage() + 1) + " of " + aList.GetItemCount());
                 }
             }
         }

@@ -368,6 +368,25 @@ public class StageSceneTests {
     }
 
     [Fact]
+    public void UFOLevelsPastTheThirdAreChosenAndSetWithinTheStars() {
+        // Twelve stars: levels 1-1, 1-2, 2-1 and 2-2 with three each.
+        const string LEVEL = "\"Stage_002_Level_00{0}.Unlocked\":\"True\",\"Stage_002_Level_00{0}.Clear\":\"True\",\"Stage_002_Level_00{0}.Score\":\"4000\"";
+        string aStars = SIX_STARS.TrimEnd('}') + ",\"Stage_002.Unlocked\":\"True\"," + string.Format(LEVEL, 1) + "," + string.Format(LEVEL, 2) + "}";
+        Enter("GAME", REVIEWED, "STG", aStars, "PR", "{\"BuyUFO_000.Unlocked\":\"True\"}");
+        Program.Tap("Menu_Universe/Top/UFO");
+        Program.Wait(1.0f);
+        Assert.True(Program.Tap("Menu_UFO/LevelList/Contents/UI_UFO[4]"));
+        Program.Wait(1.0f);
+        Assert.Contains("Menu_UFO/Info/Need/Value: 18", Program.Look());
+        Assert.False(Program.Tap("Menu_UFO/Info/Set"));
+        Assert.True(Program.Tap("Menu_UFO/LevelList/Contents/UI_UFO[3]"));
+        Program.Wait(1.0f);
+        Assert.Contains("Menu_UFO/Info/Need/Value: 12", Program.Look());
+        Assert.True(Program.Tap("Menu_UFO/Info/Set"));
+        Assert.Contains("Menu_UFO/Info/Speed/Now: 7", Program.Look());
+    }
+
+    [Fact]
     public void DailyBonusIsPaidOnBackTooAndOnlyOnceADay() {
         Run aRun = Enter("DB", Bonus(1, 0));
         Program.Back();
