@@ -5,7 +5,9 @@ using UnityEngine;
 /// A screen of the UI, kept by ST_UIManager under its name. Boot shows it (BringIn now,
 /// OnBootFinish a frame later); Terminate closes it (OnTerminateFinish a frame later), after
 /// which the object it was booted for gets OnDismissFinish (and OnDialogFinish for a dialog), and
-/// a menu that booted it as a caller is brought in again. A menu that is not booted is inactive.
+/// a menu that booted it as a caller is brought in again. While it is open, that caller menu and
+/// the menus it is a sub menu of take no press (disabled with their blind). A menu that is not
+/// booted is inactive.
 /// Presses reach OnButtonPressed, the back key OnEscape.
 /// </summary>
 public class STEZ_Menu : MonoBehaviour, STEZ_IController {
@@ -76,6 +78,9 @@ public class STEZ_Menu : MonoBehaviour, STEZ_IController {
         if (aManager != null) {
             aManager.OnMenuBoot(this);
         }
+        if (mReturnMenu != null) {
+            mReturnMenu.SetEnableUpward(false);
+        }
         StartStep(BootProcess(mPhase));
         BringIn(iResumeObject);
     }
@@ -144,7 +149,8 @@ public class STEZ_Menu : MonoBehaviour, STEZ_IController {
 
     /// <summary>
     /// The close has finished: the menu is hidden, the resume object is told (OnDialogFinish for a
-    /// dialog, then OnDismissFinish), and a caller menu still booted is brought in again.
+    /// dialog, then OnDismissFinish), and a caller menu still booted is brought in again. The
+    /// caller menu takes presses again before it is told.
     /// </summary>
     protected virtual void OnTerminateFinish() {
         gameObject.SetActive(false);
@@ -153,6 +159,9 @@ public class STEZ_Menu : MonoBehaviour, STEZ_IController {
         STEZ_Menu aReturnMenu = mReturnMenu;
         mResumeObject = null;
         mReturnMenu = null;
+        if (aReturnMenu != null) {
+            aReturnMenu.SetEnableUpward(true);
+        }
         bool aIsDialog = this is STEZ_Dialog;
         if (aResumeObject != null) {
             if (aIsDialog) {
@@ -265,6 +274,23 @@ public class STEZ_Menu : MonoBehaviour, STEZ_IController {
             }
             OnTerminateFinish();
         }
+    }
+
+    /// <summary>
+    /// SetEnable on this menu and on each menu it was booted for as a sub menu (for its object,
+    /// with no caller menu), up to the top one; the blind is shown while off.
+    /// </summary>
+    private void SetEnableUpward(bool iEnable) {
+        for (STEZ_Menu aMenu = this; aMenu != null; aMenu = aMenu.GetUpperMenu()) {
+            aMenu.SetEnable(iEnable, true);
+        }
+    }
+
+    private STEZ_Menu GetUpperMenu() {
+        if (mReturnMenu != null || mResumeObject == null) {
+            return null;
+        }
+        return mResumeObject.GetComponent<STEZ_Menu>();
     }
 
     private void ShowBlind(bool iIs) {

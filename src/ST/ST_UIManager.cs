@@ -76,8 +76,9 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
     }
 
     /// <summary>
-    /// Boots the menu named iName for iCaller: the caller is told when it closes and, unless the
-    /// booted one is a dialog, is brought in again then.
+    /// Boots the menu named iName for iCaller: the caller (with the menus it is a sub menu of)
+    /// takes no press while it is open, is told when it closes and, unless the booted one is a
+    /// dialog, is brought in again then.
     /// </summary>
     public bool BootMenu(string iName, STEZ_Menu iCaller) {
         return BootMenu(iName, (iCaller != null) ? iCaller.gameObject : null, iCaller);
@@ -407,7 +408,8 @@ public class ST_UIManager : ST_Singleton<ST_UIManager> {
             return false;
         }
         aDialog.SetUp(iMessage, iIsYesNo);
-        return BootMenu(iName, iCaller, null);
+        // A caller that is a menu takes no press while the dialog is open.
+        return BootMenu(iName, iCaller, (iCaller != null) ? iCaller.GetComponent<STEZ_Menu>() : null);
     }
 
     private bool IsBootMenu(string iName) {

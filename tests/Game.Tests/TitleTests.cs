@@ -155,6 +155,26 @@ public class TitleTests {
     }
 
     [Fact]
+    public void TheTitleAnswersNothingUnderTheQuitQuestion() {
+        StartTitle(true);
+        Program.Back();
+        Program.Wait(0.5f);
+        Assert.False(Program.Tap("Menu_Title/Credit"));
+        Assert.False(Program.Tap("Menu_Title/Option"));
+        Assert.False(Program.Tap("Menu_Title/Start"));
+        Program.Wait(0.5f);
+        string aScreen = Program.Look();
+        Assert.Contains("scene Scene_Title", aScreen);
+        Assert.Contains("menu Dialog_Common", aScreen);
+        Assert.DoesNotContain("menu Menu_Option", aScreen);
+        Assert.True(Program.Tap("Dialog_Common/No"));
+        Program.Wait(0.5f);
+        Assert.True(Program.Tap("Menu_Title/Option"));
+        Program.Wait(1.0f);
+        Assert.Contains("menu Menu_Option", Program.Look());
+    }
+
+    [Fact]
     public void StartAsksForTheTutorialOnceThenGoesToTheStages() {
         Run aRun = StartTitle(true);
         Assert.True(Program.Tap("Menu_Title/Start"));
