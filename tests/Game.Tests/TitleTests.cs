@@ -110,12 +110,19 @@ public class TitleTests {
 
     [Fact]
     public void ShapeSwitchChangesTheMeteorsAndIsSaved() {
-        Run aRun = StartTitle(false);
+        Run aRun = new Run();
+        // The language and the tutorial are answered, and yesterday's bonus was had.
+        aRun.Saved("GAME", "{\"LanguageQuestion\":\"True\"}", "TTR", "{\"Enabled\":\"False\",\"Flag_013\":\"True\"}",
+            "DB", "{\"LastDate\":\"" + System.DateTime.Now.Date.AddDays(-1) + "\",\"Count\":\"0\",\"Index\":\"0\"}");
+        aRun.StartTitle();
         Assert.True(Program.Tap("Menu_Title/ShapeChange"));
         Program.Wait(1.0f);
         Assert.Same(Resources.Load<Transform>("Meteors_Shape/Meteor_RED"), Find<MeteorPool>().Normals[0].Resource);
-        // The language answer saves the game's flags.
-        Program.Tap("Menu_Language/OK");
+        // The title takes no press under the language question, so the day's bonus on the stages
+        // saves the game's flags.
+        Assert.True(Program.Tap("Menu_Title/Start"));
+        Program.Wait(1.5f);
+        Assert.True(Program.Tap("Menu_DailyBonus/Center/OK"));
         Program.Wait(1.0f);
 
         aRun.StartTitle();
