@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// Plays Unity's part and no more: loads the boot objects as the first scene would, runs frames at
 /// the engine's fixed step and feeds the input that the commands give, one a line:
-/// wait SECONDS, tap PATH, touch X Y, drag X1 Y1 X2 Y2 SECONDS, back, look, quit.
+/// wait SECONDS, tap PATH, touch X Y, drag X1 Y1 X2 Y2 SECONDS, back, home, return, look, quit.
 /// </summary>
 public static class Program {
     private const float TAP_SECONDS = 0.1f;
@@ -16,9 +16,18 @@ public static class Program {
     public static int Main(string[] iArguments) {
         StartServer();
         Boot();
-        TextReader aInput = Console.In;
+        Play(Console.In);
+        GameServer.Stop();
+        return 0;
+    }
+
+    /// <summary>
+    /// Runs the commands until `quit`, the game's own quit or the end of the input; the program ends
+    /// then, so the game is told (OnApplicationQuit).
+    /// </summary>
+    public static void Play(TextReader iInput) {
         string aLine;
-        while (!Engine.IsQuit && (aLine = aInput.ReadLine()) != null) {
+        while (!Engine.IsQuit && (aLine = iInput.ReadLine()) != null) {
             string[] aWords = aLine.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (aWords.Length == 0 || aWords[0].StartsWith("#")) {
                 continue;
@@ -34,8 +43,7 @@ public static class Program {
         if (Engine.IsQuit) {
             Console.WriteLine("quit by the game");
         }
-        GameServer.Stop();
-        return 0;
+        Engine.Exit();
     }
 
     /// <summary>
@@ -77,6 +85,14 @@ public static class Program {
             break;
         case "look":
             Console.Write(Look());
+            break;
+        case "home":
+            // The phone's home key: the game is told it leaves the foreground; return brings it back.
+            Engine.SetPause(true);
+            break;
+        case "return":
+            Engine.SetPause(false);
+            Engine.Step();
             break;
         case "quit":
             return false;

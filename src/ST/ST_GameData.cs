@@ -63,6 +63,19 @@ public class ST_GameData : ST_Singleton<ST_GameData> {
     }
 
     /// <summary>
+    /// Values set without a save are written when the application leaves the foreground or quits.
+    /// </summary>
+    private void OnApplicationPause(bool iPause) {
+        if (iPause) {
+            Save();
+        }
+    }
+
+    private void OnApplicationQuit() {
+        Save();
+    }
+
+    /// <summary>
     /// Starts over from empty data: every object is told before and after, and loads its defaults.
     /// </summary>
     public void Reset() {

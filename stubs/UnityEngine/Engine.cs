@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         public const float FrameSeconds = 1f / 60f;
 
-        /// <summary>Set by Application.Quit; the host stops when it sees it.</summary>
+        /// <summary>Set by Application.Quit; the host stops when it sees it (and calls Exit).</summary>
         public static bool IsQuit { get; internal set; }
 
         /// <summary>Raised at every fixed step, after FixedUpdate and the physics (integration, contacts and their Enter messages).</summary>
@@ -102,6 +102,14 @@ namespace UnityEngine
             foreach (var c in components.ToArray())
                 if (c is MonoBehaviour b && !b.destroyed && b.awoken)
                     Messages.Call(b, Messages.Of(b).OnApplicationPause, paused);
+        }
+
+        /// <summary>Raises OnApplicationQuit on every live script that has it, as the player does when the program ends.</summary>
+        public static void Exit()
+        {
+            foreach (var c in components.ToArray())
+                if (c is MonoBehaviour b && !b.destroyed && b.awoken)
+                    Messages.Call(b, Messages.Of(b).OnApplicationQuit);
         }
 
         static void RunStarts()

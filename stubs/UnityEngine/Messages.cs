@@ -16,7 +16,7 @@ namespace UnityEngine
         /// <summary>The messages the frame loop calls, looked up once per script type.</summary>
         internal sealed class ForType
         {
-            internal Method Awake, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnApplicationPause;
+            internal Method Awake, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnApplicationPause, OnApplicationQuit;
         }
 
         static readonly Dictionary<(Type, string), Method> methods = new Dictionary<(Type, string), Method>();
@@ -46,6 +46,7 @@ namespace UnityEngine
                     Awake = Find(type, "Awake"), Start = Find(type, "Start"), Update = Find(type, "Update"),
                     LateUpdate = Find(type, "LateUpdate"), FixedUpdate = Find(type, "FixedUpdate"),
                     OnDestroy = Find(type, "OnDestroy"), OnApplicationPause = Find(type, "OnApplicationPause"),
+                    OnApplicationQuit = Find(type, "OnApplicationQuit"),
                 };
             return b.messages = f;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 public class SaveTests {
@@ -26,6 +27,18 @@ public class SaveTests {
         Assert.False(ST_Singleton<Stages>.GetInstance().GetStage(1).GetLevel(3).IsUnlocked());
         Assert.Equal(3, ST_Singleton<EnergyManager>.GetInstance().GetEnergy());
         Assert.Equal(4200, Player.GetMyself().GetHighScore());
+    }
+
+    [Fact]
+    public void AChangeNotSavedByTheGameIsKeptOverAQuit() {
+        Run aRun = new Run();
+        aRun.StartTitle();
+        Program.Tap("Menu_Language/OK");
+        Program.Wait(1.0f);
+        Program.Play(new StringReader("tap Menu_Title/ShapeChange\nquit\n"));
+
+        aRun.StartTitle();
+        Assert.True(ST_Singleton<Game>.GetInstance().IsShapeChange());
     }
 
     [Fact]
