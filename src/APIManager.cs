@@ -42,7 +42,6 @@ public abstract class APIManager<T> : ST_Singleton<T> where T : APIManager<T> {
     }
 
     protected override void Initialize() {
-        mQueue = new Queue<AsyncAPI<T>>();
         mCurrent = null;
         mIsRunning = false;
     }

@@ -1,27 +1,22 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// Background music and sound effects, as state: nothing is heard here. Sounds are named by enum
-/// values (BGM, SE) or plain ints, kept as their index. One BGM is selected at a time; playing the
-/// running one again does not restart it, and stopping leaves it selected but silent. The two
-/// volumes (0..1) are the player's settings and are saved under the "Sound" key.
+/// Background music and sound effects: nothing is heard here. Sounds are named by enum values
+/// (BGM, SE) or plain ints; whether the BGM plays is kept, for its fade-out. The two volumes
+/// (0..1) are the player's settings and are saved under the "Sound" key.
 /// </summary>
 public class ST_SoundManager : ST_Singleton<ST_SoundManager>, ST_ISaveLoad {
     private const string KEY = "Sound";
     private const string KEY_VOLUME_BGM = "VolumeBGM";
     private const string KEY_VOLUME_SE = "VolumeSE";
     private const float DEFAULT_VOLUME = 1.0f;
-    private const int NONE = -1;
     private float mVolumeBGM;
     private float mVolumeSE;
-    private int mBGM;
     private bool mIsPlayingBGM;
     /// <summary>
     /// Seconds left of a fade-out; the BGM stops when it reaches zero.
     /// </summary>
     private float mFadeSeconds;
-    private int mLastSE;
     private bool mIsDirty;
 
     void ST_ISaveLoad.Load(ST_GameData iGameData) {
@@ -40,17 +35,15 @@ public class ST_SoundManager : ST_Singleton<ST_SoundManager>, ST_ISaveLoad {
     void ST_ISaveLoad.ResetEnd(ST_GameData iGameData) {}
 
     /// <summary>
-    /// Selects and starts the BGM. The running one goes on (a fade-out is called off); another
-    /// one starts from the beginning.
+    /// Starts the BGM; a fade-out is called off.
     /// </summary>
     public void PlayBGM<T>(T iID) {
-        mBGM = Convert.ToInt32(iID);
         mIsPlayingBGM = true;
         mFadeSeconds = 0.0f;
     }
 
     /// <summary>
-    /// Stops the BGM at once; it stays selected.
+    /// Stops the BGM at once.
     /// </summary>
     public void StopBGM() {
         mIsPlayingBGM = false;
@@ -76,7 +69,7 @@ public class ST_SoundManager : ST_Singleton<ST_SoundManager>, ST_ISaveLoad {
     /// Plays an effect once: an SE value, or its index as a plain int.
     /// </summary>
     public void PlaySE<T>(T iID) {
-        mLastSE = Convert.ToInt32(iID);
+        // Nothing is heard here.
     }
 
     public float GetVolumeBGM() {
@@ -95,34 +88,11 @@ public class ST_SoundManager : ST_Singleton<ST_SoundManager>, ST_ISaveLoad {
         SetVolume(ref mVolumeSE, iVolume);
     }
 
-    /// <summary>
-    /// The selected BGM's index, or -1 before any was played. For the host's look and tests.
-    /// </summary>
-    public int GetBGM() {
-        return mBGM;
-    }
-
-    /// <summary>
-    /// Whether the selected BGM is heard (a fade-out counts until it ends).
-    /// </summary>
-    public bool IsPlayingBGM() {
-        return mIsPlayingBGM;
-    }
-
-    /// <summary>
-    /// The last effect played, or -1.
-    /// </summary>
-    public int GetLastSE() {
-        return mLastSE;
-    }
-
     protected override void Initialize() {
         mVolumeBGM = DEFAULT_VOLUME;
         mVolumeSE = DEFAULT_VOLUME;
-        mBGM = NONE;
         mIsPlayingBGM = false;
         mFadeSeconds = 0.0f;
-        mLastSE = NONE;
         mIsDirty = false;
         // Register loads the saved volumes at once.
         ST_Singleton<ST_GameData>.GetInstance().Register(KEY, this);

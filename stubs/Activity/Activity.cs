@@ -28,10 +28,6 @@ public class Activity : IJavaObject {
         return sInstance;
     }
 
-    public string GetClassPath() {
-        return mClassPath;
-    }
-
     /// <summary>Whether the banner is shown: InitializeBanner shows it, TerminateBanner hides it.</summary>
     public bool IsBanner() {
         return mIsBanner;

@@ -3,7 +3,7 @@
 using UnityEngine;
 
 public class UIManager : MonoBehaviour {
-    private static UIManager mInstance;
+    private static UIManager sInstance;
     public bool blockInput;
 
     /// <summary>
@@ -11,22 +11,22 @@ public class UIManager : MonoBehaviour {
     /// </summary>
     public static UIManager instance {
         get {
-            if (mInstance == null) {
-                mInstance = new GameObject("UIManager").AddComponent<UIManager>();
+            if (sInstance == null) {
+                sInstance = new GameObject("UIManager").AddComponent<UIManager>();
             }
-            return mInstance;
+            return sInstance;
         }
     }
 
     private void Awake() {
-        if (mInstance == null) {
-            mInstance = this;
+        if (sInstance == null) {
+            sInstance = this;
         }
     }
 
     private void OnDestroy() {
-        if (mInstance == this) {
-            mInstance = null;
+        if (sInstance == this) {
+            sInstance = null;
         }
     }
 }

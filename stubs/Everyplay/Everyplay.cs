@@ -10,39 +10,31 @@ public class Everyplay : MonoBehaviour {
     public static event ThumbnailReadyAtFilePathDelegate ThumbnailReadyAtFilePath;
     public static event WasClosedDelegate WasClosed;
 
-    private static bool mIsRecording;
-    private static int mRecordingCount;
+    private static bool sIsRecording;
+    private static int sRecordingCount;
 
     public static bool IsRecording() {
-        return mIsRecording;
+        return sIsRecording;
     }
 
     public static void StartRecording() {
-        if (!mIsRecording) {
-            mIsRecording = true;
+        if (!sIsRecording) {
+            sIsRecording = true;
             Debug.Log("Everyplay: recording started");
         }
     }
 
     /// <summary>Ends the recording and reports its thumbnail's path, as the SDK does (the path names no real file).</summary>
     public static void StopRecording() {
-        if (!mIsRecording) {
+        if (!sIsRecording) {
             return;
         }
-        mIsRecording = false;
-        mRecordingCount++;
-        string aPath = Path.Combine(Path.GetTempPath(), "everyplay", "thumbnail" + mRecordingCount + ".png");
-        Debug.Log("Everyplay: recording " + mRecordingCount + " stopped, thumbnail " + aPath);
+        sIsRecording = false;
+        sRecordingCount++;
+        string aPath = Path.Combine(Path.GetTempPath(), "everyplay", "thumbnail" + sRecordingCount + ".png");
+        Debug.Log("Everyplay: recording " + sRecordingCount + " stopped, thumbnail " + aPath);
         if (ThumbnailReadyAtFilePath != null) {
             ThumbnailReadyAtFilePath(aPath);
-        }
-    }
-
-    /// <summary>Test hook: the player closes Everyplay's sharing view, which raises WasClosed.</summary>
-    public static void Close() {
-        Debug.Log("Everyplay: view closed");
-        if (WasClosed != null) {
-            WasClosed();
         }
     }
 }

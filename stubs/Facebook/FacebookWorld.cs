@@ -20,8 +20,8 @@ using Facebook;
 internal class FacebookWorld {
     public const string SETTING = "FACEBOOK_WORLD";
     // Escapes as the Graph API does: a quote as \", never as \u0022 (the game decodes \uXXXX before it parses).
-    private static readonly JsonSerializerOptions mWriteOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-    private static readonly JsonDocumentOptions mReadOptions = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
+    private static readonly JsonSerializerOptions sWriteOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+    private static readonly JsonDocumentOptions sReadOptions = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
     private readonly JsonObject mUser;
     private readonly JsonArray mFriends;
     private readonly JsonArray mRequests;
@@ -43,7 +43,7 @@ internal class FacebookWorld {
             return new FacebookWorld(new JsonObject());
         }
         try {
-            return new FacebookWorld(JsonNode.Parse(File.ReadAllText(aPath), null, mReadOptions).AsObject());
+            return new FacebookWorld(JsonNode.Parse(File.ReadAllText(aPath), null, sReadOptions).AsObject());
         } catch (Exception aException) {
             throw new InvalidDataException(SETTING + "=" + aPath + ": " + aException.Message, aException);
         }
@@ -52,7 +52,7 @@ internal class FacebookWorld {
     public string UserID { get { return Str(mUser["id"]); } }
 
     public static string ToJson(JsonNode iNode) {
-        return iNode.ToJsonString(mWriteOptions);
+        return iNode.ToJsonString(sWriteOptions);
     }
 
     /// <summary>

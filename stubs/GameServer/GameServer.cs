@@ -27,21 +27,21 @@ public static class GameServer {
     public static readonly string[] HOSTS = { "https://game-server.example", "https://graph.facebook.com" };
 
     private const string COOKIE = "sid";
-    private static readonly byte[] mPicture = Convert.FromBase64String(
+    private static readonly byte[] sPicture = Convert.FromBase64String(
         "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
-    private static readonly Regex mPicturePath = new Regex("^/[^/]+/picture$");
-    private static readonly JsonSerializerOptions mWriteOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-    private static readonly object mLock = new object();
-    private static readonly object mSessionLock = new object();
-    private static HttpListener mListener;
-    private static Task mLoop;
-    private static HashSet<string> mSessions;
+    private static readonly Regex sPicturePath = new Regex("^/[^/]+/picture$");
+    private static readonly JsonSerializerOptions sWriteOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+    private static readonly object sLock = new object();
+    private static readonly object sSessionLock = new object();
+    private static HttpListener sListener;
+    private static Task sLoop;
+    private static HashSet<string> sSessions;
 
     /// <summary>Where each request is logged ("METHOD path -> status"); null logs nothing.</summary>
     public static TextWriter Log { get; set; }
     public static GameStore Store { get; private set; }
     public static int Port { get; private set; }
-    public static bool IsRunning { get { return mListener != null; } }
+    public static bool IsRunning { get { return sListener != null; } }
     public static string Url { get { return "http://127.0.0.1:" + Port; } }
     /// <summary>The WWW_HOST_MAP value that points every fixed host at this server.</summary>
     public static string HostMap { get { return string.Join(";", HOSTS.Select(iHost => iHost + "=" + Url)); } }
@@ -53,8 +53,8 @@ public static class GameServer {
 
     /// <summary>Starts on the port (0: a free one) with the store kept in iDataPath (null: memory only). Returns the port.</summary>
     public static int Start(int iPort, string iDataPath) {
-        lock (mLock) {
-            if (mListener != null) {
+        lock (sLock) {
+            if (sListener != null) {
                 throw new InvalidOperationException("GameServer already runs on port " + Port);
             }
             GameStore aStore = new GameStore(iDataPath);
@@ -64,23 +64,23 @@ public static class GameServer {
             aListener.Start();
             Store = aStore;
             Port = aPort;
-            mSessions = new HashSet<string>();
-            mListener = aListener;
-            mLoop = Task.Run(() => Serve(aListener));
+            sSessions = new HashSet<string>();
+            sListener = aListener;
+            sLoop = Task.Run(() => Serve(aListener));
             return aPort;
         }
     }
 
     /// <summary>Stops listening; a request after this fails to connect. Does nothing when not running.</summary>
     public static void Stop() {
-        lock (mLock) {
-            if (mListener == null) {
+        lock (sLock) {
+            if (sListener == null) {
                 return;
             }
-            mListener.Close();
-            mLoop.Wait();
-            mListener = null;
-            mLoop = null;
+            sListener.Close();
+            sLoop.Wait();
+            sListener = null;
+            sLoop = null;
         }
     }
 
@@ -124,8 +124,8 @@ public static class GameServer {
         HttpListenerResponse aResponse = iContext.Response;
         string aPath = aRequest.Url.AbsolutePath;
         KeepSession(aRequest, aResponse);
-        if (aRequest.HttpMethod == "GET" && mPicturePath.IsMatch(aPath)) {
-            Send(aResponse, 200, "image/png", mPicture);
+        if (aRequest.HttpMethod == "GET" && sPicturePath.IsMatch(aPath)) {
+            Send(aResponse, 200, "image/png", sPicture);
             Log?.WriteLine("GET " + aPath + " -> picture");
             return;
         }
@@ -139,7 +139,7 @@ public static class GameServer {
         }
         Reply aReply = Answer(aRequest.HttpMethod, aPath, new Form(aParameters));
         byte[] aBody = Encoding.UTF8.GetBytes(new JsonObject {
-            ["status"] = aReply.Status, ["message"] = aReply.Message, ["content"] = aReply.Content }.ToJsonString(mWriteOptions));
+            ["status"] = aReply.Status, ["message"] = aReply.Message, ["content"] = aReply.Content }.ToJsonString(sWriteOptions));
         Send(aResponse, aReply.HttpStatus, "application/json; charset=utf-8", aBody);
         Log?.WriteLine(aRequest.HttpMethod + " " + aPath + " -> " + aReply.Status);
     }
@@ -248,12 +248,12 @@ public static class GameServer {
         string aCookie = iRequest.Headers["Cookie"] ?? "";
         string aSession = aCookie.Split(';').Select(iPart => iPart.Trim())
             .Where(iPart => iPart.StartsWith(COOKIE + "=")).Select(iPart => iPart.Substring(COOKIE.Length + 1)).FirstOrDefault();
-        lock (mSessionLock) {
-            if (aSession != null && mSessions.Contains(aSession)) {
+        lock (sSessionLock) {
+            if (aSession != null && sSessions.Contains(aSession)) {
                 return;
             }
             aSession = Guid.NewGuid().ToString("N");
-            mSessions.Add(aSession);
+            sSessions.Add(aSession);
         }
         iResponse.AddHeader("Set-Cookie", COOKIE + "=" + aSession + "; path=/");
     }

@@ -48,7 +48,7 @@ public class GameStore {
         public List<User> Users = new List<User>();
     }
 
-    private static readonly JsonSerializerOptions mOptions = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+    private static readonly JsonSerializerOptions sOptions = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
     private readonly object mLock = new object();
     private readonly string mPath;
     private Content mContent;
@@ -59,7 +59,7 @@ public class GameStore {
         mContent = new Content();
         if (mPath != null && File.Exists(mPath)) {
             try {
-                mContent = JsonSerializer.Deserialize<Content>(File.ReadAllText(mPath), mOptions) ?? new Content();
+                mContent = JsonSerializer.Deserialize<Content>(File.ReadAllText(mPath), sOptions) ?? new Content();
             } catch (JsonException aException) {
                 throw new InvalidDataException(mPath + ": " + aException.Message, aException);
             }
@@ -185,7 +185,7 @@ public class GameStore {
         string aDirectory = Path.GetDirectoryName(Path.GetFullPath(mPath));
         Directory.CreateDirectory(aDirectory);
         string aTemporary = mPath + ".tmp";
-        File.WriteAllText(aTemporary, JsonSerializer.Serialize(mContent, mOptions));
+        File.WriteAllText(aTemporary, JsonSerializer.Serialize(mContent, sOptions));
         File.Move(aTemporary, mPath, true);
     }
 }

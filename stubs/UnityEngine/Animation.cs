@@ -40,7 +40,6 @@ namespace UnityEngine
         public bool isPlaying { get { return states.Exists(s => s.enabled); } }
         public AnimationState this[string name] { get { return State(name, null); } }
 
-        public void AddClip(AnimationClip clip, string newName) { State(newName, clip).clipRef = clip; }
         public bool IsPlaying(string name) { var s = states.Find(x => x.name == name); return s != null && s.enabled; }
         public bool Play() { return defaultClip != null && Play(defaultClip.name); }
         public bool Play(string animation)
@@ -52,9 +51,7 @@ namespace UnityEngine
             state.weight = 1;
             return true;
         }
-        public void CrossFade(string animation) { Play(animation); }
         public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0; } }
-        public void Rewind() { foreach (var s in states) s.time = 0; }
         public void Sample() { }
 
         AnimationState State(string name, AnimationClip clip)

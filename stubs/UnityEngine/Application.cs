@@ -20,7 +20,6 @@ namespace UnityEngine
             }
         }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static void Quit() { Engine.IsQuit = true; }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
     }

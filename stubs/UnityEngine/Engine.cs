@@ -12,9 +12,6 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit; the host stops when it sees it.</summary>
         public static bool IsQuit { get; internal set; }
 
-        /// <summary>Raised at every fixed step, after FixedUpdate and the physics (integration, contacts and their Enter messages).</summary>
-        public static event Action PhysicsStep;
-
         /// <summary>While true, new game objects are assets (prefabs): not in the scene, never awoken or updated.</summary>
         internal static bool LoadingAssets;
 
@@ -48,7 +45,6 @@ namespace UnityEngine
                 {
                     Send(f => f.FixedUpdate);
                     Physics.Simulate(Time.fixedDeltaTime);
-                    try { PhysicsStep?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
                 }
                 finally { Time.inFixedStep = false; }
             }

@@ -25,12 +25,7 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static int touchCount { get { return Touches.Count; } }
         public static Touch GetTouch(int index) { return Touches[index]; }
-        public static bool GetKey(KeyCode key) { return Keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return Keys.Contains(key) && !lastKeys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !Keys.Contains(key) && lastKeys.Contains(key); }
-        public static bool GetMouseButton(int button) { return MouseButtons[button]; }
-        public static bool GetMouseButtonDown(int button) { return MouseButtons[button] && !lastMouse[button]; }
-        public static bool GetMouseButtonUp(int button) { return !MouseButtons[button] && lastMouse[button]; }
 
         internal static void EndFrame()
         {

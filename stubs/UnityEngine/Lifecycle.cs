@@ -28,14 +28,13 @@ namespace UnityEngine
                 if (child.go.active) ActiveChanged(child.go, nowActive);
         }
 
-        internal static void Destroy(Object obj, bool immediate)
+        internal static void Destroy(Object obj)
         {
             if (obj == null) return;
             if (obj is Transform) { Debug.LogError("Destroying the transform component is not permitted; destroy the game object instead."); return; }
             var owner = obj as GameObject ?? (obj as Component)?.go;
             if (owner != null && owner.isAsset && !Engine.LoadingAssets) { Debug.LogError("Destroying assets is not permitted: " + obj.name); return; }
-            if (immediate) DestroyNow(obj);
-            else if (!Engine.pending.Contains(obj)) Engine.pending.Add(obj);
+            if (!Engine.pending.Contains(obj)) Engine.pending.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)

@@ -32,8 +32,7 @@ namespace UnityEngine
         public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
 
         /// <summary>Takes effect at the end of the frame (Engine.Step); OnDestroy runs then.</summary>
-        public static void Destroy(Object obj) { Lifecycle.Destroy(obj, false); }
-        public static void DestroyImmediate(Object obj) { Lifecycle.Destroy(obj, true); }
+        public static void Destroy(Object obj) { Lifecycle.Destroy(obj); }
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation); }
 

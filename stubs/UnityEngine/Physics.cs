@@ -7,11 +7,10 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         Vector3 linear, angular, force, acceleration;
-        bool sleeping;
         /// <summary>This body's place in the current physics step (Physics.Simulate).</summary>
         internal int slot = -1;
-        public Vector3 velocity { get { return linear; } set { linear = value; sleeping = false; } }
-        public Vector3 angularVelocity { get { return angular; } set { angular = value; sleeping = false; } }
+        public Vector3 velocity { get { return linear; } set { linear = value; } }
+        public Vector3 angularVelocity { get { return angular; } set { angular = value; } }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public bool isKinematic { get; set; }
@@ -21,7 +20,6 @@ namespace UnityEngine
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            sleeping = false;
             switch (mode)
             {
                 case ForceMode.Force: this.force += force; break;
@@ -30,15 +28,13 @@ namespace UnityEngine
                 case ForceMode.VelocityChange: linear += force; break;
             }
         }
-        public void MovePosition(Vector3 position) { this.position = position; }
-        public bool IsSleeping() { return sleeping; }
-        public void Sleep() { sleeping = true; linear = angular = Vector3.zero; }
-        public void WakeUp() { sleeping = false; }
+        /// <summary>Bodies here never fall asleep.</summary>
+        public bool IsSleeping() { return false; }
 
         /// <summary>One fixed step: forces and Physics.gravity (with useGravity) change the velocity, drag slows it, the velocity moves the transform.</summary>
         internal void Integrate(float dt)
         {
-            if (!isKinematic && !sleeping)
+            if (!isKinematic)
             {
                 linear += (force * (1f / mass) + acceleration + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
                 if (drag > 0) linear *= Mathf.Max(0f, 1f - drag * dt);
@@ -289,6 +285,7 @@ namespace UnityEngine
                     bool trigger = a.trigger || b.trigger;
                     if (trigger ? a.body < 0 && b.body < 0 : !a.dynamic && !b.dynamic) continue;
                     if (a.body == b.body && a.body >= 0) continue;     // two parts of one body
+                    if (a.box && b.box) continue;                       // no view moves a box against another
                     if (ignoredLayers[a.collider.go.layer, b.collider.go.layer]) continue;
                     if (a.max.x < b.min.x || b.max.x < a.min.x || a.max.y < b.min.y || b.max.y < a.min.y || a.max.z < b.min.z || b.max.z < a.min.z) continue;
                     if (Separation(ref a, a.center, ref b, b.center, out _) >= ContactOffset) continue;
@@ -332,7 +329,7 @@ namespace UnityEngine
 
         static Vector3 Center(ref Shape s) { return s.dynamic ? s.center + moved[s.body] : s.center; }
 
-        /// <summary>The gap between two shapes (negative: how deep they overlap) and the normal from a towards b.</summary>
+        /// <summary>The gap between two shapes, one a sphere at least (negative: how deep they overlap), and the normal from a towards b.</summary>
         static float Separation(ref Shape a, Vector3 ca, ref Shape b, Vector3 cb, out Vector3 normal)
         {
             if (!a.box && !b.box)
@@ -343,13 +340,9 @@ namespace UnityEngine
                 return distance - a.radius - b.radius;
             }
             if (!a.box) return SphereBox(a.radius, ca, ref b, cb, out normal);
-            if (!b.box)
-            {
-                float sep = SphereBox(b.radius, cb, ref a, ca, out normal);
-                normal = -normal;
-                return sep;
-            }
-            return BoxBox(ref a, ca, ref b, cb, out normal);
+            float sep = SphereBox(b.radius, cb, ref a, ca, out normal);
+            normal = -normal;
+            return sep;
         }
 
         /// <summary>Normal from the sphere towards the box.</summary>
@@ -373,28 +366,6 @@ namespace UnityEngine
             else if (fy <= fz) { axis = box.y; along = ly; depth = fy; }
             normal = along < 0 ? axis : -axis;
             return -depth - radius;
-        }
-
-        /// <summary>Separating axes of the two boxes' faces (edge pairs left out): the least overlap and its axis, from a towards b.</summary>
-        static float BoxBox(ref Shape a, Vector3 ca, ref Shape b, Vector3 cb, out Vector3 normal)
-        {
-            Vector3 d = cb - ca;
-            float best = float.NegativeInfinity;
-            normal = Vector3.up;
-            for (int k = 0; k < 6; k++)
-            {
-                Vector3 axis = k < 3 ? Axis(ref a, k) : Axis(ref b, k - 3);
-                float along = Vector3.Dot(d, axis), sep = Mathf.Abs(along) - Reach(ref a, axis) - Reach(ref b, axis);
-                if (sep > best) { best = sep; normal = along < 0 ? -axis : axis; }
-            }
-            return best;
-        }
-
-        static Vector3 Axis(ref Shape s, int i) { return i == 0 ? s.x : i == 1 ? s.y : s.z; }
-
-        static float Reach(ref Shape s, Vector3 axis)
-        {
-            return Mathf.Abs(Vector3.Dot(s.x, axis)) * s.half.x + Mathf.Abs(Vector3.Dot(s.y, axis)) * s.half.y + Mathf.Abs(Vector3.Dot(s.z, axis)) * s.half.z;
         }
 
         static long Key(Collider a, Collider b)

@@ -71,7 +71,6 @@ namespace UnityEngine
         }
 
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
 
         /// <summary>The descendant at this path of child names ("A/B"), inactive ones included.</summary>
         public Transform Find(string name)

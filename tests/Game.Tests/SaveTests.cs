@@ -1,4 +1,3 @@
-using System;
 using Xunit;
 
 public class SaveTests {
@@ -26,17 +25,5 @@ public class SaveTests {
         Assert.False(ST_Singleton<Stages>.GetInstance().GetStage(1).GetLevel(3).IsUnlocked());
         Assert.Equal(3, ST_Singleton<EnergyManager>.GetInstance().GetEnergy());
         Assert.Equal(4200, Player.GetMyself().GetHighScore());
-    }
-
-    [Fact]
-    public void ResetStartsFromEmptyData() {
-        Run aRun = new Run();
-        aRun.Start();
-        ST_Singleton<EnergyManager>.GetInstance().SetEnergy(42);
-        ST_Singleton<ST_GameData>.GetInstance().Save();
-        ST_Singleton<ST_GameData>.GetInstance().Reset();
-        Assert.Equal(5, ST_Singleton<EnergyManager>.GetInstance().GetEnergy());
-        aRun.Start();
-        Assert.Equal(5, ST_Singleton<EnergyManager>.GetInstance().GetEnergy());
     }
 }

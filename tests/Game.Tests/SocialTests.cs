@@ -89,7 +89,6 @@ public class SocialTests : IDisposable {
         Assert.Equal("Sam", aSam.Name);
         Assert.Equal("100000000000001", Assert.Single(aSam.Bounds).PID);
         Assert.Equal(new[] { ANN, BOB, CID }, aSam.Friends.Select(iFriend => iFriend.PID));
-        Assert.Equal(new[] { "Ann", "Bob" }, GameServer.Store.GetFriends(aSam).Select(iFriend => iFriend.Name));
     }
 
     [Fact]

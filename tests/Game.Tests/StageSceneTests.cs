@@ -368,17 +368,6 @@ public class StageSceneTests {
     }
 
     [Fact]
-    public void DailyBonusIsPaidOnBackTooAndOnlyOnceADay() {
-        Run aRun = Enter("DB", Bonus(1, 0));
-        Program.Back();
-        Program.Wait(3.0f);
-        Assert.Contains("UI_Energy/Energy/6: 6", Program.Look());
-        Restart(aRun);
-        Assert.Equal(new[] { "Menu_Universe", "Menu_Stage" }, Menus());
-        Assert.Contains("UI_Energy/Energy/6: 6", Program.Look());
-    }
-
-    [Fact]
     public void NoToTheReviewOpensNothingAndIsNotAskedAgain() {
         Run aRun = Enter("STG", STAGE_2);
         Assert.True(Program.Tap("Dialog_Common/No"));

@@ -41,26 +41,6 @@ namespace UnityEngine
             return FromMatrix(FromToMatrix(fromDirection / fromMag, toDirection / toMag));
         }
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-        // As Unity: when up is parallel to forward, falls back to the rotation from +z to forward.
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-        {
-            float mag = forward.magnitude;
-            if (mag < 1E-05f) return identity;
-            Vector3 z = forward / mag;
-            Vector3 x = Vector3.Cross(upwards, z);
-            float xMag = x.magnitude;
-            if (xMag >= 1E-05f)
-            {
-                x /= xMag;
-                Vector3 y = Vector3.Cross(z, x);
-                if (Mathf.Abs(y.sqrMagnitude - 1f) <= 1E-06f)
-                    return FromMatrix(new float[3, 3] { { x.x, y.x, z.x }, { x.y, y.y, z.y }, { x.z, y.z, z.z } });
-            }
-            return FromMatrix(FromToMatrix(Vector3.forward, z));
-        }
-
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
@@ -70,22 +50,6 @@ namespace UnityEngine
 
         // Component-wise blend along the shorter way, then normalized; t is clamped to [0, 1].
         public static Quaternion Lerp(Quaternion from, Quaternion to, float t) => LerpCore(from, to, Mathf.Clamp01(t));
-
-        public static Quaternion Slerp(Quaternion from, Quaternion to, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float dot = Dot(from, to);
-            if (dot < 0f)
-            {
-                dot = -dot;
-                to = new Quaternion(-to.x, -to.y, -to.z, -to.w);
-            }
-            if (dot >= 0.95f) return LerpCore(from, to, t);
-            float angle = Mathf.Acos(dot);
-            float div = 1f / Mathf.Sin(angle), sa = Mathf.Sin(angle * t), sb = Mathf.Sin(angle * (1f - t));
-            return new Quaternion((from.x * sb + to.x * sa) * div, (from.y * sb + to.y * sa) * div,
-                                  (from.z * sb + to.z * sa) * div, (from.w * sb + to.w * sa) * div);
-        }
 
         public static Quaternion operator *(Quaternion l, Quaternion r) => new Quaternion(
             l.w * r.x + l.x * r.w + l.y * r.z - l.z * r.y,
