@@ -152,13 +152,10 @@ public static class Program {
             aTouch.phase = (i == 0) ? TouchPhase.Began : (i > aFrames) ? TouchPhase.Ended : TouchPhase.Moved;
             Input.Touches.Clear();
             Input.Touches.Add(aTouch);
-            Input.mousePosition = aPosition;
-            Input.MouseButtons[0] = (i <= aFrames);
             Engine.Step();
             aLast = aPosition;
         }
         Input.Touches.Clear();
-        Input.MouseButtons[0] = false;
         Engine.Step();
     }
 

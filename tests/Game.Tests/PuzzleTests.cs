@@ -240,15 +240,12 @@ public class PuzzleTests : IDisposable {
         }
         Touch(aLast, aLast, TouchPhase.Ended);
         Input.Touches.Clear();
-        Input.MouseButtons[0] = false;
         Engine.Step();
     }
 
     private static void Touch(Vector2 iPoint, Vector2 iLast, TouchPhase iPhase) {
         Input.Touches.Clear();
         Input.Touches.Add(new Touch { fingerId = 0, position = iPoint, deltaPosition = iPoint - iLast, deltaTime = Engine.FrameSeconds, tapCount = 1, phase = iPhase });
-        Input.mousePosition = iPoint;
-        Input.MouseButtons[0] = iPhase != TouchPhase.Ended;
         Engine.Step();
     }
 
