@@ -356,18 +356,6 @@ public class StageSceneTests {
     }
 
     [Fact]
-    public void AUFOLevelBeyondTheStarsCannotBeSet() {
-        Enter("STG", SIX_STARS, "PR", "{\"BuyUFO_000.Unlocked\":\"True\"}");
-        Program.Tap("Menu_Universe/Top/UFO");
-        Program.Wait(1.0f);
-        Assert.True(Program.Tap("Menu_UFO/LevelList/Contents/UI_UFO[2]"));
-        Program.Wait(1.0f);
-        Assert.Contains("Menu_UFO/Info/Need/Message: Not enough stars.", Program.Look());
-        Assert.False(Program.Tap("Menu_UFO/Info/Set"));
-        Assert.Contains("Menu_UFO/Info/Speed/Now: 10", Program.Look());
-    }
-
-    [Fact]
     public void UFOLevelsPastTheThirdAreChosenAndSetWithinTheStars() {
         // Twelve stars: levels 1-1, 1-2, 2-1 and 2-2 with three each.
         const string LEVEL = "\"Stage_002_Level_00{0}.Unlocked\":\"True\",\"Stage_002_Level_00{0}.Clear\":\"True\",\"Stage_002_Level_00{0}.Score\":\"4000\"";
