@@ -137,40 +137,39 @@ public static class Program {
     /// frame and ends.
     /// </summary>
     public static void Drag(float iX1, float iY1, float iX2, float iY2, float iSeconds) {
-        int aFrames = Math.Max(1, (int)Math.Ceiling(iSeconds / Engine.FrameSeconds));
-        Vector2 aFrom = new Vector2(iX1, iY1);
-        Vector2 aTo = new Vector2(iX2, iY2);
-        Vector2 aLast = aFrom;
-        for (int i = 0; i <= aFrames + 1 && !Engine.IsQuit; ++i) {
-            Vector2 aPosition = Vector2.Lerp(aFrom, aTo, Mathf.Min((float)i / aFrames, 1.0f));
-            Touch aTouch = new Touch();
-            aTouch.fingerId = 0;
-            aTouch.position = aPosition;
-            aTouch.deltaPosition = aPosition - aLast;
-            aTouch.deltaTime = Engine.FrameSeconds;
-            aTouch.tapCount = 1;
-            aTouch.phase = (i == 0) ? TouchPhase.Began : (i > aFrames) ? TouchPhase.Ended : TouchPhase.Moved;
-            Input.Touches.Clear();
-            Input.Touches.Add(aTouch);
-            Engine.Step();
-            aLast = aPosition;
-        }
-        Input.Touches.Clear();
-        Engine.Step();
+        Fingers(new[] { new Vector2(iX1, iY1) }, new[] { new Vector2(iX2, iY2) }, iSeconds);
     }
 
     /// <summary>
     /// Two fingers side by side about the point, their distance going from the first to the
-    /// second over the given time: they begin, move each frame and end together.
+    /// second over the given time.
     /// </summary>
     public static void Pinch(float iX, float iY, float iFrom, float iTo, float iSeconds) {
+        Fingers(new[] { new Vector2(iX - iFrom * 0.5f, iY), new Vector2(iX + iFrom * 0.5f, iY) },
+            new[] { new Vector2(iX - iTo * 0.5f, iY), new Vector2(iX + iTo * 0.5f, iY) }, iSeconds);
+    }
+
+    /// <summary>
+    /// Each finger from its first point to its second over the given time: they begin, move each
+    /// frame and end together.
+    /// </summary>
+    private static void Fingers(Vector2[] iFrom, Vector2[] iTo, float iSeconds) {
         int aFrames = Math.Max(1, (int)Math.Ceiling(iSeconds / Engine.FrameSeconds));
+        Vector2[] aLast = (Vector2[])iFrom.Clone();
         for (int i = 0; i <= aFrames + 1 && !Engine.IsQuit; ++i) {
-            float aHalf = (iFrom + (iTo - iFrom) * Mathf.Min((float)i / aFrames, 1.0f)) * 0.5f;
-            TouchPhase aPhase = (i == 0) ? TouchPhase.Began : (i > aFrames) ? TouchPhase.Ended : TouchPhase.Moved;
             Input.Touches.Clear();
-            Input.Touches.Add(new Touch { fingerId = 0, position = new Vector2(iX - aHalf, iY), phase = aPhase });
-            Input.Touches.Add(new Touch { fingerId = 1, position = new Vector2(iX + aHalf, iY), phase = aPhase });
+            for (int aFinger = 0; aFinger < iFrom.Length; ++aFinger) {
+                Vector2 aPosition = Vector2.Lerp(iFrom[aFinger], iTo[aFinger], Mathf.Min((float)i / aFrames, 1.0f));
+                Touch aTouch = new Touch();
+                aTouch.fingerId = aFinger;
+                aTouch.position = aPosition;
+                aTouch.deltaPosition = aPosition - aLast[aFinger];
+                aTouch.deltaTime = Engine.FrameSeconds;
+                aTouch.tapCount = 1;
+                aTouch.phase = (i == 0) ? TouchPhase.Began : (i > aFrames) ? TouchPhase.Ended : TouchPhase.Moved;
+                Input.Touches.Add(aTouch);
+                aLast[aFinger] = aPosition;
+            }
             Engine.Step();
         }
         Input.Touches.Clear();

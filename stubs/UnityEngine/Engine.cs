@@ -94,19 +94,17 @@ namespace UnityEngine
         }
 
         /// <summary>Raises OnApplicationPause(paused) on every live script that has it.</summary>
-        public static void SetPause(bool paused)
-        {
-            foreach (var c in components.ToArray())
-                if (c is MonoBehaviour b && !b.destroyed && b.awoken)
-                    Messages.Call(b, Messages.Of(b).OnApplicationPause, paused);
-        }
+        public static void SetPause(bool paused) { SendToLive(f => f.OnApplicationPause, paused); }
 
         /// <summary>Raises OnApplicationQuit on every live script that has it, as the player does when the program ends.</summary>
-        public static void Exit()
+        public static void Exit() { SendToLive(f => f.OnApplicationQuit, null); }
+
+        /// <summary>Calls one message on every awoken script, enabled or not, whose object may be inactive.</summary>
+        static void SendToLive(Func<Messages.ForType, Messages.Method> pick, object arg)
         {
             foreach (var c in components.ToArray())
                 if (c is MonoBehaviour b && !b.destroyed && b.awoken)
-                    Messages.Call(b, Messages.Of(b).OnApplicationQuit);
+                    Messages.Call(b, pick(Messages.Of(b)), arg);
         }
 
         static void RunStarts()
