@@ -4,7 +4,7 @@ using UnityEngine;
 /// Base of the stage screen's menus. A menu can open others as its sub menus: the universe menu
 /// holds the stage or the UFO menu, the stage menu the ready menu, and the ready menu the item or
 /// UFO settings menu. A sub menu gets the first chance at every press that reaches its parent,
-/// and closes together with it.
+/// is disabled and enabled with it, and closes together with it.
 /// </summary>
 public class Menu_Shared : STEZ_Menu
 {
@@ -77,6 +77,18 @@ public class Menu_Shared : STEZ_Menu
 		if (mSubMenu.IsTerminate()) return false;
 
 		return mSubMenu.OnButtonPressed(iButton);
+	}
+
+	/// <summary>
+	/// The open sub menu is disabled and enabled together with this menu.
+	/// </summary>
+	public override void SetEnable(bool iEnable, bool iIsBlind)
+	{
+		base.SetEnable(iEnable, iIsBlind);
+		if (IsSubMenu())
+		{
+			mSubMenu.SetEnable(iEnable, iIsBlind);
+		}
 	}
 
 	/// <summary>

@@ -85,8 +85,7 @@ public class STEZ_ButtonAction : MonoBehaviour {
         if (aController == null || aComponent == null) {
             return false;
         }
-        STEZ_Menu aMenu = FindMenu(aComponent.transform);
-        if (aMenu != null && !aMenu.IsInputReady()) {
+        if (!STEZ_Menu.IsInputReadyAt(aComponent.transform)) {
             return false;
         }
         for (STEZ_ButtonAction aPressed = this; aPressed != null; aPressed = aPressed.mGroup) {
@@ -124,18 +123,5 @@ public class STEZ_ButtonAction : MonoBehaviour {
                 mGroup = aTransform.GetComponent<STEZ_ButtonGroup>();
             }
         }
-    }
-
-    /// <summary>
-    /// The menu at or above iObject.
-    /// </summary>
-    private static STEZ_Menu FindMenu(Transform iObject) {
-        for (Transform aTransform = iObject; aTransform != null; aTransform = aTransform.parent) {
-            STEZ_Menu aMenu = aTransform.GetComponent<STEZ_Menu>();
-            if (aMenu != null) {
-                return aMenu;
-            }
-        }
-        return null;
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// OnBootFinish a frame later); Terminate closes it (OnTerminateFinish a frame later), after
 /// which the object it was booted for gets OnDismissFinish (and OnDialogFinish for a dialog), and
 /// a menu that booted it as a caller is brought in again. While it is open, that caller menu and
-/// the menus it is a sub menu of take no press (disabled with their blind). A menu that is not
+/// the menus it is a sub menu of take no input (disabled with their blind). A menu that is not
 /// booted is inactive.
 /// Presses reach OnButtonPressed, the back key OnEscape.
 /// </summary>
@@ -227,6 +227,19 @@ public class STEZ_Menu : MonoBehaviour, STEZ_IController {
     /// </summary>
     internal bool IsInputReady() {
         return mIsBoot && mIsBootFinish && !mIsTerminate && mIsEnable;
+    }
+
+    /// <summary>
+    /// Whether the menu at or above iObject takes input now; true when there is none.
+    /// </summary>
+    internal static bool IsInputReadyAt(Transform iObject) {
+        for (Transform aTransform = iObject; aTransform != null; aTransform = aTransform.parent) {
+            STEZ_Menu aMenu = aTransform.GetComponent<STEZ_Menu>();
+            if (aMenu != null) {
+                return aMenu.IsInputReady();
+            }
+        }
+        return true;
     }
 
     internal void SetReturnMenu(STEZ_Menu iMenu) {

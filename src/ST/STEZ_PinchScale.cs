@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A two-finger pinch as a number: while enabled and two fingers are down, the scale changes by
-/// as much as the distance between them does (in UI units, times Sensitivity), kept between the
-/// minimum and the maximum.
+/// A two-finger pinch as a number: while enabled, its menu takes input and two fingers are down,
+/// the scale changes by as much as the distance between them does (in UI units, times
+/// Sensitivity), kept between the minimum and the maximum.
 /// </summary>
 public class STEZ_PinchScale : MonoBehaviour {
     public float Sensitivity = 1.0f;
@@ -54,7 +54,8 @@ public class STEZ_PinchScale : MonoBehaviour {
 
     private void Update() {
         ST_InputManager aInput = ST_Singleton<ST_InputManager>.GetInstance();
-        if (!mIsEnabled || aInput == null || aInput.GetTouchCount() < 2) {
+        // As with a scroll list, no touch is taken while the menu takes no input.
+        if (!mIsEnabled || aInput == null || aInput.GetTouchCount() < 2 || !STEZ_Menu.IsInputReadyAt(transform)) {
             mFingerA = -1;
             mFingerB = -1;
             return;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// rightwards (when the cell pitch has x) or downwards (y), under a child "Contents" that moves by
 /// the scroll. The scroll runs from 0 to -ScrollMax; a finger that touches down inside the
 /// visible area (RenderSeconds from the origin, right and down) drags it while the list is
-/// enabled. ScrollMax follows the items when AutoCalculateScrollMax is set.
+/// enabled and its menu takes input. ScrollMax follows the items when AutoCalculateScrollMax is set.
 /// </summary>
 public class STEZ_ScrollList : MonoBehaviour {
     private const string NAME_CONTENTS = "Contents";
@@ -168,6 +168,11 @@ public class STEZ_ScrollList : MonoBehaviour {
     protected virtual void Update() {
         ST_InputManager aInput = ST_Singleton<ST_InputManager>.GetInstance();
         if (aInput == null) {
+            return;
+        }
+        // No touch is taken while the menu takes no input, as a button takes no press.
+        if (!STEZ_Menu.IsInputReadyAt(transform)) {
+            Stop();
             return;
         }
         ST_InputManager.Touch aTouch = ST_InputManager.Touch.DEFAULT;

@@ -332,6 +332,27 @@ public class StageSceneTests {
     }
 
     [Fact]
+    public void UnderTheStoreTheMapAndReadyTakeNoInputUntilItsBack() {
+        Enter("GAME", REVIEWED, "STG", STAGE_2);
+        Assert.True(Program.Tap("Menu_Universe/Top/Store"));
+        Program.Wait(1.0f);
+        Program.Drag(400.0f, 400.0f, 100.0f, 400.0f, 0.3f);
+        Program.Wait(1.0f);
+        Assert.Equal(0, StageMenu().StageList.GetCurrentPage());
+        Assert.True(Program.Tap("Menu_Store/Top/Back"));
+        Program.Wait(1.0f);
+        Ready();
+        Assert.True(Program.Tap("Menu_Universe/Top/Store"));
+        Program.Wait(1.0f);
+        Assert.False(Program.Tap("Menu_Ready/Center/Play"));
+        Assert.True(Program.Tap("Menu_Store/Top/Back"));
+        Program.Wait(1.0f);
+        Assert.True(Program.Tap("Menu_Ready/Center/Play"));
+        Program.Wait(3.0f);
+        Assert.Contains("scene Scene_Puzzle", Program.Look());
+    }
+
+    [Fact]
     public void AnItemWithNoneOwnedOffersItsPurchaseInstead() {
         Enter();
         Ready("Item");
