@@ -330,11 +330,8 @@ public class CameraController : ST_Singleton<CameraController>
         this.mQuakes.RemoveAll(IsFinishQuake);
 
         if (this.MainCamera != null) {
-            // When no shake is active, the camera keeps its last local position, which is a
-            // leftover shake offset if one was applied.
-            if(this.mQuakeOffset != Vector3.zero){
-                this.MainCamera.localPosition = this.mQuakeOffset;
-            }
+            // With no shake active the offset is zero, so the camera comes back to rest.
+            this.MainCamera.localPosition = this.mQuakeOffset;
 
             this.MainCamera.localRotation = Quaternion.identity;
         }
@@ -415,8 +412,8 @@ public class CameraController : ST_Singleton<CameraController>
             }
 
             // The decay uses the remaining time before this frame's decrement. Example: 1 s total
-            // with 0.25 s left scales the offset to 25 %.
-            this.mOffset *= (this.mRemainingSeconds / this.mSeconds);
+            // with 0.25 s left scales the offset to 25 %. A shake of no length moves nothing.
+            this.mOffset *= (0f < this.mSeconds) ? (this.mRemainingSeconds / this.mSeconds) : 0f;
             this.mRemainingSeconds = Mathf.Max(this.mRemainingSeconds - elapsedSeconds, 0f);
             this.mUpdateTime = nowTime;
             this.mIsFirst = false;

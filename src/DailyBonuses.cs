@@ -37,8 +37,8 @@ public class DailyBonuses : ST_XMLSingleton<DailyBonuses>, ST_ISaveLoad {
             string iDate = iGameData.GetString(KEY_LAST_DATE, string.Empty);
 
             if((iDate != null) && (iDate != string.Empty)){
-                // The date is parsed in the current culture, matching how Save writes it with
-                // ToString().
+                // Save writes the date in the round-trip form, which reads the same in any culture;
+                // a date saved earlier in the current culture's form reads as before.
                 this.SetLastBonusDate(DateTime.Parse(iDate));
             }
         }
@@ -47,7 +47,7 @@ public class DailyBonuses : ST_XMLSingleton<DailyBonuses>, ST_ISaveLoad {
     void ST_ISaveLoad.Save(ST_GameData iGameData)
     {
         {
-            iGameData.SetString(KEY_LAST_DATE, this.GetLastBonusDate().ToString());
+            iGameData.SetString(KEY_LAST_DATE, this.GetLastBonusDate().ToString("o", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         {

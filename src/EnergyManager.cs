@@ -20,14 +20,15 @@ public class EnergyManager : ST_Singleton<EnergyManager>, ST_ISaveLoad {
         mIsHealing = iGameData.GetBool(KEY_IS_HEALING, false);
         string aString = iGameData.GetString(KEY_TIME, string.Empty);
         if (aString != null && aString != string.Empty) {
-            // Parsed with the current culture's format, matching the ToString used in Save.
+            // Save writes the round-trip form, which reads the same in any culture; a time saved
+            // earlier in the current culture's form reads as before.
             mLastHeal = DateTime.Parse(aString);
         }
     }
 
     void ST_ISaveLoad.Save(ST_GameData iGameData) {
         iGameData.SetInt(KEY_VALUE, mEnergy);
-        iGameData.SetString(KEY_TIME, mLastHeal.ToString());
+        iGameData.SetString(KEY_TIME, mLastHeal.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
         iGameData.SetBool(KEY_IS_HEALING, mIsHealing);
     }
 

@@ -81,11 +81,14 @@ public class FacebookManager : APIManager<FacebookManager> {
                 yield return aWWW;
                 if (aWWW.error == null) {
                     mLoadingIcon.Texture = aWWW.texture;
+                } else {
+                    // A failed download leaves the queue, so it does not hold up the others; the
+                    // next LoadIcon for that user queues it again.
+                    mIcons.Remove(mLoadingIcon.UserID);
                 }
             }
             mLoadingIcon = null;
-            // Picks the next entry still lacking a texture. A failed download keeps a null
-            // texture, so it is retried.
+            // Picks the next entry still lacking a texture.
             foreach (KeyValuePair<string, IconManager> aPair in mIcons) {
                 if (aPair.Value.Texture == null) {
                     mLoadingIcon = aPair.Value;

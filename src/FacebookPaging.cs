@@ -23,12 +23,10 @@ public class FacebookPaging {
 
     public bool FromJSON(ST_JSONMap iJSON) {
         Clear();
-        // Both cursors must be present; a page with only one keeps both null.
+        // A cursor that the page lacks stays null: the first page has no previous, the last no next.
         if (!iJSON.Is()) {return false;}
-        if (!iJSON.Is("previous")) {return false;}
-        if (!iJSON.Is("next")) {return false;}
-        mPrevious = iJSON.GetString("previous");
-        mNext = iJSON.GetString("next");
+        if (iJSON.Is("previous")) {mPrevious = iJSON.GetString("previous");}
+        if (iJSON.Is("next")) {mNext = iJSON.GetString("next");}
         return true;
     }
 }

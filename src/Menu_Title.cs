@@ -153,8 +153,8 @@ public class Menu_Title : STEZ_Menu {
                 if( iButton.name == "Start" ) {
                         TutorialManager tutorial = ST_Singleton<TutorialManager>.GetInstance();
                         // The tutorial question is asked only until the START_QUESTION phase is
-                        // finished. If the dialog opens, the stage request waits for the dialog's
-                        // answer.
+                        // finished. If the dialog opens, the stage is requested by the next press,
+                        // after the answer (a yes boots the title tutorial, which guides that press).
                         if( !mIsTutorialQuestion && !tutorial.IsFinish( TutorialPhase.START_QUESTION ) ) {
                                 string message	= ST_Singleton<ST_GameStrings>.GetInstance().GetString( "Tutorial_001" );
                                 mIsTutorialQuestion		= ST_Singleton<ST_UIManager>.GetInstance().BootCommonDialogYesNo( gameObject, message );

@@ -91,7 +91,7 @@ public class Menu_UFOSettings : Menu_Shared {
                                 // Jumping to the ship screen needs the ready menu and its tab
                                 // menu's parent. The tab menu is closed only if the ship menu
                                 // actually booted.
-                                if( readyMenu != null && tabMenu.GetParent() != null && tabMenu.GetParent().BootSubMenu( "Menu_UFO", false ) ) {
+                                if( tabMenu != null && tabMenu.GetParent() != null && tabMenu.GetParent().BootSubMenu( "Menu_UFO", false ) ) {
                                         Menu_Universe sourceMenu	= uiManager.GetMenu<Menu_Universe>( "Menu_Universe", false );
                                         sourceMenu.SetJumpUFO( true );
                                         tabMenu.Terminate();

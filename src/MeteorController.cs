@@ -38,6 +38,7 @@ public class MeteorController : PooledObject
 	GameObject mModelDiamond001;
 	GameObject mModelDiamond002;
 	GameObject mSelectedGuide;
+	Transform mVirus;
 	bool mIsSelected;
 	bool mIsFloating;
 	float mPlanetRadius;
@@ -235,9 +236,9 @@ public class MeteorController : PooledObject
 		var meteorPool = puzzleManager.GetMeteorPool();
 		if (iCalculator != null)
 		{
-			// This branch runs only when the hard and both diamond models are all still attached.
-			// In that case an impact is processed instead of a normal vanish.
-			if ((mModelHard != null) && (mModelDiamond001 != null) && (mModelDiamond002 != null))
+			// A meteor with a hard or diamond model still attached takes an impact first, which
+			// peels one layer and scores it, and then vanishes.
+			if ((mModelHard != null) || (mModelDiamond001 != null) || (mModelDiamond002 != null))
 			{
 				OnVanishImpact(iCalculator);
 			}
@@ -382,8 +383,8 @@ public class MeteorController : PooledObject
 	IEnumerator ChangeToDiamondProcess()
 	{
 		var virusResource = ST_Singleton<ST_Resources>.GetInstance().Get<Transform>("Effects/Virus");
-		var virus = ST_Unity.Instantiate<Transform>(virusResource, transform);
-		Destroy(virus.GetComponent<ST_ObjectLinker>());
+		mVirus = ST_Unity.Instantiate<Transform>(virusResource, transform);
+		Destroy(mVirus.GetComponent<ST_ObjectLinker>());
 		var timer = 0.0f;
 		while (timer < 3.0f)
 		{
@@ -392,7 +393,7 @@ public class MeteorController : PooledObject
 			timer += ST_Singleton<ST_Time>.GetInstance().GetDeltaTime();
 			yield return null;
 			// If the meteor vanishes during the countdown, the change is abandoned. The virus
-			// effect is not destroyed by this method and mIsChanging stays true.
+			// effect goes in PushToPool, and PopFromPool clears mIsChanging.
 			if (mIsVanish)
 			{
 				yield break;
@@ -402,7 +403,7 @@ public class MeteorController : PooledObject
 		// A null calculator means the swap scores nothing and plays no vanish sound.
 		VanishAndSwap(null, diamond, false);
 		ST_Singleton<ST_SoundManager>.GetInstance().PlaySE(SE.CHANGE_DIAMOND);
-		ST_Unity.DestroyGameObject(ref virus);
+		ST_Unity.DestroyGameObject(ref mVirus);
 		mIsChanging = false;
 		yield break;
 	}
@@ -410,6 +411,7 @@ public class MeteorController : PooledObject
 	==============================================================*/
 	public override void PushToPool(ObjectPool iPool)
 	{
+		ST_Unity.DestroyGameObject(ref mVirus);
 		var puzzleManager = ST_Singleton<PuzzleManager>.GetInstance();
 		if (mModelHard != null)
 		{

@@ -161,8 +161,7 @@ public class MeteorManager : ST_Singleton<MeteorManager>
     // 指定した種類の隕石を作成する
     public MeteorController CreateMeteor( MeteorType iType, MeteorColor iColor, bool iIsBig = false)
     {
-        // The iIsBig argument is not passed on; this overload always requests a small meteor.
-        return this.CreateMeteor(iType, iColor, GetRandomPosition(), false);
+        return this.CreateMeteor(iType, iColor, GetRandomPosition(), iIsBig);
     }
     public MeteorController CreateMeteor( MeteorType iType, MeteorColor iColor, Vector3 iPosition, bool iIsBig = false )
     {

@@ -220,10 +220,14 @@ public class Player : ST_ISaveLoad
 		mFriendUFO.Level = iSource.mFriendUFO.Level;
 		mFriendUFO.Color = iSource.mFriendUFO.Color;
 
+		mInviteCount = iSource.mInviteCount;
+		Array.Copy(iSource.mIsPurchaseUFOs, mIsPurchaseUFOs, mIsPurchaseUFOs.Length);
+
 		for (int i = 0; i < 2; ++ i)
 		{
 			mUFOs[i].IsUnlocked = iSource.mUFOs[i].IsUnlocked;
 			mUFOs[i].IsActive = iSource.mUFOs[i].IsActive;
+			mUFOs[i].IsTracked = iSource.mUFOs[i].IsTracked;
 			mUFOs[i].Level = iSource.mUFOs[i].Level;
 			mUFOs[i].Color = iSource.mUFOs[i].Color;
 		}

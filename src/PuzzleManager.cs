@@ -357,7 +357,10 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
         // countdown start a fresh one when it ends instead of unpausing.
         mIsReresume = mIsResumeProduction;
 
-        StartCoroutine(ResumeProduction());
+        if (!mIsReresume)
+        {
+            StartCoroutine(ResumeProduction());
+        }
     }
 
     /// <summary>

@@ -62,9 +62,8 @@ public class RequestManager : ST_Singleton<RequestManager> , ST_ISaveLoad {
             string aPrefix = string.Format ( PREFIX_FORMAT , i );
             iGameData.SetString ( aPrefix , KEY_FACEBOOK_ID , aLog.FacebookID );
             iGameData.SetString ( aPrefix , KEY_REQUEST_KIND , aLog.Kind.ToString () );
-            // Written with the current culture's DateTime format and read back with
-            // DateTime.Parse, so both sides must share a culture.
-            iGameData.SetString ( aPrefix , KEY_SEND_TIME , aLog.SendTime.ToString () );
+            // Written in the round-trip form, which DateTime.Parse reads the same in any culture.
+            iGameData.SetString ( aPrefix , KEY_SEND_TIME , aLog.SendTime.ToString ( "o" , System.Globalization.CultureInfo.InvariantCulture ) );
             i++;
         }
     }

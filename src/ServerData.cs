@@ -94,8 +94,8 @@ return;
 if (!iAPI.IsCancel() && !iAPI.IsError()) {
 mInvited = mLoad.GetInvited();
 string lData = mLoad.GetData();
-// An empty payload means nothing was saved yet, so the stage ID is left as it was.
-if (lData != string.Empty) {
+// An empty or missing payload means nothing was saved yet, so the stage ID is left as it was.
+if (!string.IsNullOrEmpty(lData)) {
 byte[] lBinary = System.Convert.FromBase64String(lData);
 string lString = System.Text.Encoding.UTF8.GetString(lBinary);
 ST_JSONParameters lParameters = new ST_JSONParameters(lString);

@@ -171,7 +171,8 @@ public class StrokeController : MonoBehaviour
                 //一番近いメテオを選出
                 foreach (MeteorController aMeteor in aManager.GetMeteors())
                 {
-                    if (aMeteor.Type == MeteorType.BLACK_HOLE)
+                    // Any other piece, another black hole included.
+                    if (aMeteor == iMeteor)
                     {
                     }
                     else
@@ -640,6 +641,8 @@ public class StrokeController : MonoBehaviour
                         {
                             //３、戻る
                             BackConnect(aPos);
+                            // The reach is measured from the piece that is last again.
+                            CalculateSelectableDistance(mMeteors.Last.Value);
                         }
                     }
                     else

@@ -59,8 +59,11 @@ public class StrokeLocus : MonoBehaviour
                 if (i > 0)
                 {
                     // The ring radius vector points from the tube object's position toward the
-                    // point. It is spun about the segment direction to lay the ring out.
-                    Vector3 aVertex = (aPoint - aZero).normalized * CircleRadius;
+                    // point, set at right angles to the segment direction (any such direction when
+                    // the two line up). It is spun about the segment direction to lay the ring out.
+                    Vector3 aVertex = aPoint - aZero;
+                    Vector3.OrthoNormalize(ref aPrevious, ref aVertex);
+                    aVertex *= CircleRadius;
                     for (int j = 0; j < aDivide; ++j)
                     {
                         float aDegree = 360.0f * (j / aDivideF);
@@ -78,7 +81,9 @@ public class StrokeLocus : MonoBehaviour
                     // segment-end ring above reuses the previous segment's direction, so both
                     // rings of one segment face the same way.
                     aPoint = iPoints[i];
-                    Vector3 aVertex = (aPoint - aZero).normalized * CircleRadius;
+                    Vector3 aVertex = aPoint - aZero;
+                    Vector3.OrthoNormalize(ref aPrevious, ref aVertex);
+                    aVertex *= CircleRadius;
                     for (int j = 0; j < aDivide; ++j)
                     {
                         float aDegree = 360.0f * (j / aDivideF);

@@ -306,6 +306,11 @@ public class VanishController : MonoBehaviour
 				Destroy( gameObject );
 			}
 		}
+		// So it does too when the last meteors were skipped, having vanished before their turn.
+		if( mMeteors.Count == 0 )
+		{
+			Destroy( gameObject );
+		}
 	}
 
 	private void Update_BlackHole()

@@ -313,6 +313,22 @@ public class PuzzleTests : IDisposable {
         Assert.Equal("90", Shown(SCORE));
         Assert.Equal("03", Shown(CHAIN));
         Assert.Contains("Menu_Puzzle/Capacity/Now: 21", Program.Look());
+
+        // While a finger holds two, the tube between them is round: each ring the tube's radius from its meteor, across the way.
+        List<MeteorController> aTwo = null;
+        Assert.True(Until(() => (aTwo = Chain(2)) != null, 20.0f));
+        Touch(Screen(aTwo[0]), Screen(aTwo[0]), TouchPhase.Began);
+        Touch(Screen(aTwo[1]), Screen(aTwo[0]), TouchPhase.Moved);
+        Vector3[] aRings = GameObject.Find("StrokeLocus").GetComponent<MeshFilter>().mesh.vertices;
+        Vector3 aWay = (aTwo[1].transform.position - aTwo[0].transform.position).normalized;
+        Assert.Equal(16, aRings.Length);
+        for (int i = 0; i < aRings.Length; ++i) {
+            Vector3 aOff = aRings[i] - aTwo[i / 8].transform.position;
+            Assert.Equal(0.2f, aOff.magnitude, 2);
+            Assert.Equal(0.0f, Vector3.Dot(aOff, aWay), 2);
+        }
+        Touch(Screen(aTwo[1]), Screen(aTwo[1]), TouchPhase.Ended);
+        Input.Touches.Clear();
     }
 
     [Fact]
@@ -387,7 +403,7 @@ public class PuzzleTests : IDisposable {
 
     [Fact]
     public void AVanishBesideAHardMeteorBreaksItsShellAndCountsForTheMission() {
-        Enter(Opened(2, 2));
+        Enter(Opened(2, 2) + ",'ITEM':{'Item_004.PossessCount':'1'}");
         Play(2);
         Assert.Equal("6", Shown("Menu_Puzzle/Missions/Center/UI_MissionMeteor/Count"));
         List<MeteorController> aHards = Floating(MeteorType.HARD);
@@ -401,11 +417,17 @@ public class PuzzleTests : IDisposable {
         Assert.Equal("5", Shown("Menu_Puzzle/Missions/Center/UI_MissionMeteor/Count"));
         Program.Wait(1.0f);
         Assert.Equal("140", Shown(SCORE));
+
+        // The remove-all item breaks each floating hard meteor's shell before it goes, and each counts.
+        int aLeft = 5 - Floating(MeteorType.HARD).Count;
+        Tap("Menu_Puzzle/VanishMeteor", 2.5f);
+        Assert.DoesNotContain(Meteors(), iMeteor => iMeteor.IsFloating());
+        Assert.Equal(Math.Max(aLeft, 0).ToString(), Shown("Menu_Puzzle/Missions/Center/UI_MissionMeteor/Count"));
     }
 
     [Fact]
     public void TheVirusTurnsAFloatingMeteorIntoADiamondEachItsSpan() {
-        Enter(Opened(3, 1));
+        Enter(Opened(3, 1) + ",'ITEM':{'Item_004.PossessCount':'1'}");
         Play(1);
         PlayUntil(9.5f);
         Assert.DoesNotContain(Meteors(), iMeteor => iMeteor.Type == MeteorType.DIAMOND);
@@ -422,6 +444,9 @@ public class PuzzleTests : IDisposable {
         Assert.DoesNotContain(Meteors(), iMeteor => iMeteor.IsChanging());
         PlayUntil(20.5f);
         Assert.Equal(MeteorType.NORMAL, Assert.Single(Meteors(), iMeteor => iMeteor.IsChanging()).Type);
+        // Vanished before it changes, the infected meteor takes its virus with it.
+        Tap("Menu_Puzzle/VanishMeteor", 1.5f);
+        Assert.DoesNotContain(Engine.GetObjects(), iObject => iObject.name == "Virus(Clone)");
     }
 
     [Fact]

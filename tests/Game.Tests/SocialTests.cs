@@ -115,6 +115,8 @@ public class SocialTests : IDisposable {
     public void StagesSaveTheProgressAndShowFriendsUFOsWithTheirIcons() {
         StartTitle();
         LogIn();
+        // A picture that can't be had (the server has no such path) is asked for first; the friends' come all the same.
+        Assert.Null(ST_Singleton<FacebookManager>.GetInstance().LoadIcon("0/0"));
         Tap("Menu_Title/Start", 5.0f);
         Assert.Equal("{\"StageID\":1}", Encoding.UTF8.GetString(Convert.FromBase64String(Sam().Data)));
         // Only Ann is on stage 1, where the map is.

@@ -65,6 +65,15 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 a, Vector3 b) =>
             new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
+        // Unity: normal is normalized, and tangent made a unit vector at right angles to it (any such one when tangent
+        // is zero or lies along normal).
+        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
+        {
+            normal = normal.normalized;
+            tangent = (tangent - Dot(normal, tangent) * normal).normalized;
+            if (tangent == zero) tangent = Cross(normal, Mathf.Abs(normal.x) < 0.9f ? right : up).normalized;
+        }
+
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
