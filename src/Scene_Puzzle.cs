@@ -40,7 +40,7 @@ public class Scene_Puzzle : ST_Scene {
             if ( ST_Singleton<Game>.GetInstance().IsRecording () ) {
                 Everyplay.StartRecording ();
             }
-        } else if ( iParameter == 6 ) {
+        } else if ( iParameter == ST_Scene.BEGIN_FINISH ) {
             aManager.Begin ();
         } else if ( iParameter == ST_Scene.INTERRUPT_TERMINAL ) {
             ST_Singleton<ST_SoundManager>.GetInstance().StopBGM ( 1f );

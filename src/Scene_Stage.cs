@@ -110,7 +110,7 @@ public class Scene_Stage : ST_Scene {
                     ST_Singleton<TutorialManager>.GetInstance().BootTutorial ();
                 }
             }
-        } else if ( iParameter == 6 ) {
+        } else if ( iParameter == ST_Scene.BEGIN_FINISH ) {
             if ( mIsCompleteProduction ) {
                 StartCoroutine ( CompleteProduction () );
             }

@@ -141,7 +141,7 @@ public class Scene_Title : ST_Scene
 		ST_SoundManager   aSoundManager   = ST_Singleton<ST_SoundManager>  .GetInstance();
 
 		// Parameter 5 starts the title: tracking tag, BGM, title menu and tutorial.
-		if (iParameter == 5)
+		if (iParameter == ST_Scene.BEGIN)
 		{
 			// 分析用タグの記録を念押し.
 			ST_Singleton<Native>.GetInstance().ScreenTracking(GetID());
@@ -158,7 +158,7 @@ public class Scene_Title : ST_Scene
 			// 言語の変更チュートリアル起動する
 			ST_Singleton<TutorialManager>.GetInstance().BootTutorial();
 		}
-		else if (iParameter == 6)
+		else if (iParameter == ST_Scene.BEGIN_FINISH)
 		{
 			if (!ST_Singleton<Game>.GetInstance().IsLanguageQuestion())
 			{
@@ -171,13 +171,13 @@ public class Scene_Title : ST_Scene
 
 			mIsMeteorGenerate = true;
 		}
-		else if (iParameter == 1)
+		else if (iParameter == ST_Scene.PAUSE_BEGIN)
 		{
 			ST_Singleton<global::Products>.GetInstance().SetOpenableDialog(false);
 
 			mIsMeteorGenerate = false;
 		}
-		else if (iParameter == 2
+		else if (iParameter == ST_Scene.INTERRUPT_TERMINAL
 		      && !aSceneManager.IsRequestScene(Scene.CREDIT))
 		{
 			// BGMを停止する.

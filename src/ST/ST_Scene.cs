@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A scene of the game: the component that ST_SceneManager puts on a fresh scene root. The manager
-/// runs SceneInitialize, then Interrupt(BEGIN) and Interrupt(6) once the scene shows; on leaving,
+/// runs SceneInitialize, then Interrupt(BEGIN) and Interrupt(BEGIN_FINISH) once the scene shows; on leaving,
 /// Interrupt(PAUSE_BEGIN), Interrupt(INTERRUPT_TERMINAL) and SceneTerminate, then the root and all
 /// it holds are destroyed.
 /// </summary>
@@ -22,9 +22,9 @@ public abstract class ST_Scene : MonoBehaviour {
     /// </summary>
     public const int BEGIN = 5;
     /// <summary>
-    /// The scene has come in (the loading screen is gone). The scripts write it as the literal 6.
+    /// The scene has come in (the loading screen is gone).
     /// </summary>
-    internal const int BEGIN_FINISH = 6;
+    public const int BEGIN_FINISH = 6;
     private Enum mID;
 
     /// <summary>
@@ -35,7 +35,7 @@ public abstract class ST_Scene : MonoBehaviour {
     }
 
     /// <summary>
-    /// Called with PAUSE_BEGIN, INTERRUPT_TERMINAL, BEGIN and 6; the result is not used.
+    /// Called with PAUSE_BEGIN, INTERRUPT_TERMINAL, BEGIN and BEGIN_FINISH; the result is not used.
     /// </summary>
     public virtual int Interrupt(int iParameter) {
         return 0;

@@ -8,8 +8,8 @@ using UnityEngine;
 /// leaves the current scene and builds the requested one on a fresh scene root, which owns what
 /// the scene creates (CreateGameObject, Instantiate) and is destroyed with it. The order is:
 /// old Interrupt(PAUSE_BEGIN), Interrupt(INTERRUPT_TERMINAL), SceneTerminate, root destroyed; new
-/// root and scene, SceneInitialize, Interrupt(BEGIN), Interrupt(6). The UI manager's loading
-/// screen comes in before SceneTerminate and goes away between BEGIN and 6.
+/// root and scene, SceneInitialize, Interrupt(BEGIN), Interrupt(BEGIN_FINISH). The UI manager's
+/// loading screen comes in before SceneTerminate and goes away between BEGIN and BEGIN_FINISH.
 /// </summary>
 public class ST_SceneManager : ST_Singleton<ST_SceneManager> {
     private Dictionary<Enum, Type> mScenes;
@@ -51,7 +51,7 @@ public class ST_SceneManager : ST_Singleton<ST_SceneManager> {
     }
 
     /// <summary>
-    /// True from RequestScene until the new scene gets Interrupt(6).
+    /// True from RequestScene until the new scene gets Interrupt(BEGIN_FINISH).
     /// </summary>
     public bool IsChangeScene() {
         return mIsChange;
