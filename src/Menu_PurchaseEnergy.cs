@@ -172,8 +172,8 @@ public class Menu_PurchaseEnergy : Menu_Purchase
 			
 			// Buying is offered only when energy is fully used up.
 			PurchaseGroup.SetActive(energyManager.GetEnergy() == 0);
-			// Friend requests are offered while energy is below 99.
-			FacebookGroup.SetActive(energyManager.GetEnergy() < 99);
+			// Friend requests are offered while energy is below the cap.
+			FacebookGroup.SetActive(energyManager.GetEnergy() < Game.ENERGY_MAX);
 		}
 	}
 	

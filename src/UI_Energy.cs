@@ -46,8 +46,8 @@ public class UI_Energy : STEZ_ButtonGroup
         {
             mEnergy = toEnergy;
             Energy.SetString(mEnergy.ToString());
-            // At 5 or more energy the timer shows MAX instead of a countdown.
-            if (mEnergy >= 5)
+            // At the heal cap or more energy the timer shows MAX instead of a countdown.
+            if (mEnergy >= Game.ENERGY_HEAL_MAX)
             {
                 // mSeconds is set to 0 here, so the timer block below skips a redraw when the
                 // manager also reports 0 and MAX stays shown.
