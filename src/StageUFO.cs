@@ -66,13 +66,12 @@ public class StageUFO : MonoBehaviour
 		mUFO = GetComponent<ST_ObjectLinker>().Create();
 		// The saucer sits 3 units out from the planet centre; rotating the parent about mAxis
 		// turns that offset into an orbit.
-		mUFO.localPosition = Vector3.forward * 3f;
-		Transform[] componentsInChildren = mUFO.GetComponentsInChildren<Transform>();
-		foreach (Transform transform in componentsInChildren)
+		mUFO.localPosition = Vector3.forward * DISTANCE;
+		foreach (Transform aChild in mUFO.GetComponentsInChildren<Transform>())
 		{
-			if (transform.name == "Emblem")
+			if (aChild.name == "Emblem")
 			{
-				mFacebookIcon.Icon = transform.renderer;
+				mFacebookIcon.Icon = aChild.renderer;
 				mFacebookIcon.UpdateStatus();
 				break;
 			}
@@ -82,18 +81,18 @@ public class StageUFO : MonoBehaviour
 	private void Update()
 	{
 		float deltaTime = ST_Singleton<ST_Time>.GetInstance().GetDeltaTime();
-		mAngle += 24f * deltaTime;
-		mSelfAngle += -120f * deltaTime;
+		mAngle += ROTATE_SPEED * deltaTime;
+		mSelfAngle += SELF_ROTATE_SPEED * deltaTime;
 		mTransform.rotation = Quaternion.AngleAxis(mAngle, mAxis);
 		mUFO.rotation = Quaternion.AngleAxis(mSelfAngle, Vector3.up);
 		// Projects the saucer through the game camera into UI-camera space so the face icon tracks
 		// it on screen.
-		Vector3 position = ST_Singleton<CameraController>.GetInstance().GetCamera().WorldToScreenPoint(mUFO.position);
-		Vector3 position2 = ST_Singleton<ST_UIManager>.GetInstance().GetCamera().ScreenToWorldPoint(position);
-		position2.y += 48f;
+		Vector3 aScreenPoint = ST_Singleton<CameraController>.GetInstance().GetCamera().WorldToScreenPoint(mUFO.position);
+		Vector3 aIconPosition = ST_Singleton<ST_UIManager>.GetInstance().GetCamera().ScreenToWorldPoint(aScreenPoint);
+		aIconPosition.y += 48f;
 		// Depth offset by slot index keeps the three icons from sharing the same z.
-		position2.z = 100f + 3 * mIndex;
-		FaceIcon.position = position2;
+		aIconPosition.z = 100f + 3 * mIndex;
+		FaceIcon.position = aIconPosition;
 		FaceIcon.rotation = Quaternion.identity;
 	}
 }
