@@ -84,7 +84,7 @@ public abstract class AsyncAPI<T_MANAGER> where T_MANAGER : APIManager<T_MANAGER
     }
 
     protected T GetManager<T>() where T : class {
-        return (object)GetManager() as T;
+        return GetManager() as T;
     }
 
     protected void Log(string iMessage) {

@@ -19,7 +19,8 @@ public class GameInitializer : ST_GameInitializer {
         foreach (GameObject aPrefab in Objects) {
             ST_Unity.Instantiate(aPrefab, transform);
         }
-        Player aPlayer = Player.GetMyself();
+        // Creates the player and registers it with the save data.
+        Player.GetMyself();
         ST_SceneManager aSceneManager = ST_Singleton<ST_SceneManager>.GetInstance();
         aSceneManager.RegisterScene<Scene_Title>(Scene.TITLE);
         aSceneManager.RegisterScene<Scene_Credit>(Scene.CREDIT);
