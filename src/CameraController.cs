@@ -170,8 +170,8 @@ public class CameraController : ST_Singleton<CameraController>
 
     public void Quake(QuakeType iType, float iX, float iY, float iSeconds)
     {
-        Vector3 iAmplitude = new Vector3(iX, iY);
-        this.Quake(iType, iAmplitude, iSeconds);
+        Vector3 amplitude = new Vector3(iX, iY);
+        this.Quake(iType, amplitude, iSeconds);
     }
 
     public void Quake(QuakeType iType, Vector2 iAmplitude, float iSeconds)
@@ -321,9 +321,9 @@ public class CameraController : ST_Singleton<CameraController>
         // The shake offset is rebuilt from zero every frame, so finished entries leave no drift
         // behind.
         this.mQuakeOffset = Vector3.zero;
-        foreach(QuakeParameter iQuake in this.mQuakes){
-            iQuake.Update();
-            this.mQuakeOffset += iQuake.GetOffset();
+        foreach(QuakeParameter quake in this.mQuakes){
+            quake.Update();
+            this.mQuakeOffset += quake.GetOffset();
         }
         // Finished entries are removed after the loop; removing them inside the foreach would
         // break the enumeration.

@@ -66,10 +66,10 @@ public class EnergyManager : ST_Singleton<EnergyManager>, ST_ISaveLoad {
     /// sign checks force the result to the max or to zero if the sum wrapped past int range.
     /// </summary>
     public int AddEnergy(int iEnergy) {
-        bool aIsAlProp = iEnergy > 0;
+        bool aIsIncrease = iEnergy > 0;
         int aEnergy = GetEnergy();
         SetEnergy(aEnergy + iEnergy);
-        if (aIsAlProp) {
+        if (aIsIncrease) {
             if (GetEnergy() - aEnergy < 0) {
                 SetEnergy(Game.ENERGY_MAX);
             }

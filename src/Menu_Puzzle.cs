@@ -736,16 +736,16 @@ public class Menu_Puzzle : STEZ_Menu
 		{
 			mScoreTarget = scoreTarget;
 			
-			int scoreRange = ST_Singleton<ST_Core>.GetInstance().TimeParameters.FPS;
+			int frameCount = ST_Singleton<ST_Core>.GetInstance().TimeParameters.FPS;
 			mScoreAdd = mScoreTarget - mScore;
 			if(mScoreAdd > 0)
 			{
 				// E.g. +600 at 60 FPS steps 10 per frame; +30 steps 1 per frame so it still moves.
-				mScoreAdd = Mathf.Max(mScoreAdd / scoreRange, 1);
+				mScoreAdd = Mathf.Max(mScoreAdd / frameCount, 1);
 			}
 			if(mScoreAdd < 0)
 			{
-				mScoreAdd = Mathf.Min(mScoreAdd / scoreRange, -1);
+				mScoreAdd = Mathf.Min(mScoreAdd / frameCount, -1);
 			}
 		}
 		
@@ -753,10 +753,10 @@ public class Menu_Puzzle : STEZ_Menu
 		{
 			mScore += mScoreAdd;
 
-			int abs = mScoreTarget - mScore;
+			int gap = mScoreTarget - mScore;
 			// Stops at the target instead of overshooting when the step does not divide the gap.
-			if(((mScoreAdd > 0) && (abs <= 0))
-			   || ((mScoreAdd < 0) && (abs >= 0)))
+			if(((mScoreAdd > 0) && (gap <= 0))
+			   || ((mScoreAdd < 0) && (gap >= 0)))
 			{
 				mScore = mScoreTarget;
 			}

@@ -91,16 +91,16 @@ public class Menu_Title : STEZ_Menu {
         public override void UpdateStatus()
         {
                 ST_UIManager.Parameters parameters	= ST_Singleton<ST_Core>.GetInstance().UIManagerParameters;
-                bool iIs								= ST_Singleton<Game>.GetInstance().IsDisableAds();
+                bool isDisableAds					= ST_Singleton<Game>.GetInstance().IsDisableAds();
                 // Top anchors go to half the base height, lowered by the ad banner height unless
                 // ads are disabled. With a base height of 960 and an ad height of 100, y is 480
                 // with ads disabled and 380 with ads shown.
                 float anchor							= parameters.BasedResolution.y * 0.5f;
-                anchor									-= iIs ? 0 : parameters.AdViewSize.y;
-                foreach( Transform i in AnchorTops ) {
-                        Vector3 position	= i.localPosition;
+                anchor									-= isDisableAds ? 0 : parameters.AdViewSize.y;
+                foreach( Transform anchorTop in AnchorTops ) {
+                        Vector3 position	= anchorTop.localPosition;
                         position.y			= anchor;
-                        i.localPosition		= position;
+                        anchorTop.localPosition	= position;
                 }
 
                 ST_GameStrings strings		= ST_Singleton<ST_GameStrings>.GetInstance();

@@ -121,7 +121,7 @@ public abstract class ServerAPI : AsyncAPI<ServerManager>
 	/**
 	 * レシーブデータから値を参照する.
 	 */
-	protected virtual void OnReceive(ST_JSONParameters iParameterst) {}
+	protected virtual void OnReceive(ST_JSONParameters iParameters) {}
 
 	/**
 	 * パラメータを生成する.

@@ -133,7 +133,7 @@ public class StrokeController : MonoBehaviour
 
             MeteorController aBestMeteor = null;
             Vector3 aCenterPos      = iMeteor.transform.position;
-            float aBestPos          = 0f;
+            float aBestDist2        = 0f;
             //もっとも近い、黒い穴以外のメテオを探す
             foreach (MeteorController aMeteor in aManager.GetMeteors())
                 {
@@ -154,13 +154,13 @@ public class StrokeController : MonoBehaviour
                         continue;
                     }
 
-                    float x2pos = (aMeteor.transform.position - aCenterPos).sqrMagnitude;
+                    float aDist2 = (aMeteor.transform.position - aCenterPos).sqrMagnitude;
                     if (aBestMeteor != null)
                     {
-                        if (x2pos >= aBestPos) continue;
+                        if (aDist2 >= aBestDist2) continue;
                     }
                     aBestMeteor = aMeteor;
-                    aBestPos = x2pos;
+                    aBestDist2 = aDist2;
 
                 }
 
@@ -177,13 +177,13 @@ public class StrokeController : MonoBehaviour
                     }
                     else
                     { 
-                        float x2pos = (aMeteor.transform.position - aCenterPos).sqrMagnitude;
+                        float aDist2 = (aMeteor.transform.position - aCenterPos).sqrMagnitude;
                         if (aBestMeteor != null)
                         {
-                            if (x2pos >= aBestPos) continue;
+                            if (aDist2 >= aBestDist2) continue;
                         }
                         aBestMeteor = aMeteor;
-                        aBestPos = x2pos;
+                        aBestDist2 = aDist2;
                     }
 
                 }
@@ -206,7 +206,7 @@ public class StrokeController : MonoBehaviour
 
             MeteorController aBestMeteor = null;
             Vector3 aCenterPos = iMeteor.transform.position;
-            float aBestPos = 0f;
+            float aBestDist2 = 0f;
             //もっとも近い、UFO以外のメテオを探す
             foreach (MeteorController aMeteor in ST_Singleton<MeteorManager>.GetInstance().GetMeteors())
                 {
@@ -227,13 +227,13 @@ public class StrokeController : MonoBehaviour
                             continue;
                         }
 
-                        float x2pos = (aMeteor.transform.position - aCenterPos).sqrMagnitude;
+                        float aDist2 = (aMeteor.transform.position - aCenterPos).sqrMagnitude;
                         if (aBestMeteor != null)
                         {
-                            if (x2pos >= aBestPos) continue;
+                            if (aDist2 >= aBestDist2) continue;
                         }
                         aBestMeteor = aMeteor;
-                        aBestPos = x2pos;
+                        aBestDist2 = aDist2;
               
                 }
 

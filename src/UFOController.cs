@@ -286,10 +286,10 @@ public class UFOController : MonoBehaviour
         mTargetMeteor = null;
 
         // 枠生成
-        Transform merchandise = GetComponent<ST_ObjectLinker>().Create();
+        Transform frame = GetComponent<ST_ObjectLinker>().Create();
 
         // 絵を貼る
-        foreach (Transform child in merchandise.GetComponentsInChildren<Transform>())
+        foreach (Transform child in frame.GetComponentsInChildren<Transform>())
         {
             if (child.name == "Emblem")
             {
@@ -327,7 +327,7 @@ public class UFOController : MonoBehaviour
 
         // ISO表面に合わせて回転するか、カメラに合わせて回転する
         Vector3 position = mTransform.position;
-        Quaternion localRotation = mTransform.rotation;
+        Quaternion fromRotation = mTransform.rotation;
         Quaternion toRotation = Quaternion.identity;
         if (mIsPlanet)
         {
@@ -340,13 +340,13 @@ public class UFOController : MonoBehaviour
             Vector3 cameraUp = ST_Singleton<CameraController>.GetInstance().GetCamera().transform.up;
             toRotation = Quaternion.FromToRotation(Vector3.up, cameraUp);
         }
-        float angle = Quaternion.Angle(localRotation, toRotation);
+        float angle = Quaternion.Angle(fromRotation, toRotation);
         float moveAngle = ROTATE_SPEED * ST_Singleton<ST_Time>.GetInstance().GetDeltaTime();
         // Clamping to 1 stops an overshoot when the gap is small; an angle of 0 makes the ratio
         // infinite and the clamp then gives 1. At 360 degrees per second and 1/60 s a frame, a
         // 90-degree gap takes about 15 frames.
         float ratio = Mathf.Min(moveAngle / angle, 1.0f);
-        mTransform.rotation = Quaternion.Lerp(localRotation, toRotation, ratio);
+        mTransform.rotation = Quaternion.Lerp(fromRotation, toRotation, ratio);
         
         if (mSettings == null)
         {

@@ -88,10 +88,10 @@ public class UI_PuzzleMissions : MonoBehaviour {
 		// its own centre; e.g. widths 128 and 96 give x of -48 and 64.
 		Vector3 aPosition = Vector3.left * (aWidthSum * 0.5f);
 		foreach (MissionUI aUI in mMissionUIs) {
-			float aUIWidth = aUI.GetWidth() * 0.5f;
-			aPosition.x += aUIWidth;
+			float aHalfWidth = aUI.GetWidth() * 0.5f;
+			aPosition.x += aHalfWidth;
 			aUI.transform.localPosition = aPosition;
-			aPosition.x += aUIWidth;
+			aPosition.x += aHalfWidth;
 		}
 	}
 

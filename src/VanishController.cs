@@ -69,8 +69,8 @@ public class VanishController : MonoBehaviour
 		}
 		else if( mType == VanishType.BLACK_HOLE )
 		{
-			// aAt stays NORMAL, so a single black hole with no colour clears only NORMAL meteors.
-			MeteorType aAt = MeteorType.NORMAL;
+			// aType stays NORMAL, so a single black hole with no colour clears only NORMAL meteors.
+			MeteorType aType = MeteorType.NORMAL;
 			MeteorColor aColor = MeteorColor.NONE;
 			int aCount = 0;
 			Vector3 aCenterAt = Vector3.zero;
@@ -154,7 +154,7 @@ public class VanishController : MonoBehaviour
 					// double takes everything.
 					if( aCount < 2 ) // 滅びの光の場合、単体ブラックホールでは隕石を消すのは 1 個まで
 					{
-						if( aMeteor.Type != aAt )
+						if( aMeteor.Type != aType )
 						{
 							continue;
 						}

@@ -40,7 +40,7 @@ Cancel();
 yield break;
 }
 ServerAPIs.ListFriends.Friend[] lFriends = lListFriends.GetFriends();
-ServerData lMyServer = new ServerData();
+ServerData lFriendServer = new ServerData();
 string lPlatform = SocialPlatform.FACEBOOK.ToString();
 int lCount = lFriends.Length;
 mUsers = new SocialUser[lCount];
@@ -50,15 +50,15 @@ lUser.UserID = lFriends[i].UserID;
 lUser.Name = lFriends[i].Name;
 lUser.FacebookID = null;
 mUsers[i] = lUser;
-lMyServer.SetUserID(lUser.UserID);
+lFriendServer.SetUserID(lUser.UserID);
 // Resets the stage so a failed load leaves 0 and not the previous friend's stage.
-lMyServer.SetStageID(0);
+lFriendServer.SetStageID(0);
 // When Update returns false, StageID keeps its default value.
-if (lMyServer.Update()) {
-while (lMyServer.IsUpdating()) {
+if (lFriendServer.Update()) {
+while (lFriendServer.IsUpdating()) {
 yield return null;
 }
-lUser.StageID = lMyServer.GetStageID();
+lUser.StageID = lFriendServer.GetStageID();
 }
 ServerAPIs.ListBounds lListBounds = new ServerAPIs.ListBounds(lUser.UserID);
 lServer.Request(lListBounds);
