@@ -55,32 +55,30 @@ public class Stages : ST_XMLSingleton<Stages>, ST_ISaveLoad
 
 	void ST_ISaveLoad.Load(ST_GameData iGameData)
 	{
-		Stage[] stages = GetStages();
-		foreach (Stage stage in stages)
+		foreach (Stage stage in GetStages())
 		{
-			string text = string.Format("Stage_{0:000}", stage.ID);
-			stage.SetUnlockRequest(iGameData.GetBool(text, "UnlockRequest", false));
-			stage.SetUnlocked(iGameData.GetBool(text, "Unlocked", false));
-			Stage.Level[] levels = stage.Levels;
-			foreach (Stage.Level level in levels)
+			string stageSection = string.Format(FORMAT_STAGE_PREFIX, stage.ID);
+			stage.SetUnlockRequest(iGameData.GetBool(stageSection, KEY_UNLOCK_REQUEST, false));
+			stage.SetUnlocked(iGameData.GetBool(stageSection, KEY_UNLOCKED, false));
+			foreach (Stage.Level level in stage.Levels)
 			{
 				// Sections are keyed by stage ID and 1-based level number, so changing IDs or
 				// reordering levels moves saved progress to other levels.
-				string iSection = string.Format("{0}_Level_{1:000}", text, level.GetLevel());
-				level.SetUnlockRequest(iGameData.GetBool(iSection, "UnlockRequest", false));
-				level.SetUnlocked(iGameData.GetBool(iSection, "Unlocked", false));
-				level.SetClear(iGameData.GetBool(iSection, "Clear", false));
-				level.SetReward(iGameData.GetBool(iSection, "Reward", false));
-				level.SetScore(iGameData.GetInt(iSection, "Score", 0));
+				string levelSection = string.Format(FORMAT_LEVEL_PREFIX, stageSection, level.GetLevel());
+				level.SetUnlockRequest(iGameData.GetBool(levelSection, KEY_UNLOCK_REQUEST, false));
+				level.SetUnlocked(iGameData.GetBool(levelSection, KEY_UNLOCKED, false));
+				level.SetClear(iGameData.GetBool(levelSection, KEY_CLEAR, false));
+				level.SetReward(iGameData.GetBool(levelSection, KEY_REWARD, false));
+				level.SetScore(iGameData.GetInt(levelSection, KEY_SCORE, 0));
 			}
 		}
 		// Falls back to the first stage and its first level when the saved stage or level is
 		// missing, and forces both unlocked so play can resume. An empty List or a stage with no
 		// levels throws here.
-		mCurrent = GetStage(iGameData.GetInt("Current", 1));
+		mCurrent = GetStage(iGameData.GetInt(KEY_CURRENT, 1));
 		if (mCurrent != null)
 		{
-			mCurrent.SetCurrent(mCurrent.GetLevel(iGameData.GetInt("Level", 1)));
+			mCurrent.SetCurrent(mCurrent.GetLevel(iGameData.GetInt(KEY_LEVEL, 1)));
 		}
 		if (mCurrent == null)
 		{
@@ -103,31 +101,29 @@ public class Stages : ST_XMLSingleton<Stages>, ST_ISaveLoad
 
 	void ST_ISaveLoad.Save(ST_GameData iGameData)
 	{
-		ST_DebugManager instance = ST_Singleton<ST_DebugManager>.GetInstance();
-		bool isUnlockAll = instance.IsUnlockAll();
+		ST_DebugManager debugManager = ST_Singleton<ST_DebugManager>.GetInstance();
+		bool isUnlockAll = debugManager.IsUnlockAll();
 		// Unlock-all is turned off during saving so debug unlocking is not written as real
 		// progress, then restored.
-		instance.SetUnlockAll(false);
-		Stage[] stages = GetStages();
-		foreach (Stage stage in stages)
+		debugManager.SetUnlockAll(false);
+		foreach (Stage stage in GetStages())
 		{
-			string iSection = string.Format("Stage_{0:000}", stage.ID);
-			iGameData.SetBool(iSection, "UnlockRequest", stage.IsUnlockRequest());
-			iGameData.SetBool(iSection, "Unlocked", stage.IsUnlocked());
-			Stage.Level[] levels = stage.Levels;
-			foreach (Stage.Level level in levels)
+			string stageSection = string.Format(FORMAT_STAGE_PREFIX, stage.ID);
+			iGameData.SetBool(stageSection, KEY_UNLOCK_REQUEST, stage.IsUnlockRequest());
+			iGameData.SetBool(stageSection, KEY_UNLOCKED, stage.IsUnlocked());
+			foreach (Stage.Level level in stage.Levels)
 			{
-				string iSection2 = string.Format("{0}_Level_{1:000}", iSection, level.GetLevel());
-				iGameData.SetBool(iSection2, "UnlockRequest", level.IsUnlockRequest());
-				iGameData.SetBool(iSection2, "Unlocked", level.IsUnlocked());
-				iGameData.SetBool(iSection2, "Clear", level.IsClear());
-				iGameData.SetBool(iSection2, "Reward", level.IsReward());
-				iGameData.SetInt(iSection2, "Score", level.GetScore());
+				string levelSection = string.Format(FORMAT_LEVEL_PREFIX, stageSection, level.GetLevel());
+				iGameData.SetBool(levelSection, KEY_UNLOCK_REQUEST, level.IsUnlockRequest());
+				iGameData.SetBool(levelSection, KEY_UNLOCKED, level.IsUnlocked());
+				iGameData.SetBool(levelSection, KEY_CLEAR, level.IsClear());
+				iGameData.SetBool(levelSection, KEY_REWARD, level.IsReward());
+				iGameData.SetInt(levelSection, KEY_SCORE, level.GetScore());
 			}
 		}
-		iGameData.SetInt("Current", mCurrent.ID);
-		iGameData.SetInt("Level", mCurrent.GetCurrent().GetLevel());
-		instance.SetUnlockAll(isUnlockAll);
+		iGameData.SetInt(KEY_CURRENT, mCurrent.ID);
+		iGameData.SetInt(KEY_LEVEL, mCurrent.GetCurrent().GetLevel());
+		debugManager.SetUnlockAll(isUnlockAll);
 	}
 
 	void ST_ISaveLoad.ResetBegin(ST_GameData iGameData)
@@ -180,11 +176,9 @@ public class Stages : ST_XMLSingleton<Stages>, ST_ISaveLoad
 	public Stage.Level GetLastUnlockedLevel()
 	{
 		Stage.Level result = null;
-		Stage[] stages = GetStages();
-		foreach (Stage stage in stages)
+		foreach (Stage stage in GetStages())
 		{
-			Stage.Level[] levels = stage.Levels;
-			foreach (Stage.Level level in levels)
+			foreach (Stage.Level level in stage.Levels)
 			{
 				if (level.IsUnlocked())
 				{
@@ -219,8 +213,7 @@ public class Stages : ST_XMLSingleton<Stages>, ST_ISaveLoad
 			{
 				mLast = stage;
 			}
-			Stage.Level[] levels = stage.Levels;
-			foreach (Stage.Level level in levels)
+			foreach (Stage.Level level in stage.Levels)
 			{
 				mStarCount += level.GetStar();
 			}
@@ -233,12 +226,12 @@ public class Stages : ST_XMLSingleton<Stages>, ST_ISaveLoad
 
 	public static string GetName(int iID)
 	{
-		return ST_Singleton<ST_GameStrings>.GetInstance().GetString(string.Format("Stage_Name_{0:000}", iID));
+		return ST_Singleton<ST_GameStrings>.GetInstance().GetString(string.Format(NAME_FORMAT, iID));
 	}
 
 	public static string GetDescription(int iID)
 	{
-		return ST_Singleton<ST_GameStrings>.GetInstance().GetString(string.Format("Stage_Description_{0:000}", iID));
+		return ST_Singleton<ST_GameStrings>.GetInstance().GetString(string.Format(DESCRIPTION_FORMAT, iID));
 	}
 
 	protected override void Initialize()
@@ -262,6 +255,6 @@ public class Stages : ST_XMLSingleton<Stages>, ST_ISaveLoad
 				level.Mission.SetUp();
 			}
 		}
-		ST_Singleton<ST_GameData>.GetInstance().Register("STG", this);
+		ST_Singleton<ST_GameData>.GetInstance().Register(KEY, this);
 	}
 }
