@@ -518,7 +518,7 @@ public class Menu_Stage : Menu_Shared
 		rPlanetAnimation.SetInteger("Level", iLevel.GetLevel() - 1);
 
 		Transform rResource = ST_Singleton<ST_Resources>.GetInstance().Get<Transform>("Effects/UnlockLevel");
-		Transform rUnlockEffect = ST_Unity.Instantiate(rResource, rPlanet) as Transform;
+		Transform rUnlockEffect = ST_Unity.Instantiate(rResource, rPlanet);
 		rResource = null;
 
 		ST_Singleton<ST_SoundManager>.GetInstance().PlaySE(SE.UNLOCK_LEVEL);
@@ -532,7 +532,7 @@ public class Menu_Stage : Menu_Shared
 		Transform rLevel = LevelUIs[iLevel.GetLevel() - 1].transform;
 		Transform rUnlock = ST_Singleton<ST_UIManager>.GetInstance().Create<Transform>("UI_Production_LevelUnLock", rLevel);
 		rUnlock.localPosition = Vector3.back * 10;
-		Transform rUnlock2 = ST_Singleton<ST_UIManager>.GetInstance().Create<Transform>("UI_Production_LevelUnLockPlanet");
+		Transform rUnlockPlanet = ST_Singleton<ST_UIManager>.GetInstance().Create<Transform>("UI_Production_LevelUnLockPlanet");
 
 		// 演出待ち
 		while(rUnlockEffect != null)
@@ -543,7 +543,7 @@ public class Menu_Stage : Menu_Shared
 		{
 			yield return null;
 		}
-		while (rUnlock2 != null)
+		while (rUnlockPlanet != null)
 		{
 			yield return null;
 		}
@@ -591,7 +591,7 @@ public class Menu_Stage : Menu_Shared
 		if (rItem != null)
 		{
 			iLevel.SetReward(true);
-			rItem.AddPossessCount(3);
+			rItem.AddPossessCount(Stage.Level.REWARD_COUNT);
 		}
 
 		ST_Singleton<ST_GameData>.GetInstance().Save();

@@ -140,7 +140,7 @@ public class MeteorManager : ST_Singleton<MeteorManager>
 
     public MeteorController CreateRandomColorMeteor( MeteorType iType )
     {
-        return this.CreateRandomColorMeteor( iType, 5 );
+        return this.CreateRandomColorMeteor( iType, (int)MeteorColor.MAX );
     }
 
     // 指定した種類の隕石を作成する
@@ -152,7 +152,7 @@ public class MeteorManager : ST_Singleton<MeteorManager>
     public MeteorController CreateRandomColorMeteor( MeteorType iType, int iColorCount, Vector3 iPosition, bool iIsBig = false )
     {
         // 色をランダムに決める
-        MeteorColor aColor = (MeteorColor)(Random.Range( 0, Mathf.Min( iColorCount, 5 ) ));
+        MeteorColor aColor = (MeteorColor)(Random.Range( 0, Mathf.Min( iColorCount, (int)MeteorColor.MAX ) ));
 
         // 指定した種類の隕石を作成する
         return this.CreateMeteor( iType, aColor, iPosition, iIsBig );

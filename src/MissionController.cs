@@ -43,7 +43,7 @@ public class MissionController : MonoBehaviour
         // First pass counts goals so the three parallel arrays can be sized exactly.
         int aNumberOfcateory = 0;
 		// Assumes five colour entries in MeteorCounts, indices 0 to 4.
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < (int)MeteorColor.MAX; i++)
 			if (mMission.MeteorCounts [i] > 0)
 				aNumberOfcateory++;
 
@@ -63,7 +63,7 @@ public class MissionController : MonoBehaviour
 		// Second pass fills the arrays in the same order: colours by index, then the HARD goal
 		// last.
 		aNumberOfcateory = 0;
-		for( int i=0; i<5; i++ )
+		for( int i=0; i<(int)MeteorColor.MAX; i++ )
 		{
 			if( mMission.MeteorCounts[i] > 0 )
 			{

@@ -84,9 +84,9 @@ public class Player : ST_ISaveLoad
 		mIsPurchaseUFOs = new bool[UFO_PRODUCT_IDS.Length];
 
 		// UFO の生成
-		mUFOs = new UFOSettings[2];
-		// Exactly two UFO slots; GetUFOCount also caps at 2, so these must stay in step.
-		for (int i = 0; i < 2; ++ i)
+		mUFOs = new UFOSettings[Game.UFO_MAX];
+		// Game.UFO_MAX slots; GetUFOCount also caps at 2, so these must stay in step.
+		for (int i = 0; i < Game.UFO_MAX; ++ i)
 		{
 			mUFOs[i] = new UFOSettings();
 		}
@@ -110,7 +110,7 @@ public class Player : ST_ISaveLoad
 		// フレンドの読み込み
 		mFriendUFO.IsUnlocked = true;
 		mFriendUFO.IsActive = iGameData.GetBool(KEY_FRIEND_UFO, true);
-		mFriendUFO.Level = UFOLevels.GetInstance().GetUFOLevel(5);
+		mFriendUFO.Level = UFOLevels.GetInstance().GetUFOLevel(Game.FRIEND_UFO_LEVEL);
 		mFriendUFO.Color = MeteorColor.NONE;
 
 		// 購入可能UFOの読み込み
@@ -121,7 +121,7 @@ public class Player : ST_ISaveLoad
 		}
 
 		// UFO の読み込み
-		for (int i = 0; i < 2; ++ i)
+		for (int i = 0; i < Game.UFO_MAX; ++ i)
 		{
 			UFOSettings aUFO = mUFOs[i];
 
@@ -172,7 +172,7 @@ public class Player : ST_ISaveLoad
 		}
 
 		// UFO の保存
-		for (int i = 0; i < 2; ++ i)
+		for (int i = 0; i < Game.UFO_MAX; ++ i)
 		{
 			UFOSettings aUFO = mUFOs[i];
 
@@ -223,7 +223,7 @@ public class Player : ST_ISaveLoad
 		mInviteCount = iSource.mInviteCount;
 		Array.Copy(iSource.mIsPurchaseUFOs, mIsPurchaseUFOs, mIsPurchaseUFOs.Length);
 
-		for (int i = 0; i < 2; ++ i)
+		for (int i = 0; i < Game.UFO_MAX; ++ i)
 		{
 			mUFOs[i].IsUnlocked = iSource.mUFOs[i].IsUnlocked;
 			mUFOs[i].IsActive = iSource.mUFOs[i].IsActive;

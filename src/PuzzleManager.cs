@@ -119,7 +119,7 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
     public void SetScore(int iScore)
     {
         // Score is held within 0 to 999999999; every write goes through this clamp.
-        mScore = Mathf.Clamp(iScore, 0, 999999999);
+        mScore = Mathf.Clamp(iScore, 0, Game.SCORE_MAX);
     }
 
     public int GetScore()
@@ -149,7 +149,7 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
             // pinned to the top bound.
             if (aDiff < 0)
             {
-                SetScore(999999999);
+                SetScore(Game.SCORE_MAX);
             }
         }
         else
@@ -382,7 +382,7 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
     protected override void Initialize()
     {
         mLevel = null;
-        mColorCount = 5;
+        mColorCount = (int)MeteorColor.MAX;
         mPuzzleMenu = null;
         mStroke = null;
         mPlanet = null;
@@ -867,7 +867,7 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
 
         // Colours are capped at 5, and the colour boost removes one more. For example, a 5 colour
         // level becomes 4 colours and a 3 colour level becomes 2.
-        mColorCount = Mathf.Min(mLevel.ColorCount, 5);
+        mColorCount = Mathf.Min(mLevel.ColorCount, (int)MeteorColor.MAX);
         Items aItems = ST_Singleton<Items>.GetInstance();
         Item aSubtructColor = aItems.GetItem(ItemID.SUBTRUCT_COLOR);
         // Boosts are used only when selected and in stock. Use clears the selection, so it is not
@@ -1041,7 +1041,7 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
         // Meteor counts are given per colour slot, and slots at or above the allowed colour count
         // are filled with random allowed colours. With 4 colours, slot 4's count becomes random
         // meteors of colours 0 to 3.
-        for (int aColorIndex = 0; aColorIndex < 5; ++aColorIndex)
+        for (int aColorIndex = 0; aColorIndex < (int)MeteorColor.MAX; ++aColorIndex)
         {
             MeteorColor aColor = (MeteorColor)aColorIndex;
             int aCreateCount = mLevel.MeteorCounts[aColorIndex];

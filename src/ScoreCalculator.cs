@@ -105,13 +105,13 @@ public class ScoreCalculator : MonoBehaviour
 
 		int aPrescore = mScore;
 
-		mScore = Mathf.Clamp(mScore + iScore, 0, 999999999);
+		mScore = Mathf.Clamp(mScore + iScore, 0, Game.SCORE_MAX);
 
 		if (aIsPlus)
 		{
 			if (mScore < aPrescore)
 			{
-				mScore = 999999999;
+				mScore = Game.SCORE_MAX;
 			}
 		}
 		else

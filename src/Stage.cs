@@ -137,7 +137,7 @@ public class Stage : ST_IIdentifiable<int>
 		public int GetStar(int iScore)
 		{
 			int result = 0;
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < Game.STAR_MAX; i++)
 			{
 				if (iScore < Mission.Scores[i])
 				{
@@ -154,12 +154,12 @@ public class Stage : ST_IIdentifiable<int>
 		/// </summary>
 		public void SetStar(int iCount)
 		{
-			int iScore = 0;
-			for (int i = 0; i < 3 && i < iCount; i++)
+			int score = 0;
+			for (int i = 0; i < Game.STAR_MAX && i < iCount; i++)
 			{
-				iScore = Mission.Scores[i];
+				score = Mission.Scores[i];
 			}
-			SetScore(iScore);
+			SetScore(score);
 		}
 
 		/// <summary>
@@ -271,8 +271,7 @@ public class Stage : ST_IIdentifiable<int>
 	public bool IsClear()
 	{
 		bool result = true;
-		Level[] levels = Levels;
-		foreach (Level level in levels)
+		foreach (Level level in Levels)
 		{
 			if (!level.IsClear())
 			{
@@ -286,10 +285,9 @@ public class Stage : ST_IIdentifiable<int>
 	public bool IsPerfect()
 	{
 		bool result = true;
-		Level[] levels = Levels;
-		foreach (Level level in levels)
+		foreach (Level level in Levels)
 		{
-			if (level.GetStar() < 3)
+			if (level.GetStar() < Game.STAR_MAX)
 			{
 				result = false;
 				break;
