@@ -53,34 +53,34 @@ public class Dialog_Facebook : STEZ_Dialog
             return;
         }
 
-        bool iIsCancel = false;
-        bool iIsError  = false;
+        bool isCancel = false;
+        bool isError  = false;
 
         if(this.mLoginAPI != null){
             if(!this.mLoginAPI.IsDone()){
                 return;
             }
 
-            iIsCancel = this.mLoginAPI.IsCancel();
-            iIsError  = this.mLoginAPI.IsError();
+            isCancel = this.mLoginAPI.IsCancel();
+            isError  = this.mLoginAPI.IsError();
         }else if(this.mLogoutAPI != null){
             if(!this.mLogoutAPI.IsDone()){
                 return;
             }
 
-            iIsCancel = this.mLogoutAPI.IsCancel();
-            iIsError  = this.mLogoutAPI.IsError();
+            isCancel = this.mLogoutAPI.IsCancel();
+            isError  = this.mLogoutAPI.IsError();
         }else{
             return;
         }
 
-        if (iIsCancel || this.mLogoutAPI != null)
+        if (isCancel || this.mLogoutAPI != null)
         {
             this.Terminate();
             return;
         }
 
-        string messageKey = "Facebook_LogIn" + (iIsError ? "Failed" : "Finish");
+        string messageKey = "Facebook_LogIn" + (isError ? "Failed" : "Finish");
         string message = ST_Singleton<ST_GameStrings>.GetInstance().GetString(messageKey);
         ST_UIManager uiManager = ST_Singleton<ST_UIManager>.GetInstance();
 

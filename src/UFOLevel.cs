@@ -37,10 +37,10 @@ public class UFOLevel : ST_IIdentifiable<int>
     public UFOLevel GetPrevious()
     {
         UFOLevel[] levels = ST_Singleton<UFOLevels>.GetInstance().GetLevels();
-        int level = GetLevel() - 1;        
+        int index = GetLevel() - 1;        
         // The array holds level N at index N-1, so the previous level is at index N-2; level 1 has
         // no previous level.
-        return (level > 0) ? levels[level - 1] : null;
+        return (index > 0) ? levels[index - 1] : null;
     }
 
     //===========================================================
@@ -50,9 +50,9 @@ public class UFOLevel : ST_IIdentifiable<int>
     public UFOLevel GetNext()
     {
         UFOLevel[] levels = ST_Singleton<UFOLevels>.GetInstance().GetLevels();
-        int level = GetLevel() - 1;
+        int index = GetLevel() - 1;
         // The next level is at index N; the last level returns null.
-        return (level < levels.Length - 1) ? levels[level + 1] : null;
+        return (index < levels.Length - 1) ? levels[index + 1] : null;
     }
 
     //===========================================================
