@@ -1,7 +1,4 @@
 using UnityEngine;
-using Facebook.Unity;
-using Facebook.Unity.Canvas;
-using Facebook.Unity.Settings;
 
 namespace NativeDialogModes 
 {
