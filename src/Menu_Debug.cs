@@ -105,23 +105,23 @@ public class Menu_Debug : STEZ_Menu
 		UFOPurchased.Text				= Player.GetMyself().IsPurchaseUFO(sUFOProductID).ToString();
 
 
-		Color aStatusColor1 = Color.gray;
+		Color aOnColor = Color.gray;
 		// Set flags draw gray, cleared flags half as bright; alpha is reset to 1 because scaling
 		// the color also halves alpha.
-		Color aStatusColor2 = Color.gray * 0.5f; aStatusColor2.a = 1.0f;
+		Color aOffColor = Color.gray * 0.5f; aOffColor.a = 1.0f;
 
-		HideDebugButton.SetColor(aDebugManager.IsHideDebugButton() 	? aStatusColor1 : aStatusColor2);
-		DebugMenuBG.SetColor(aDebugManager.IsDebugMenuBG() 			? aStatusColor1 : aStatusColor2);
-		DebugRender.SetColor(aDebugManager.IsDebugRender() 			? aStatusColor1 : aStatusColor2);
-		UnlockAll.SetColor(aDebugManager.IsUnlockAll() 				? aStatusColor1 : aStatusColor2);
-		DisableAds.SetColor(aGame.IsDisableAds() 					? aStatusColor1 : aStatusColor2); 
-		ShapeChange.SetColor(aGame.IsShapeChange() 					? aStatusColor1 : aStatusColor2); 
-		StageUnlock.SetColor(aStage.IsUnlockRequest() 					? aStatusColor1 : aStatusColor2);
-		LevelUnlock.SetColor(aStage.GetCurrent().IsUnlockRequest() 		? aStatusColor1 : aStatusColor2);
-		DailyBonusPayable.SetColor(aDailyBonusPayable 				? aStatusColor1 : aStatusColor2);
-		GameClear.SetColor(aGame.IsClear() 							? aStatusColor1 : aStatusColor2);
-		GameClearProduction.SetColor(aGame.IsClearProduction() 		? aStatusColor1 : aStatusColor2);
-		UFOPurchased.SetColor(aPlayer.IsPurchaseUFO(sUFOProductID) 	? aStatusColor1 : aStatusColor2);
+		HideDebugButton.SetColor(aDebugManager.IsHideDebugButton() 	? aOnColor : aOffColor);
+		DebugMenuBG.SetColor(aDebugManager.IsDebugMenuBG() 			? aOnColor : aOffColor);
+		DebugRender.SetColor(aDebugManager.IsDebugRender() 			? aOnColor : aOffColor);
+		UnlockAll.SetColor(aDebugManager.IsUnlockAll() 				? aOnColor : aOffColor);
+		DisableAds.SetColor(aGame.IsDisableAds() 					? aOnColor : aOffColor); 
+		ShapeChange.SetColor(aGame.IsShapeChange() 					? aOnColor : aOffColor); 
+		StageUnlock.SetColor(aStage.IsUnlockRequest() 					? aOnColor : aOffColor);
+		LevelUnlock.SetColor(aStage.GetCurrent().IsUnlockRequest() 		? aOnColor : aOffColor);
+		DailyBonusPayable.SetColor(aDailyBonusPayable 				? aOnColor : aOffColor);
+		GameClear.SetColor(aGame.IsClear() 							? aOnColor : aOffColor);
+		GameClearProduction.SetColor(aGame.IsClearProduction() 		? aOnColor : aOffColor);
+		UFOPurchased.SetColor(aPlayer.IsPurchaseUFO(sUFOProductID) 	? aOnColor : aOffColor);
 
 
 		ST_UIManager.Instance.UpdateStatusAll();
@@ -547,7 +547,7 @@ public class Menu_Debug : STEZ_Menu
                 foreach(Stage.Level aLevel in aStage.Levels)
                 {
                     aLevel.SetClear(true);
-                    aLevel.SetStar(3);
+                    aLevel.SetStar(Game.STAR_MAX);
                 }
             }
             return true;

@@ -26,20 +26,20 @@ public class Menu_UFOSettings : Menu_Shared {
         public override void UpdateStatus()
         {
                 ST_UIManager.Parameters parameters	= ST_Singleton<ST_Core>.GetInstance().UIManagerParameters;
-                bool iIs								= ST_Singleton<Game>.GetInstance().IsDisableAds();
+                bool isDisableAds					= ST_Singleton<Game>.GetInstance().IsDisableAds();
                 // Center anchors move down by half the ad banner height. With an ad height of 100,
                 // y is -50 when ads are shown and 0 when they are disabled.
-                float anchor							= ( iIs ? 0 : parameters.AdViewSize.y ) * -0.5f;
-                foreach( Transform i in AnchorCenters ) {
-                        Vector3 position	= i.localPosition;
+                float anchor							= ( isDisableAds ? 0 : parameters.AdViewSize.y ) * -0.5f;
+                foreach( Transform anchorCenter in AnchorCenters ) {
+                        Vector3 position	= anchorCenter.localPosition;
                         position.y			= anchor;
-                        i.localPosition		= position;
+                        anchorCenter.localPosition	= position;
                 }
 
                 bool isShapeChange			= ST_Singleton<Game>.GetInstance().IsShapeChange();
 
                 Player player				= Player.GetMyself();
-                for( int i = 0; i < 2; ++i ) {
+                for( int i = 0; i < Game.UFO_MAX; ++i ) {
                         // Labels are numbered from 1 with two digits, for example "UFO-01" and
                         // "UFO-02".
                         UFOLabels[i].Text	= string.Format( "UFO-{0:00}", i + 1 );
@@ -48,13 +48,13 @@ public class Menu_UFOSettings : Menu_Shared {
                         UFOUIs[i].SetActive( ufo.IsUnlocked );
                         UFOUnlockUIs[i].SetActive( ! ufo.IsUnlocked );
                         if( ufo.IsUnlocked ) {
-                                var name			= ufo.Color.ToString();
+                                var colorName		= ufo.Color.ToString();
                                 UFOActives[i].SetValue( ufo.IsActive );
                                 // Only the color child whose name matches the ship's color is
                                 // shown. Its switch reflects the shape setting, not a selection.
-                                foreach( Transform j in UFOColors[i] ) {
-                                        j.gameObject.SetActive( j.name == name );
-                                        j.GetComponent<STEZ_Switch>().SetValue( isShapeChange );
+                                foreach( Transform colorChild in UFOColors[i] ) {
+                                        colorChild.gameObject.SetActive( colorChild.name == colorName );
+                                        colorChild.GetComponent<STEZ_Switch>().SetValue( isShapeChange );
                                 }
                         }
                 }
@@ -83,7 +83,7 @@ public class Menu_UFOSettings : Menu_Shared {
                         mIsPressedInFrame	= true;
                         return true;
                 }
-                for( int i = 0; i < 2; ++i ) {
+                for( int i = 0; i < Game.UFO_MAX; ++i ) {
                         Player.UFOSettings ufo	= player.GetUFO( i );
                         if( button == UFOUnlockUIs[i].gameObject ) {
                                 Menu_Ready readyMenu		= uiManager.GetMenu<Menu_Ready>( "Menu_Ready", false );

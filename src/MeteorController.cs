@@ -203,20 +203,20 @@ public class MeteorController : PooledObject
 		}
 		// The state of this meteor is captured before it vanishes, so the replacement takes over
 		// its exact position and motion.
-		var anotherPosition = mRigidbody.position;
-		var anotherRotation = mRigidbody.rotation;
-		var anotherVelocity = mRigidbody.velocity;
-		var anotherAngularVelocity = mRigidbody.angularVelocity;
+		var oldPosition = mRigidbody.position;
+		var oldRotation = mRigidbody.rotation;
+		var oldVelocity = mRigidbody.velocity;
+		var oldAngularVelocity = mRigidbody.angularVelocity;
 		var stroke = ST_Singleton<PuzzleManager>.GetInstance().GetStroke();
 		stroke.SwapMeteor(this, iMeteor);
 		// Stops Vanish from swapping in a UFO meteor again while a swap is already running.
 		mIsSwapping = true;
 		Vanish(iCalculator, iIsStroke);
 		mIsSwapping = false;
-		iMeteor.mRigidbody.position = anotherPosition;
-		iMeteor.mRigidbody.rotation = anotherRotation;
-		iMeteor.mRigidbody.velocity = anotherVelocity;
-		iMeteor.mRigidbody.angularVelocity = anotherAngularVelocity;
+		iMeteor.mRigidbody.position = oldPosition;
+		iMeteor.mRigidbody.rotation = oldRotation;
+		iMeteor.mRigidbody.velocity = oldVelocity;
+		iMeteor.mRigidbody.angularVelocity = oldAngularVelocity;
 		return;
 	}
 	public void Vanish(ScoreCalculator iCalculator, bool iIsStroke)
@@ -533,8 +533,8 @@ public class MeteorController : PooledObject
 			var l = p.magnitude;
 			// Falling speed is proportional to the height above the planet and capped at 10. At
 			// 2.5 above the surface the speed is 5.
-			var ll = Mathf.Min(10.0f * (l - mPlanetRadius) / 5.0f, 10.0f);
-			mRigidbody.velocity = vLocal * -(ll);
+			var fallSpeed = Mathf.Min(FALLING_SPEED * (l - mPlanetRadius) / 5.0f, FALLING_SPEED);
+			mRigidbody.velocity = vLocal * -(fallSpeed);
 		}
 		return;
 	}
@@ -565,9 +565,9 @@ public class MeteorController : PooledObject
 			}
 			// Squared distances are compared, so no square root is needed. With a resting height
 			// of 5.6 and a radius of 0.5, contact counts only within 6.6.
-			var v = mRigidbody.position.sqrMagnitude;
+			var sqrDistance = mRigidbody.position.sqrMagnitude;
 			var l = mFloatingHeight + mRadius * 2.0f;
-			if (v > l * l)
+			if (sqrDistance > l * l)
 			{
 				return;
 			}

@@ -79,7 +79,7 @@ public class UI_StarGauge : MonoBehaviour {
 		Gauge.SetValue(aCurrent);
 
 		//----------------------------------------------------------------------.
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < Game.STAR_MAX; i++) {
 			aScore = aLevel.Mission.Scores[i];
 			// 見えないアイコンは取得できない.
 			if (aScore > mScore) {
@@ -129,8 +129,8 @@ public class UI_StarGauge : MonoBehaviour {
 
 		mScoreMax = 0;
 		mScore = 0;
-		mIsOKs = new bool[3];
-		for (int i = 0; i < 3; i++) {
+		mIsOKs = new bool[Game.STAR_MAX];
+		for (int i = 0; i < Game.STAR_MAX; i++) {
 			mIsOKs[i] = false;
 		}
 	}
