@@ -34,12 +34,12 @@ public class DailyBonuses : ST_XMLSingleton<DailyBonuses>, ST_ISaveLoad {
         }
 
         {
-            string iDate = iGameData.GetString(KEY_LAST_DATE, string.Empty);
+            string dateText = iGameData.GetString(KEY_LAST_DATE, string.Empty);
 
-            if((iDate != null) && (iDate != string.Empty)){
+            if((dateText != null) && (dateText != string.Empty)){
                 // Save writes the date in the round-trip form, which reads the same in any culture;
                 // a date saved earlier in the current culture's form reads as before.
-                this.SetLastBonusDate(DateTime.Parse(iDate));
+                this.SetLastBonusDate(DateTime.Parse(dateText));
             }
         }
     }
@@ -125,16 +125,16 @@ public class DailyBonuses : ST_XMLSingleton<DailyBonuses>, ST_ISaveLoad {
         DailyBonus bonus = this.GetDailyBonus(this.GetPayableBonusIndex());
 
         if(bonus != null){
-            foreach(DailyBonus.Bonus iBonus in bonus.Bonuses){
-                switch(iBonus.BonusType){
+            foreach(DailyBonus.Bonus entry in bonus.Bonuses){
+                switch(entry.BonusType){
                 case BonusType.ENERGY:
-                    ST_Singleton<EnergyManager>.GetInstance().AddEnergy(iBonus.BonusCount);
+                    ST_Singleton<EnergyManager>.GetInstance().AddEnergy(entry.BonusCount);
                     break;
                 case BonusType.ITEM:
                     {
-                        Item item = ST_Singleton<Items>.GetInstance().GetItem((ItemID)iBonus.BonusID);
+                        Item item = ST_Singleton<Items>.GetInstance().GetItem((ItemID)entry.BonusID);
                         if(item != null){
-                            item.AddPossessCount(iBonus.BonusCount);
+                            item.AddPossessCount(entry.BonusCount);
                         }
                     }
                     break;
@@ -161,16 +161,16 @@ public class DailyBonuses : ST_XMLSingleton<DailyBonuses>, ST_ISaveLoad {
     {
         DateTime now = this.GetNowDate();
         // Both dates are truncated to midnight, so this counts calendar days.
-        TimeSpan iPassage = (now - this.mLastBonusDate);
-        int iPassageDays = (int)iPassage.TotalDays;
+        TimeSpan passage = (now - this.mLastBonusDate);
+        int passageDays = (int)passage.TotalDays;
 
-        if(iPassageDays <= 0){
+        if(passageDays <= 0){
             return;
         }
 
         // Claiming on consecutive days keeps the cycle going; a gap of two or more days restarts
         // it from the first entry.
-        if(iPassageDays == 1){
+        if(passageDays == 1){
             this.mPayableBonusCount = Mathf.Min(this.mPayableBonusCount += 1, BONUS_COUNT_MAX);
         }else{
             this.mPayableBonusCount = BONUS_COUNT_MAX;

@@ -75,9 +75,9 @@ public class Dialog_Tutorial : STEZ_Dialog
         if(this.mWaitSeconds <= this.mSeconds){
             ST_InputManager input = ST_Singleton<ST_InputManager>.GetInstance();
             ST_InputManager.Touch touch = new ST_InputManager.Touch();
-            bool iIsGetTouch = (this.mFingerID != -1) ? input.GetTouchFromFingerID(ref touch, this.mFingerID) : input.GetTouch(ref touch);
+            bool isGetTouch = (this.mFingerID != -1) ? input.GetTouchFromFingerID(ref touch, this.mFingerID) : input.GetTouch(ref touch);
 
-            if(iIsGetTouch){
+            if(isGetTouch){
                 if(this.mFingerID != -1){
                     if(touch.Phase == TouchPhase.Ended){
                         this.Terminate();

@@ -375,10 +375,10 @@ public class MeteorManager : ST_Singleton<MeteorManager>
             {
                 var aRigidbody = aMeteor.rigidbody;
 
-                var aIsActive = aMeteor.IsFloating() &&
+                var aIsFrozen = aMeteor.IsFloating() &&
                                 Vector3.Dot(aForward, (aRigidbody.position - aPlanetPosition).normalized) > 0.3f;
 
-                if (aIsActive)
+                if (aIsFrozen)
                 {
                     if (!aRigidbody.isKinematic)
                     {

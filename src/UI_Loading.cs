@@ -16,11 +16,11 @@ public class UI_Loading : STEZ_Loading
         // With ads on, the centre moves down by half the ad height, e.g. an ad 100 high gives -50;
         // with ads off it stays at 0.
         float centerY = (disableAds ? 0.0f : param.AdViewSize.y) * -0.5f;
-        foreach (Transform sibling in AnchorCenters)
+        foreach (Transform anchorCenter in AnchorCenters)
         {
-            Vector3 position = sibling.localPosition;
+            Vector3 position = anchorCenter.localPosition;
             position.y = centerY;
-            sibling.localPosition = position;
+            anchorCenter.localPosition = position;
         }
         
         // The anchors are moved before the base update runs.

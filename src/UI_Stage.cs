@@ -38,8 +38,8 @@ public class UI_Stage : STEZ_ButtonGroup {
 	/// </summary>
 	public void UpdateStatus() {
 		//----------------------------------------------------------------------.
-		Stage aParameter = GetParameter<Stage>();
-		if (aParameter == null) {
+		Stage aStage = GetParameter<Stage>();
+		if (aStage == null) {
 			Number.Text = string.Empty;
 			BackgroundNormal.SetActive(true);
 			BackgroundPerfect.SetActive(false);
@@ -50,11 +50,11 @@ public class UI_Stage : STEZ_ButtonGroup {
 		}
 
 		//----------------------------------------------------------------------.
-		bool aIsPerfect = aParameter.IsPerfect();
+		bool aIsPerfect = aStage.IsPerfect();
 		// The index is 0-based; the label is 1-based.
-		Number.Text = (aParameter.GetIndex() + 1).ToString();
+		Number.Text = (aStage.GetIndex() + 1).ToString();
 		BackgroundNormal.SetActive(!aIsPerfect);
 		BackgroundPerfect.SetActive(aIsPerfect);
-		Locked.SetActive(!aParameter.IsUnlocked());
+		Locked.SetActive(!aStage.IsUnlocked());
 	}
 }
