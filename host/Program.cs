@@ -53,8 +53,8 @@ public static class Program {
     /// </summary>
     public static void StartServer() {
         GameServer.Start(GameServer.GetPort(new string[0]));
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("WWW_HOST_MAP"))) {
-            Environment.SetEnvironmentVariable("WWW_HOST_MAP", GameServer.HostMap);
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(WWW.HOST_MAP_SETTING))) {
+            Environment.SetEnvironmentVariable(WWW.HOST_MAP_SETTING, GameServer.HostMap);
         }
     }
 

@@ -10,7 +10,7 @@ namespace UnityEngine
         internal sealed class Method
         {
             internal MethodInfo info;
-            internal int parameters;
+            internal int parameterCount;
         }
 
         /// <summary>The messages the frame loop calls, looked up once per script type.</summary>
@@ -31,7 +31,7 @@ namespace UnityEngine
                 foreach (var m in t.GetMethods(flags))
                 {
                     if (m.Name != name || m.IsGenericMethodDefinition || m.GetParameters().Length > 1) continue;
-                    if (found == null || m.GetParameters().Length == 0) found = new Method { info = m, parameters = m.GetParameters().Length };
+                    if (found == null || m.GetParameters().Length == 0) found = new Method { info = m, parameterCount = m.GetParameters().Length };
                 }
             return methods[(type, name)] = found;
         }
@@ -57,7 +57,7 @@ namespace UnityEngine
             if (m == null) return null;
             try
             {
-                return m.info.Invoke(target, m.parameters == 0 ? null : new[] { arg });
+                return m.info.Invoke(target, m.parameterCount == 0 ? null : new[] { arg });
             }
             catch (TargetInvocationException e)
             {

@@ -21,7 +21,7 @@ public class PuzzleTests : IDisposable {
         if (GameServer.IsRunning) {
             GameServer.Stop();
             Environment.SetEnvironmentVariable("FACEBOOK_WORLD", null);
-            Environment.SetEnvironmentVariable("WWW_HOST_MAP", null);
+            Environment.SetEnvironmentVariable(WWW.HOST_MAP_SETTING, null);
         }
     }
 
@@ -55,7 +55,7 @@ public class PuzzleTests : IDisposable {
     private static Run LoggedIn(string iSaved = "") {
         Environment.SetEnvironmentVariable("FACEBOOK_WORLD", Path.Combine(AppContext.BaseDirectory, "World.json"));
         GameServer.Start(0, null);
-        Environment.SetEnvironmentVariable("WWW_HOST_MAP", GameServer.HostMap);
+        Environment.SetEnvironmentVariable(WWW.HOST_MAP_SETTING, GameServer.HostMap);
         GameServer.Store.Bind("FACEBOOK", "100000000000002", "Ann", 0);
         GameServer.Store.Bind("FACEBOOK", "100000000000003", "Bob", 0);
         return Enter(iSaved, () => {

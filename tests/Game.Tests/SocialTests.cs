@@ -21,7 +21,7 @@ public class SocialTests : IDisposable {
     public SocialTests() {
         Environment.SetEnvironmentVariable("FACEBOOK_WORLD", Path.Combine(AppContext.BaseDirectory, "World.json"));
         GameServer.Start(0, null);
-        Environment.SetEnvironmentVariable("WWW_HOST_MAP", GameServer.HostMap);
+        Environment.SetEnvironmentVariable(WWW.HOST_MAP_SETTING, GameServer.HostMap);
         Plays("Ann", ANN, 1, 3000);
         Plays("Bob", BOB, 2, 1500);
     }
@@ -29,7 +29,7 @@ public class SocialTests : IDisposable {
     public void Dispose() {
         GameServer.Stop();
         Environment.SetEnvironmentVariable("FACEBOOK_WORLD", null);
-        Environment.SetEnvironmentVariable("WWW_HOST_MAP", null);
+        Environment.SetEnvironmentVariable(WWW.HOST_MAP_SETTING, null);
     }
 
     private static void Plays(string iName, string iFacebookID, int iStageID, int iScore) {
@@ -258,7 +258,7 @@ public class SocialTests : IDisposable {
         TcpListener aSilent = new TcpListener(IPAddress.Loopback, 0);
         aSilent.Start();
         try {
-            Environment.SetEnvironmentVariable("WWW_HOST_MAP", "https://game-server.example=http://" + aSilent.LocalEndpoint);
+            Environment.SetEnvironmentVariable(WWW.HOST_MAP_SETTING, "https://game-server.example=http://" + aSilent.LocalEndpoint);
             StartTitle();
             Tap("Menu_Title/Facebook/LogIn", 9.0f);
             string aScreen = Program.Look();
