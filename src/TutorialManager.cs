@@ -247,7 +247,7 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 	public YieldInstruction ShowTutorialPage(TutorialPhase iPhase)
 	{
 		// 隙間 -6.
-		int index = (int)iPhase - 6;
+		int index = (int)iPhase - (int)TutorialPhase.HARD_METEOR;
 		return StartCoroutine(Execute_Page(index));
 	}
 
@@ -463,14 +463,14 @@ public class TutorialManager : ST_Singleton<TutorialManager>, ST_ISaveLoad
 	/// <summary>
 	/// ページ表示実行.
 	/// </summary>
-	IEnumerator Execute_Page(int aIndex)
+	IEnumerator Execute_Page(int iIndex)
 	{
 		// メニューの取得.
 		ST_UIManager aUIManager = ST_Singleton<ST_UIManager>.GetInstance();
 		UI_TutorialPage aPage = aUIManager.GetMenu<UI_TutorialPage>("UI_TutorialPage", true);
 
 		// ページ更新.
-		aPage.SetUp(aIndex);
+		aPage.SetUp(iIndex);
 		aPage.UpdateStatus();
 
 		// メニューの起動.

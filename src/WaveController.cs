@@ -21,7 +21,7 @@ public class WaveController : MonoBehaviour
 	/// <summary>
 	/// Stream waves enter from a line rotated 60 degrees about the z axis.
 	/// </summary>
-	private static readonly Quaternion STREAM_ROTATION = Quaternion.AngleAxis( 60.0f, Vector3.forward );
+	private static readonly Quaternion STREAM_ROTATION = Quaternion.AngleAxis( MeteorBox.ANGLE, Vector3.forward );
 	const int	COUNT_X				= 3;
 	const int	COUNT_Y				= 3;
 	const int	COUNT_Z				= 3;
@@ -30,7 +30,7 @@ public class WaveController : MonoBehaviour
 	/// </summary>
 	const int	TABLE_SIZE			= 10000;
 	/// <summary>
-	/// Kept for reference; unused in these files.
+	/// Not used.
 	/// </summary>
 	const int	KEEP_METEOR_COUNT	= 100;
 	const int HORIZONTAL_COUNT = 7;
@@ -56,8 +56,8 @@ public class WaveController : MonoBehaviour
 		mIsStop = false;
 		// Starting 10 s early (TIME_MAX) registers the first wave on the bar straight away, timed
 		// to arrive after one Span.
-		mSeconds = mWave.Span - 10.0f; // 最初はすぐ出ないといけないので変更
-		mBigSeconds = mWave.BigSpan - 10.0f; // 最初はすぐ出ないといけないので変更
+		mSeconds = mWave.Span - UI_WaveBar.TIME_MAX; // 最初はすぐ出ないといけないので変更
+		mBigSeconds = mWave.BigSpan - UI_WaveBar.TIME_MAX; // 最初はすぐ出ないといけないので変更
 		int aHard = (int)( TABLE_SIZE * mWave.HardRate );
 		int aDiamond = (int)( TABLE_SIZE * mWave.DiamondRate );
 		int aChameleon = (int)( TABLE_SIZE * mWave.ChameleonRate );
@@ -81,10 +81,10 @@ public class WaveController : MonoBehaviour
 			int aCount = iSpot * iCount;
 			for( int i = 0; i < aCount; ++i )
 			{
-				int aPoint = ( i % HORIZONTAL_COUNT );
+				int aRow = ( i % HORIZONTAL_COUNT );
 				Vector3 aAt = ( Vector3.right * ( 12.0f + 0.9f * ( i / HORIZONTAL_COUNT ) ) );
 				// Rows alternate around the centre line: 0, +0.9, -0.9, +1.8, -1.8, and so on.
-				aAt += ( Vector3.up * ( 0.9f * ( ( aPoint + 1 ) / 2 * ( aPoint % 2 == 0 ? 1 : -1 ) ) ) );
+				aAt += ( Vector3.up * ( 0.9f * ( ( aRow + 1 ) / 2 * ( aRow % 2 == 0 ? 1 : -1 ) ) ) );
 				aAt = STREAM_ROTATION * aAt;
 				var aMeteorType = MeteorType.NORMAL;
 				bool aIsChameleon = false;
@@ -180,7 +180,7 @@ public class WaveController : MonoBehaviour
 				aPoint.x = -( aUnit * COUNT_X * 0.5f ) + ( aUnit * x );
 				for( int z = 0; z < COUNT_Z; ++z )
 				{
-					aPoint.z = -( aUnit * COUNT_X * 0.5f ) + ( aUnit * z );
+					aPoint.z = -( aUnit * COUNT_Z * 0.5f ) + ( aUnit * z );
 					mPoints[ aIndex ] = aPoint;
 					++aIndex;
 				}

@@ -18,7 +18,7 @@ mLevel = iLevel;
 mRank = 0;
 mTotal = 0;
 // Holds up to 10 top entries. Unused slots stay null when fewer users are returned.
-mUsers = new HighScoreUser[10];
+mUsers = new HighScoreUser[Game.RANKING_MAX];
 }
 public int GetStage() {
 return mStage;
@@ -76,7 +76,7 @@ if (lFacebook.GetMyself() != null) {
 lUser.FacebookID = lFacebook.GetMyself().GetID();
 }
 }
-if (i < 10) {
+if (i < Game.RANKING_MAX) {
 if (lUser.FacebookID == null) {
 ServerAPIs.ListBounds lListBounds = new ServerAPIs.ListBounds(lUser.UserID);
 lServer.Request(lListBounds);
