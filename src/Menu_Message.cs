@@ -61,15 +61,15 @@ public class Menu_Message : Menu_Shared {
 		}
 
 		bool lIsSelectedAll = true;
-		// Despite its name, lIsSelectedOne stays true only while nothing is selected, so OK is
-		// enabled once at least one item is picked.
-		bool lIsSelectedOne = true;
+		// lIsSelectedNone stays true only while nothing is selected, so OK is enabled once at
+		// least one item is picked.
+		bool lIsSelectedNone = true;
 		foreach(STEZ_ScrollListItem aItem in MessageList.GetItems()) {
 			UI_Message lMessageUI = aItem.GetComponent<UI_Message>();
 			lMessageUI.UpdateStatus();
 
 			if (lMessageUI.IsSelected()) {
-				lIsSelectedOne = false;
+				lIsSelectedNone = false;
 			}
 			else {
 				lIsSelectedAll = false;
@@ -77,7 +77,7 @@ public class Menu_Message : Menu_Shared {
 		}
 		
 		mIsSelectedAll = lIsSelectedAll;
-		OK.SetEnable(!lIsSelectedOne);
+		OK.SetEnable(!lIsSelectedNone);
 		CheckAll.SetActive(mIsSelectedAll);
 	}
 

@@ -70,13 +70,13 @@ public class Menu_UFO : Menu_Shared {
                 Player.UFOSettings ufo			= null;
 
                 ST_UIManager.Parameters parameters	= ST_Singleton<ST_Core>.GetInstance().UIManagerParameters;
-                bool iIs								= ST_Singleton<Game>.GetInstance().IsDisableAds();
+                bool isDisableAds					= ST_Singleton<Game>.GetInstance().IsDisableAds();
                 float anchor							= parameters.BasedResolution.y * 0.5f;
-                anchor									-= iIs ? 0 : parameters.AdViewSize.y;
-                foreach( Transform i in AnchorTops ) {
-                        Vector3 position	= i.localPosition;
+                anchor									-= isDisableAds ? 0 : parameters.AdViewSize.y;
+                foreach( Transform anchorTop in AnchorTops ) {
+                        Vector3 position	= anchorTop.localPosition;
                         position.y			= anchor;
-                        i.localPosition		= position;
+                        anchorTop.localPosition	= position;
                 }
 
                 ST_GameStrings strings		= ST_Singleton<ST_GameStrings>.GetInstance();
@@ -93,7 +93,7 @@ public class Menu_UFO : Menu_Shared {
                 // total and the other ship at a level costing 12, 18 remain.
                 int starRemain				= starTotal;
                 // Only two ships are counted here, whatever the length of UFOSwitches.
-                for( int i = 0; i < 2; ++i ) {
+                for( int i = 0; i < Game.UFO_MAX; ++i ) {
                         ufo					= player.GetUFO( i );
                         if( ufo.IsUnlocked &&
                                 i != mSelectedIndex )
@@ -127,11 +127,11 @@ public class Menu_UFO : Menu_Shared {
                                 // reversed compared with laser.
                                 SpeedNew.SetColor( speedNew < speedNow ? OKColor : speedNew > speedNow ? NGColor : DFColor );
 
-                                int satrNeed				= selectedLevel.StarCount;
-                                NeedValue.Text				= satrNeed.ToString();
+                                int starNeed				= selectedLevel.StarCount;
+                                NeedValue.Text				= starNeed.ToString();
                                 // The set button is shown only if the remaining stars cover the
                                 // cost of the previewed level.
-                                if( satrNeed <= starRemain ) {
+                                if( starNeed <= starRemain ) {
                                         NeedValue.SetColor( DFColor );
                                         NeedMessage.gameObject.SetActive( false );
                                         SetButton.gameObject.SetActive( true );

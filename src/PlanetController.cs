@@ -77,12 +77,12 @@ public class PlanetController : MonoBehaviour
 
 	public void UpdateCameraPosition()
 	{
-		bool aIsBanner = Game.GetInstance().IsDisableAds();
+		bool aIsDisableAds = Game.GetInstance().IsDisableAds();
 
 		Vector3 aLocalPosition = Vector3.back * BASED_ZOOM;
 		// Shifts the camera along the spin axis by 0.8 when IsDisableAds is true and by 1.2
 		// otherwise.
-		aLocalPosition += PuzzleManager.GetInstance().GetLevel().Axis * (aIsBanner ? 0.8f : 1.2f);
+		aLocalPosition += PuzzleManager.GetInstance().GetLevel().Axis * (aIsDisableAds ? 0.8f : 1.2f);
 
 		mBinder.localPosition = aLocalPosition;
 	}

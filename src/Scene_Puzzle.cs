@@ -6,11 +6,11 @@ public class Scene_Puzzle : ST_Scene {
     protected override IEnumerator SceneInitialize () {
         ST_SceneManager aSceneManager = ST_Singleton<ST_SceneManager>.GetInstance ();
         ST_Resources aResources = ST_Singleton<ST_Resources>.GetInstance ();
-        PuzzleManager aManager_Resource = aResources.Get < PuzzleManager > ( "Objects/PuzzleManager" );
+        PuzzleManager aManagerResource = aResources.Get < PuzzleManager > ( "Objects/PuzzleManager" );
         yield return null;
-        PuzzleManager aManager = aSceneManager.Instantiate ( aManager_Resource );
+        PuzzleManager aManager = aSceneManager.Instantiate ( aManagerResource );
         yield return null;
-        aManager_Resource = null;
+        aManagerResource = null;
         // The scene is ready only after the puzzle manager's Prepare coroutine has finished.
         yield return aManager.Prepare ();
     }
@@ -44,7 +44,7 @@ public class Scene_Puzzle : ST_Scene {
             aManager.Begin ();
         } else if ( iParameter == ST_Scene.INTERRUPT_TERMINAL ) {
             ST_Singleton<ST_SoundManager>.GetInstance().StopBGM ( 1f );
-            // Aman ager is fetched unchecked; a missing PuzzleManager throws here.
+            // aManager is fetched unchecked; a missing PuzzleManager throws here.
             aManager.Resume ();
         }
         return base.Interrupt ( iParameter );
