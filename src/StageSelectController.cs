@@ -65,7 +65,7 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 		mCameraState.time = 0f;
 		mCameraState.speed = 0f;
 		mCameraAnimation.Sample();
-		CameraController instance = ST_Singleton<CameraController>.GetInstance();
+		CameraController cameraController = ST_Singleton<CameraController>.GetInstance();
 		mBasePosition = new Vector3(0f, 0f, 15f);
 		mBaseRotation = Quaternion.Euler(0f, 180f, 0f);
 		// The binder is a child of the animated camera transform so SetAngle can tilt the view
@@ -75,9 +75,9 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 		mBinder.localPosition = Vector3.zero;
 		mBinder.localRotation = Quaternion.identity;
 		mBinder.localScale = Vector3.one;
-		instance.Bind(mBinder, mBasePosition, mBaseRotation);
-		instance.SetNear(0.1f);
-		instance.SetFar(40000f);
+		cameraController.Bind(mBinder, mBasePosition, mBaseRotation);
+		cameraController.SetNear(0.1f);
+		cameraController.SetFar(40000f);
 		// Panels without an LOD get one level that shows them only within 3000 units along the
 		// camera's forward axis.
 		mPanelLODs = new LOD[StarPanels.childCount];
@@ -90,7 +90,7 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 				panelLOD = starPanel.gameObject.AddComponent<LOD>();
 				panelLOD.Levels = new LOD.Level[1];
 				panelLOD.Levels[0] = new LOD.Level();
-				panelLOD.Levels[0].Range = 3000f;
+				panelLOD.Levels[0].Range = STAR_PANEL_DISTANCE;
 				panelLOD.Levels[0].Group = starPanel.gameObject;
 			}
 			mPanelLODs[index] = panelLOD;
@@ -101,8 +101,7 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 		// null if stages and planets differ, and UpdateLODs does not check for null.
 		mPlanetLODs = new LOD[mPlanetMap.Count];
 		index = 0;
-		Stage[] stages = ST_Singleton<Stages>.GetInstance().GetStages();
-		foreach (Stage stage in stages)
+		foreach (Stage stage in ST_Singleton<Stages>.GetInstance().GetStages())
 		{
 			if (!mPlanetMap.ContainsKey(stage.ID))
 			{
@@ -116,12 +115,12 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 			{
 				clearedCount++;
 			}
-			Transform transform = mPlanetMap[stage.ID];
-			transform.GetComponentInChildren<Animator>().SetInteger("Level", clearedCount);
-			LOD planetLOD = transform.GetComponent<LOD>();
+			Transform planet = mPlanetMap[stage.ID];
+			planet.GetComponentInChildren<Animator>().SetInteger("Level", clearedCount);
+			LOD planetLOD = planet.GetComponent<LOD>();
 			if (planetLOD == null)
 			{
-				planetLOD = transform.gameObject.AddComponent<LOD>();
+				planetLOD = planet.gameObject.AddComponent<LOD>();
 				// LODNames and LODRanges are read in parallel and must be the same length; a name
 				// with no matching child leaves Group null.
 				planetLOD.Levels = new LOD.Level[LODNames.Length];
@@ -129,11 +128,11 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 				{
 					LOD.Level level = new LOD.Level();
 					level.Range = LODRanges[j];
-					foreach (Transform item in transform)
+					foreach (Transform child in planet)
 					{
-						if (item.name == LODNames[j])
+						if (child.name == LODNames[j])
 						{
-							level.Group = item.gameObject;
+							level.Group = child.gameObject;
 							break;
 						}
 					}
@@ -152,40 +151,40 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 
 	public bool IsCompleteAnimation()
 	{
-		Animation component = CompleteTransform.GetComponent<Animation>();
-		if (!component.isPlaying)
+		Animation completeAnimation = CompleteTransform.GetComponent<Animation>();
+		if (!completeAnimation.isPlaying)
 		{
 			return false;
 		}
 		// Reads the state of the default clip; the animation counts as done once its time reaches
 		// its length.
-		AnimationState animationState = component[component.clip.name];
+		AnimationState animationState = completeAnimation[completeAnimation.clip.name];
 		return animationState.time < animationState.length;
 	}
 
 	public void SetCompleteCamera(bool iIs, float iTime)
 	{
-		CameraController instance = ST_Singleton<CameraController>.GetInstance();
-		Animation component = CompleteTransform.GetComponent<Animation>();
+		CameraController cameraController = ST_Singleton<CameraController>.GetInstance();
+		Animation completeAnimation = CompleteTransform.GetComponent<Animation>();
 		if (iIs)
 		{
-			component.Play();
-			component.Sample();
-			instance.Bind(CompleteTransform, mBasePosition, mBaseRotation, iTime);
+			completeAnimation.Play();
+			completeAnimation.Sample();
+			cameraController.Bind(CompleteTransform, mBasePosition, mBaseRotation, iTime);
 		}
 		else
 		{
-			component.Stop();
-			instance.Bind(mBinder, mBasePosition, mBaseRotation, iTime);
+			completeAnimation.Stop();
+			cameraController.Bind(mBinder, mBasePosition, mBaseRotation, iTime);
 		}
 	}
 
 	public void Terminate()
 	{
-		CameraController instance = ST_Singleton<CameraController>.GetInstance();
-		instance.Unbind();
-		instance.SetNearDefault();
-		instance.SetFarDefault();
+		CameraController cameraController = ST_Singleton<CameraController>.GetInstance();
+		cameraController.Unbind();
+		cameraController.SetNearDefault();
+		cameraController.SetFarDefault();
 		ST_Unity.DestroyGameObject(ref mBinder);
 		// Destroys each UFO through a ref so the array slot is cleared, letting a later
 		// SetSelectedStage create new ones.
@@ -207,37 +206,36 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 			return;
 		}
 		mSelectedStageID = iStageID;
-		List<SocialUser> list = new List<SocialUser>();
+		List<SocialUser> stageFriends = new List<SocialUser>();
 		if (mFriends != null)
 		{
-			SocialUser[] array = mFriends;
-			foreach (SocialUser socialUser in array)
+			foreach (SocialUser socialUser in mFriends)
 			{
 				if (socialUser.StageID == iStageID)
 				{
-					list.Add(socialUser);
+					stageFriends.Add(socialUser);
 				}
 			}
 		}
 		// Throws if the stage has no planet named for it.
-		Transform transform = GetPlanetMap()[iStageID];
-		StageUFO original = ST_Singleton<ST_Resources>.GetInstance().Get<StageUFO>("Objects/StageUFO");
+		Transform planet = GetPlanetMap()[iStageID];
+		StageUFO ufoResource = ST_Singleton<ST_Resources>.GetInstance().Get<StageUFO>("Objects/StageUFO");
 		// Up to three distinct friends on this stage are picked at random, one per slot; slots
 		// without a friend lose their UFO.
-		for (int j = 0; j < 3; j++)
+		for (int j = 0; j < STAGE_UFO_MAX; j++)
 		{
-			if (list.Count > 0)
+			if (stageFriends.Count > 0)
 			{
-				SocialUser socialUser2 = list[Random.Range(0, list.Count)];
+				SocialUser pickedFriend = stageFriends[Random.Range(0, stageFriends.Count)];
 				StageUFO stageUFO = mUFOs[j];
 				if (stageUFO == null)
 				{
-					stageUFO = ST_Singleton<ST_SceneManager>.GetInstance().Instantiate<StageUFO>(original);
+					stageUFO = ST_Singleton<ST_SceneManager>.GetInstance().Instantiate<StageUFO>(ufoResource);
 				}
-				stageUFO.SetUp(iStageID, transform, j);
-				stageUFO.SetUser(socialUser2.FacebookID);
+				stageUFO.SetUp(iStageID, planet, j);
+				stageUFO.SetUser(pickedFriend.FacebookID);
 				mUFOs[j] = stageUFO;
-				list.Remove(socialUser2);
+				stageFriends.Remove(pickedFriend);
 			}
 			else
 			{
@@ -260,22 +258,22 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 
 	public void SetZoom(float iZoom)
 	{
-		Vector3 iPosition = mBasePosition;
-		iPosition.z += iZoom;
-		CameraController instance = ST_Singleton<CameraController>.GetInstance();
-		instance.Bind(mBinder, iPosition, mBaseRotation);
+		Vector3 position = mBasePosition;
+		position.z += iZoom;
+		CameraController cameraController = ST_Singleton<CameraController>.GetInstance();
+		cameraController.Bind(mBinder, position, mBaseRotation);
 	}
 
 	public Transform GetPlanet(int iID)
 	{
-		Dictionary<int, Transform> dictionary = GetPlanetMap();
-		return (!dictionary.ContainsKey(iID)) ? null : dictionary[iID];
+		Dictionary<int, Transform> planetMap = GetPlanetMap();
+		return (!planetMap.ContainsKey(iID)) ? null : planetMap[iID];
 	}
 
 	protected override void Initialize()
 	{
 		mCameraAnimation = CameraTransform.GetComponent<Animation>();
-		mCameraState = mCameraAnimation["Select_CameraAnimation"];
+		mCameraState = mCameraAnimation[CAMERA_ANIMATION_NAME];
 		mBinder = null;
 		mBasePosition = Vector3.zero;
 		mPanelLODs = null;
@@ -285,7 +283,7 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 		mCameraPosition = Vector3.zero;
 		mCameraForward = Vector3.forward;
 		mFriends = null;
-		mUFOs = new StageUFO[3];
+		mUFOs = new StageUFO[STAGE_UFO_MAX];
 		mSelectedStageID = 0;
 	}
 
@@ -306,14 +304,14 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 
 	private void Update()
 	{
-		Camera main = Camera.main;
-		if (main == null)
+		Camera mainCamera = Camera.main;
+		if (mainCamera == null)
 		{
 			return;
 		}
-		Transform transform = main.transform;
-		mCameraPosition = transform.position;
-		mCameraForward = transform.forward;
+		Transform cameraTransform = mainCamera.transform;
+		mCameraPosition = cameraTransform.position;
+		mCameraForward = cameraTransform.forward;
 		UpdateLODs(mPanelLODs, true);
 		UpdateLODs(mPlanetLODs, mIsRenderPlanet);
 	}
@@ -330,12 +328,11 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 		}
 		foreach (LOD lod in iLODs)
 		{
-			Vector3 vector = lod.transform.position - mCameraPosition;
-			float depth = Vector3.Dot(mCameraForward, vector);
+			Vector3 offset = lod.transform.position - mCameraPosition;
+			float depth = Vector3.Dot(mCameraForward, offset);
 			if (!iIsRender || depth <= 0f)
 			{
-				LOD.Level[] levels = lod.Levels;
-				foreach (LOD.Level level in levels)
+				foreach (LOD.Level level in lod.Levels)
 				{
 					SetLOD(level.Group.transform, false);
 				}
@@ -374,16 +371,16 @@ public class StageSelectController : ST_Singleton<StageSelectController>
 	/// A group with children toggles each child instead of itself, so the group object keeps its
 	/// own active state.
 	/// </summary>
-	private void SetLOD(Transform aLOD, bool iIs)
+	private void SetLOD(Transform iGroup, bool iIs)
 	{
-		if (aLOD.childCount == 0)
+		if (iGroup.childCount == 0)
 		{
-			aLOD.gameObject.SetActive(iIs);
+			iGroup.gameObject.SetActive(iIs);
 			return;
 		}
-		foreach (Transform item in aLOD)
+		foreach (Transform child in iGroup)
 		{
-			item.gameObject.SetActive(iIs);
+			child.gameObject.SetActive(iIs);
 		}
 	}
 }
