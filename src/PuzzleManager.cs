@@ -272,10 +272,10 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
         }
         else
         {
-            Stage aNestStage = mLevel.GetStage().GetNext();
-            if (aNestStage != null && !aNestStage.IsUnlocked())
+            Stage aNextStage = mLevel.GetStage().GetNext();
+            if (aNextStage != null && !aNextStage.IsUnlocked())
             {
-                aNestStage.SetUnlockRequest(true);
+                aNextStage.SetUnlockRequest(true);
             }
         }
 
@@ -393,7 +393,7 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
         mVolcanos = null;
         // Two slots for the player's own UFOs. PrepareProcess and TerminateProcess both loop over
         // exactly 2 indices.
-        mUFOs = new UFOController[2];
+        mUFOs = new UFOController[Game.UFO_MAX];
         mIsPlaying = false;
         mIsPause = false;
         mIsStartProduction = false;
@@ -957,7 +957,7 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
         if (!mLevel.IsMeteorStream)
         {
             Player aMyself = Player.GetMyself();
-            for (int aIndex = 0; aIndex < 2; ++aIndex)
+            for (int aIndex = 0; aIndex < Game.UFO_MAX; ++aIndex)
             {
                 Player.UFOSettings aSettings = aMyself.GetUFO(aIndex);
                 if (!aSettings.IsUnlocked || !aSettings.IsActive)
@@ -1013,26 +1013,26 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
             }
         }
 
-        Item aStargingBomb = aItems.GetItem(ItemID.STARTING_BOMB);
+        Item aStartingBomb = aItems.GetItem(ItemID.STARTING_BOMB);
         int aBombCount = 0;
-        if (aStargingBomb.IsUse() && aStargingBomb.GetPossessCount() > 0)
+        if (aStartingBomb.IsUse() && aStartingBomb.GetPossessCount() > 0)
         {
-            aStargingBomb.AddPossessCount(-1);
-            aStargingBomb.SetUse(false);
-            aStargingBomb.AddUseCount(1);
-            aStargingBomb.UseTracking();
+            aStartingBomb.AddPossessCount(-1);
+            aStartingBomb.SetUse(false);
+            aStartingBomb.AddUseCount(1);
+            aStartingBomb.UseTracking();
 
             aBombCount = 3;
         }
 
-        Item aStargingBlackHole = aItems.GetItem(ItemID.STARTING_BLACK_HOLE);
+        Item aStartingBlackHole = aItems.GetItem(ItemID.STARTING_BLACK_HOLE);
         int aBlackHoleCount = 0;
-        if (aStargingBlackHole.IsUse() && aStargingBlackHole.GetPossessCount() > 0)
+        if (aStartingBlackHole.IsUse() && aStartingBlackHole.GetPossessCount() > 0)
         {
-            aStargingBlackHole.AddPossessCount(-1);
-            aStargingBlackHole.SetUse(false);
-            aStargingBlackHole.AddUseCount(1);
-            aStargingBlackHole.UseTracking();
+            aStartingBlackHole.AddPossessCount(-1);
+            aStartingBlackHole.SetUse(false);
+            aStartingBlackHole.AddUseCount(1);
+            aStartingBlackHole.UseTracking();
 
             aBlackHoleCount = 2;
         }
@@ -1118,27 +1118,27 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
     /// turned 60 degrees. For example, index 9 is column 1, giving x -0.2 and y about 2.2 before
     /// the turn.
     /// </summary>
-    private Vector3 CalculateInitialPosition(int iCount)
+    private Vector3 CalculateInitialPosition(int iIndex)
     {
         Vector3 aPosition = Vector3.zero;
         if (mLevel.IsMeteorStream)
         {
-            int aRow = iCount / 8;
-            aPosition.x = -1.0f + 0.8f * aRow;
-            aPosition.y = 3.0f - 0.8f * (iCount % 8);
+            int aColumn = iIndex / 8;
+            aPosition.x = -1.0f + 0.8f * aColumn;
+            aPosition.y = 3.0f - 0.8f * (iIndex % 8);
             aPosition.y += Random.Range(-0.1f, 0.1f);
-            aPosition = Quaternion.Euler(0f, 0f, 60f) * aPosition;
+            aPosition = Quaternion.Euler(0f, 0f, MeteorBox.ANGLE) * aPosition;
         }
         else
         {
             // Planet levels use rings of 24 at radius 8 around the Y axis. Ring heights alternate
             // around 0: ring 0 at 0, 1 at +1, 2 at -1, 3 at +2. For example, index 25 sits at 15
             // degrees on ring 1, at height +1.
-            int aPhase = iCount / 24;
-            float aY = (iCount % 24) / 24.0f;
-            float aAngle = 360.0f * aY;
+            int aRing = iIndex / 24;
+            float aRate = (iIndex % 24) / 24.0f;
+            float aAngle = 360.0f * aRate;
             aPosition = Quaternion.AngleAxis(aAngle, Vector3.up) * (Vector3.back * 8.0f);
-            aPosition.y = (aPhase + 1) / 2 * 1.0f * ((aPhase % 2 == 0) ? -1.0f : 1.0f);
+            aPosition.y = (aRing + 1) / 2 * 1.0f * ((aRing % 2 == 0) ? -1.0f : 1.0f);
             
         }
         return aPosition;
@@ -1161,7 +1161,7 @@ public class PuzzleManager : ST_Singleton<PuzzleManager>
         yield return aUIManager.TerminateAndWaitMenu(MENU_NAME_PUZZLE);
         mPuzzleMenu = null;
         ST_Unity.Destroy(ref mFriendUFO);
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < Game.UFO_MAX; ++i)
         {
             ST_Unity.Destroy(ref mUFOs[i]);
         }
