@@ -41,45 +41,45 @@ public class MissionController : MonoBehaviour
 		this.mIsClear = false;
 
         // First pass counts goals so the three parallel arrays can be sized exactly.
-        int aNumberOfcateory = 0;
+        int aNumberOfCategory = 0;
 		// Assumes five colour entries in MeteorCounts, indices 0 to 4.
 		for (int i = 0; i < (int)MeteorColor.MAX; i++)
 			if (mMission.MeteorCounts [i] > 0)
-				aNumberOfcateory++;
+				aNumberOfCategory++;
 
 		if( mMission.HardCount > 0 )
 		{
-			aNumberOfcateory++;
+			aNumberOfCategory++;
 		}
 
         // A mission without a survival time shows time as remaining rather than as time to hold
         // out.
         mIsRemaining = !this.mMission.IsKeepAlive();
 
-		mMeteorTypes	= new MeteorType[aNumberOfcateory];
-		mMeteorColors	= new MeteorColor[aNumberOfcateory];
-		mMeteorCounts	= new int[aNumberOfcateory];
+		mMeteorTypes	= new MeteorType[aNumberOfCategory];
+		mMeteorColors	= new MeteorColor[aNumberOfCategory];
+		mMeteorCounts	= new int[aNumberOfCategory];
 
 		// Second pass fills the arrays in the same order: colours by index, then the HARD goal
 		// last.
-		aNumberOfcateory = 0;
+		aNumberOfCategory = 0;
 		for( int i=0; i<(int)MeteorColor.MAX; i++ )
 		{
 			if( mMission.MeteorCounts[i] > 0 )
 			{
-				mMeteorTypes [aNumberOfcateory] = MeteorType.NORMAL;
-				mMeteorColors[aNumberOfcateory] = (MeteorColor)i;
-				mMeteorCounts[aNumberOfcateory] = mMission.MeteorCounts [i];
-				aNumberOfcateory++;
+				mMeteorTypes [aNumberOfCategory] = MeteorType.NORMAL;
+				mMeteorColors[aNumberOfCategory] = (MeteorColor)i;
+				mMeteorCounts[aNumberOfCategory] = mMission.MeteorCounts [i];
+				aNumberOfCategory++;
 			}
 		}
 
 		if( mMission.HardCount > 0 )
 		{
-			mMeteorTypes [aNumberOfcateory] = MeteorType.HARD;
-			mMeteorColors[aNumberOfcateory] = MeteorColor.NONE;
-			mMeteorCounts[aNumberOfcateory] = mMission.HardCount;
-			aNumberOfcateory++;
+			mMeteorTypes [aNumberOfCategory] = MeteorType.HARD;
+			mMeteorColors[aNumberOfCategory] = MeteorColor.NONE;
+			mMeteorCounts[aNumberOfCategory] = mMission.HardCount;
+			aNumberOfCategory++;
 		}
 
 		var aPuzzleMenu	= ST_Singleton<PuzzleManager>.GetInstance().GetPuzzleMenu();

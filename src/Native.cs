@@ -124,9 +124,9 @@ public class Native : ST_Singleton<Native>
 		}
 
 		// メインクラスのインスタンスを取得する
-		IntPtr		anInstance		= AndroidJNI.GetStaticFieldID(aClass, "sInstance", ST_JNISignature.Class(aPackage));
-		IntPtr		anInstancevalue	= AndroidJNI.GetStaticObjectField( aClass, anInstance);
-		this.mReference_Activity	= AndroidJNI.NewGlobalRef(anInstancevalue);
+		IntPtr		anInstanceField	= AndroidJNI.GetStaticFieldID(aClass, "sInstance", ST_JNISignature.Class(aPackage));
+		IntPtr		anInstanceValue	= AndroidJNI.GetStaticObjectField( aClass, anInstanceField);
+		this.mReference_Activity	= AndroidJNI.NewGlobalRef(anInstanceValue);
 		
 		
 		// 呼ばれる関数を見付ける

@@ -82,7 +82,7 @@ public class PooledOneShotObject : PooledObject
 		if (aObjectLinker != null)
 		{
 			// When a linker exists, the linked object's Animation replaces this object's own.
-			mAnimation = ((Component)aObjectLinker.Create()).GetComponent<Animation>();
+			mAnimation = aObjectLinker.Create().GetComponent<Animation>();
 		}
 	}
 }

@@ -40,7 +40,7 @@ public class UI_Level : STEZ_ButtonGroup
             Active.SetActive(false);
             Locked.SetActive(false);
             // The stars loop always runs 0 to 2, so Stars must hold at least three objects.
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < Game.STAR_MAX; ++i)
             {
                 Stars[i].SetActive(false);
             }
@@ -56,7 +56,7 @@ public class UI_Level : STEZ_ButtonGroup
             Normal.SetActive(!isActive);
             Active.SetActive(isActive);
             Locked.SetActive(!isUnlocked);
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < Game.STAR_MAX; ++i)
             {
                 Stars[i].SetActive(i < level.GetStar());
             }

@@ -25,7 +25,7 @@ namespace FacebookAPIs {
 
         public SendRequest(string iMessage, string[] iUserIDs, string iFilters, string[] iExcludeIDs, int? iMaxRecipients, string iData, string iTitle) : this(iMessage, iUserIDs, iFilters, iExcludeIDs, iMaxRecipients, iData, iTitle, null) {}
 
-        public SendRequest(string iMessage, string[] iUserIDs, string iFilters, string[] iExcludeIDs, int? iMaxRecipients, string iData, string iTitle, ST_Event<FacebookAPI> iCallback) : base("FacebookAPI.SendRequest", default(HttpMethod), iCallback) {
+        public SendRequest(string iMessage, string[] iUserIDs, string iFilters, string[] iExcludeIDs, int? iMaxRecipients, string iData, string iTitle, ST_Event<FacebookAPI> iCallback) : base("FacebookAPI.SendRequest", HttpMethod.GET, iCallback) {
             mMessage = iMessage;
             mUserIDs = iUserIDs;
             mFilters = iFilters;
