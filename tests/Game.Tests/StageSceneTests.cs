@@ -85,8 +85,6 @@ public class StageSceneTests {
         Engine.Step();
     }
 
-    // ----- The jobs
-
     [Fact]
     public void FirstEntryShowsTheMapTheMenusEnergyAndStars() {
         Run aRun = new Run();
@@ -300,8 +298,6 @@ public class StageSceneTests {
         Assert.Contains("scene Scene_Title", Program.Look());
         Assert.Equal(new[] { "Menu_Title" }, Menus());
     }
-
-    // ----- The rules the jobs rest on
 
     [Fact]
     public void LockedStagesAndLevelsDoNothing() {
